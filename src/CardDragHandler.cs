@@ -1,0 +1,52 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class CardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+{
+    private GameObject targetCard;
+    private Transform tr;
+
+    /// <summary>
+    /// Only one card can be dragged at a time. A second drag that starts while one is in progress
+    /// is ignored, and tr stays unset.
+    /// </summary>
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        if (CharacterSelectManager.Instance.IsDragging)
+            return;
+
+        CharacterSelectManager.Instance.BeginDragCard(GetComponent<CharacterCard>());
+        tr = transform;
+    }
+
+    public void OnDrag(PointerEventData eventData)
+    {
+        Vector3 pos = Camera.main.ScreenToWorldPoint(eventData.position);
+        Vector3 dragPos = new Vector3(pos.x, pos.y, 1);
+        // tr is set only when the drag actually began, so an ignored drag does not move the card.
+        if (tr != null)
+            tr.position = dragPos;
+    }
+
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        // pointerEnter is whatever was under the pointer on release. Only an object tagged Card or
+        // Slot counts as a drop target.
+        GameObject eventObj = eventData.pointerEnter;
+
+        if (eventObj == null)
+        {
+            CharacterSelectManager.Instance.EndDragCrad(null);
+            return;
+        }
+
+        if (eventObj.gameObject.tag == "Card" || eventObj.gameObject.tag == "Slot")
+        {
+            CharacterSelectManager.Instance.EndDragCrad(eventObj.transform);
+        }
+        else
+        {
+            CharacterSelectManager.Instance.EndDragCrad(null);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CardSelectedUI : MonoBehaviour
+{
+    [SerializeField]
+    private Button attendBtn;
+    [SerializeField]
+    private Button infoButton;
+
+    private void Start()
+    {
+        attendBtn.onClick.AddListener(Attend);
+        infoButton.onClick.AddListener(InfoButtonOnclickEvnet);
+    }
+
+    /// <summary>
+    /// Sends the attend choice to the character select manager.
+    /// </summary>
+    void Attend()
+    {
+        CharacterSelectManager.Instance.SelectedMode();
+    }
+
+    void InfoButtonOnclickEvnet()
+    {
+        SoundManager.Instance.ButtonTouchSound();
+        CharacterSelectManager.Instance.CharacterInfoActive();
+    }
+}
