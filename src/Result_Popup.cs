@@ -174,7 +174,7 @@ public class Result_Popup : MonoBehaviour
             StopCoroutine(change);
             NoteDownLoad.stage_level = 0;
             NoteDownLoad.map_id = 0;
-            if (GameData.battleType == Battle_Type.STORY)
+            if (GameData.battleType == BATTLE_TYPE.STORY)
             {
                 UserData.storyType = StoryType.AfterBattle;
                 GameData.battleNetworkManager.StopTimeOut();
@@ -244,7 +244,7 @@ public class Result_Popup : MonoBehaviour
             StopCoroutine(change);
             NoteDownLoad.stage_level = 0;
             NoteDownLoad.map_id = 0;
-            if (GameData.battleType == Battle_Type.STORY)
+            if (GameData.battleType == BATTLE_TYPE.STORY)
             {
                 GameData.battleNetworkManager.StopTimeOut();
                 GameData.battleNetworkManager.Disconnect();
@@ -274,7 +274,7 @@ public class Result_Popup : MonoBehaviour
         yield return new WaitForSeconds(4f);
         NoteDownLoad.stage_level = 0;
         NoteDownLoad.map_id = 0;
-        if (GameData.battleType == Battle_Type.STORY)
+        if (GameData.battleType == BATTLE_TYPE.STORY)
         {
             GameData.battleNetworkManager.StopTimeOut();
             GameData.battleNetworkManager.Disconnect();

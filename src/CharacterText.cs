@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// One character's localised display name and description.
+/// </summary>
+[Serializable]
+public class CharacterText
+{
+    public string name;
+    public string description;
+}

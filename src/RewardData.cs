@@ -1,0 +1,13 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Reward reply; itemType says how the nested JSON in resultData is read ("enterCard", "map").
+/// </summary>
+[Serializable]
+public class RewardData
+{
+    public int resultCode;
+    public string itemType;
+    public string resultData;
+}

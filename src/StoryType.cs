@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Which part of the story scene to show.
+/// </summary>
+public enum StoryType
+{
+    BeforeBattle,
+    AfterBattle,
+}
