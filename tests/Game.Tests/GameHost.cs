@@ -1,0 +1,70 @@
+using System.Diagnostics;
+using StandInServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// One game as the host runs it: a fresh engine, device folder and server stand-in on free loopback ports,
+// the host's scene builders, and the host's commands for finding and driving objects.
+public sealed class GameHost : IDisposable
+{
+    public GameServer Server { get; }
+    public string DataPath { get; } = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+    public GameHost()
+    {
+        EngineLoop.Reset();
+        // The game's static data holders start empty, as in a freshly started app.
+        foreach (Type holder in new[] { typeof(UserData), typeof(ShopData), typeof(CharacterInfoData), typeof(ChestInfoData), typeof(GameData) })
+            holder.TypeInitializer.Invoke(null, null);
+        Application.SetPersistentDataPath(DataPath);
+        Server = new GameServer(new ServerOptions
+        {
+            WebPort = 0, MatchingPort = 0, BattlePort = 0,
+            NoteMapRoot = Path.Combine(AppContext.BaseDirectory, "Resources", "NoteMap"),
+        });
+        Server.Start();
+        GameScenes.Register();
+    }
+
+    public void Load(string scene) { SceneManager.LoadScene(scene); }
+
+    // For the production intro: the build's addresses point at this server.
+    public void PointAtServer() { Settings.PointAt("127.0.0.1", Server.WebPort, Server.MatchingPort, Server.BattlePort); }
+
+    public GameObject Find(string name) { return HostUi.Find(name); }
+
+    public T Find<T>(string name) where T : Component { return HostUi.Find<T>(name); }
+
+    public void Click(string name) { HostUi.Click(name); }
+
+    public void Type(string name, string text) { HostUi.Type(name, text); }
+
+    public void RunFor(float seconds) { RunUntil(() => false, seconds); }
+
+    // Steps 20 ms frames, never ahead of real time (the servers answer in real time), until cond holds.
+    public bool RunUntil(Func<bool> cond, float maxSeconds)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        float start = EngineLoop.time;
+        while (!cond())
+        {
+            if (EngineLoop.time - start >= maxSeconds)
+                return false;
+            EngineLoop.Step(0.02f);
+            double ahead = EngineLoop.time - start - clock.Elapsed.TotalSeconds;
+            if (ahead > 0)
+                Thread.Sleep(TimeSpan.FromSeconds(ahead));
+        }
+        return true;
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        Server.Dispose();
+        try { Directory.Delete(DataPath, true); } catch (IOException) { }
+    }
+}
