@@ -16,6 +16,8 @@ public static class GameScenes
         // Their scripts are not part of this project.
         SceneManager.RegisterScene("03_StoryScene", () => { });
         SceneManager.RegisterScene("Tutorial", () => { });
+        // The project's 2D layer collision matrix: the Wall layer (8) does not touch the notes (Default layer).
+        Physics2D.IgnoreLayerCollision(0, 8);
     }
 
     // Sets a serialized field, private ones too, as the inspector does.
@@ -311,7 +313,8 @@ public static class GameScenes
         endLine.isTrigger = true;
         endLine.size = new Vector2(10.8f, 0.5f);
         endLine.gameObject.tag = "EndLine";
-        endLine.transform.localPosition = new Vector3(0f, -8f, 0f);
+        // Below the shield the Shield skill sets at y -10.5, so notes reach it before they end.
+        endLine.transform.localPosition = new Vector3(0f, -12f, 0f);
     }
 
     static void Game()
@@ -330,9 +333,10 @@ public static class GameScenes
         NoteField(player, noteObjects);
         ui.note_Manager_Player = player;
 
-        Note_Manager enemy = Make<Note_Manager>("EnemyField");
+        // Skills place their objects under the field's parent, so the enemy field is moved through its view.
+        Note_Manager enemy = Make<Note_Manager>("EnemyField", Node("EnemyView"));
         enemy.isPlayerView = false;
-        enemy.transform.position = new Vector3(20f, 0f, 0f);
+        enemy.transform.parent.position = new Vector3(20f, 0f, 0f);
         NoteField(enemy, noteObjects);
         ui.note_Manager_Enemy = enemy;
 

@@ -54,6 +54,8 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) { return tagName == tag; }
 
+        public int layer { get; set; }
+
         // Runs OnEnable/OnDisable (and a first Awake) through the subtree at once.
         public void SetActive(bool value)
         {

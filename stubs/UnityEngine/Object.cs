@@ -178,6 +178,7 @@ namespace UnityEngine
             var go = new GameObject(source.name, false);
             map[source] = go;
             go.tag = source.tag;
+            go.layer = source.layer;
             go.SetActive(source.activeSelf);
             if (source.transform is RectTransform)
                 go.UpgradeToRect();

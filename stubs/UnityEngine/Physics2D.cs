@@ -1,4 +1,4 @@
-// Stand-in for Unity's 2D physics: axis-aligned box colliders, bodies moved by velocity without gravity, trigger enter events.
+// Stand-in for Unity's 2D physics: axis-aligned box colliders, bodies moved by velocity without gravity, trigger enter events, a layer collision matrix.
 using System;
 using System.Collections.Generic;
 
@@ -73,6 +73,15 @@ namespace UnityEngine
     public static class Physics2D
     {
         static HashSet<long> contacts = new HashSet<long>();
+        // The layer collision matrix: pairs of layers whose colliders never touch.
+        static readonly HashSet<long> ignoredLayers = new HashSet<long>();
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) ignoredLayers.Add(LayerPair(layer1, layer2)); else ignoredLayers.Remove(LayerPair(layer1, layer2));
+        }
+
+        static long LayerPair(int a, int b) { return Math.Min(a, b) * 32L + Math.Max(a, b); }
 
         // Every enabled collider (triggers included) whose box contains the point.
         public static Collider2D[] OverlapPointAll(Vector2 point)
@@ -117,7 +126,8 @@ namespace UnityEngine
                 for (int j = i + 1; j < n; j++)
                 {
                     Collider2D a = colliders[i], b = colliders[j];
-                    if (!a.isTrigger && !b.isTrigger || ReferenceEquals(bodies[i], bodies[j]))
+                    if (!a.isTrigger && !b.isTrigger || ReferenceEquals(bodies[i], bodies[j])
+                        || ignoredLayers.Contains(LayerPair(a.gameObject.layer, b.gameObject.layer)))
                         continue;
                     if (mins[i].x >= maxs[j].x || mins[j].x >= maxs[i].x || mins[i].y >= maxs[j].y || mins[j].y >= maxs[i].y)
                         continue;
