@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Shield that takes up to maxCnt (5) hits from notes in the WAIT state. Each hit tells the
+/// Shield that takes up to maxCnt (5) hits from live (NORMAL) notes. Each hit tells the
 /// opponent the count left.
 /// </summary>
 public class Shield : MonoBehaviour
@@ -17,9 +17,9 @@ public class Shield : MonoBehaviour
         if (collision.CompareTag("Note_TouchPoint")&&
             collision.transform.parent != null)
         {
-            // Only waiting notes and a non-empty shield count; the note is told about the block
+            // Only live notes and a non-empty shield count; the note is told about the block
             // through the CollisionShield message.
-            if(collision.GetComponentInParent<Note>().note_state == NOTE_STATE.WAIT && cnt > 0)
+            if(collision.GetComponentInParent<Note>().note_state == NOTE_STATE.NORMAL && cnt > 0)
             {
                 cnt--;
                 collision.SendMessage("CollisionShield");
