@@ -102,8 +102,8 @@ public class Ice_Block_Manager : Skill,EffectManager
 
     public override void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
     {
-        // Splits the command back into two-digit cells: 120703 gives 3, 7 and 12. A command of 0
-        // means one block in cell 0.
+        // Splits the command back into skillCnt two-digit cells: 120703 gives 3, 7 and 12, and 305
+        // gives 5, 3 and 0. A command of 0 means one block in cell 0.
         int on = 100;
         if (commandData == 0)
         {
@@ -115,7 +115,7 @@ public class Ice_Block_Manager : Skill,EffectManager
             {
                 StartCoroutine(CraeteIceBlock(commandData % on, skillContinuosTime));
                 commandData = commandData / on;
-                if (commandData == 0)
+                if (--skillCnt <= 0)
                     break;
             }
         }
