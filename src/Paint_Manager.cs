@@ -45,7 +45,9 @@ public class Paint_Manager : Skill, EffectManager
     // => 이 부분은 대부분의 스킬에 쓰임 건드리지 말자~
     public override void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
     {
-        StartCoroutine(SetParticle(index, skillContinuosTime));
+        // Only the caster's view picks the cells; both views splash them from the echo.
+        if (!isPlayerView)
+            StartCoroutine(SetParticle(index, skillContinuosTime));
         Direction(isPlayerView); // 연출. 
     }
 
