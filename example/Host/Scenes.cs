@@ -190,6 +190,7 @@ public static class GameScenes
         CharacterCard card = Make<CharacterCard>(name, parent, c =>
         {
             Set(c, "dragHandler", c.gameObject.AddComponent<CardDragHandler>());
+            Set(c, "grayMaterial", Resources.Load<Material>("UI/grayMaterial"));
             c.gameObject.AddComponent<CanvasGroup>();
             c.gameObject.AddComponent<LayoutElement>();
         });
@@ -227,6 +228,16 @@ public static class GameScenes
             Set(r, "latelyResultTextList", new List<Text> { null, null, null });
         });
         friendRow.gameObject.AddComponent<Button>();
+        Nest(friendRow, "addOnPanel", "deleteFriendButton", "friendShipBattleButton");
+        Nest(friendRow, "latelyResultPanel", "latelyResultBackgroundImageList");
+        List<Image> resultImages = (List<Image>)Get(friendRow, "latelyResultBackgroundImageList");
+        for (int i = 0; i < 3; i++)
+            ((List<Text>)Get(friendRow, "latelyResultTextList"))[i].transform.SetParent(resultImages[i].transform, false);
+        // Inspector sprites: the default picture, the medals of places 1-3 and the result backgrounds.
+        social.facebookDefaultProfileSprite = Resources.Load<Sprite>("UI/facebookDefaultProfile");
+        Set(social, "rankingSprites", Enumerable.Range(1, 3).Select(i => Resources.Load<Sprite>("UI/rankingMedal" + i)).ToArray());
+        foreach (string result in new[] { "Win", "Lose", "Draw" })
+            Set(social, "battle" + result + "Sprite", Resources.Load<Sprite>("UI/battle" + result));
         RankingDataChanger rankingRow = Make<RankingDataChanger>("RankingRow", social.transform);
         Set(social, "friendListRowTemplate", friendRow);
         Set(social, "rankingRowTemplate", rankingRow);
