@@ -276,7 +276,7 @@ internal sealed class WebServer
 	private object UseGems(User user, int gems)
 	{
 		if (user == null || gems <= 0) return CostResult(RequestError, "G", 0);
-		if (user.Gems < gems) return CostResult(NotEnough, "G", user.Gems);
+		if (user.Gems < gems) return CostResult(MapNotEnough, "G", user.Gems);
 		user.Gems -= gems;
 		return CostResult(Ok, "G", user.Gems);
 	}
