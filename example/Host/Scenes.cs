@@ -256,13 +256,19 @@ public static class GameScenes
         Hide(Get(coinBuy, "coinPrefab"));
 
         DiceGetPopup dice = Make<DiceGetPopup>("DicePopup", root);
+        // The editor wired a tap on the popup to close it.
+        dice.gameObject.AddComponent<Button>().onClick.AddListener(() => dice.gameObject.SetActive(false));
         CharacterInfoPopup info = Make<CharacterInfoPopup>("CharacterInfoPopup", root);
         ReviewPopup review = Make<ReviewPopup>("ReviewPopup", root);
+        Nest(review, "reviewPanel", "text", "yesButton", "noButton", "nextButton", "goReviewButton", "closeButton");
+        Nest(review, "feedbackPanel", "feedbackInputField", "feedbackButton", "feedbackNextButton");
+        Hide(review.nextButton, review.goReviewButton, review.closeButton, review.feedbackPanel);
 
         RewardPopup reward = Make<RewardPopup>("RewardPopup", root);
         Transform rewardPanel = Go(Get(reward, "rewardPopupObj")).transform;
         Set(reward, "cards", Enumerable.Range(0, 3).Select(i => Make<ChestCardDataChanger>("RewardCard" + i, rewardPanel)).ToArray());
-        Nest(reward, "rewardPopupObj", "itemImage", "itemText");
+        Nest(reward, "rewardPopupObj", "itemImage");
+        Nest(reward, "itemImage", "itemText");
         Hide(rewardPanel);
 
         // The popup slides down on enable and hides itself once its "PopupUp" state has played.
