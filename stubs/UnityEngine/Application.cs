@@ -86,7 +86,7 @@ namespace UnityEngine
 
         public static void Quit()
         {
-            Send(EngineLoop.AllGameObjects, false, "OnApplicationQuit");
+            Send(EngineLoop.AllGameObjects.Where(g => g.activeInHierarchy), false, "OnApplicationQuit");
             PlayerPrefs.Save();
             QuitRequested = true;
             Debug.Log("Application.Quit");
