@@ -42,6 +42,19 @@ public sealed class GameHost : IDisposable
 
     public void Type(string name, string text) { HostUi.Type(name, text); }
 
+    // The developer login of TempIntro (loaded), typed as a user would, with this server's addresses.
+    public void TypeLogin(string id)
+    {
+        Type("idInput", id);
+        Type("nameInput", "Tester");
+        foreach (string server in new[] { "battle", "matching", "web" })
+            Type(server + "IpInput", "127.0.0.1");
+        Type("battlePortInput", Server.BattlePort.ToString());
+        Type("matchingPortInput", Server.MatchingPort.ToString());
+        Type("webPortInput", Server.WebPort.ToString());
+        Click("startButton");
+    }
+
     public void RunFor(float seconds) { RunUntil(() => false, seconds); }
 
     // Steps 20 ms frames, never ahead of real time (the servers answer in real time), until cond holds.
