@@ -148,7 +148,11 @@ public class IntroScene_Manager : MonoBehaviour
 	{
 		SerializeEventResult result = JsonUtility.FromJson<SerializeEventResult>(wwwStr);
 
-		if(result.resultCode == (int)CheckLoginResult.CheckLoginResult_Success)
+		// No reply (the request failed): the retry popup sends the check again.
+		if(result == null)
+		{
+			this.introPopup_Manager.IntroPopupEnable(PopupCode.TryCheckVersion);
+		}else if(result.resultCode == (int)CheckLoginResult.CheckLoginResult_Success)
 		{
 			this.loadingSlider.value = 3f;
 			int value = (int)((this.loadingSlider.value / this.loadingSlider.maxValue) * 100f);

@@ -16,6 +16,7 @@ public static class PopupCode
     public const int SameNamePopup = 6;
     public const int CancelGetData = 7;
     public const int GetDataTimeOut = 8;
+    public const int TryCheckVersion = 9;
     public const int InternetTimeOut = 10;
     public const int CheckUpdateApp = 11;
     public const int AppCheck = 12;
