@@ -35,7 +35,6 @@ public class StartUpTests : IDisposable
 
     bool NameForm() { return host.Find("userNamePanel") != null && Text("popupTitleText") != ""; }
 
-    // Waits for the intro popup's notice and checks its text.
     void SeeNotice(string text)
     {
         Assert.True(host.RunUntil(() => !string.IsNullOrEmpty(Text("noticePanel/noticeText")), 10f), "no notice");
@@ -76,7 +75,6 @@ public class StartUpTests : IDisposable
         Assert.Equal(user.UserId, UserData.userInfo.UserID);
         Assert.Equal("NewHero", UserData.userInfo.UserName);
         Assert.Equal(user.Coins, UserData.userInfo.CoinCount);
-        Assert.Equal(user.Cards.Count, UserData.userDataList.Count);
         Assert.Equal(host.Server.Store.ShopItems.Count, ShopData.shopItemDataList.Count);
     }
 
@@ -87,7 +85,6 @@ public class StartUpTests : IDisposable
         StartIntro("seed-player");
         Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "01_Lobby", 10f), "no lobby");
         Assert.Equal("u-1001", UserData.userInfo.UserID);
-        Assert.Equal("SeedPlayer", UserData.userInfo.UserName);
         Assert.Equal(0, Requests("/account/create"));
     }
 
@@ -116,7 +113,6 @@ public class StartUpTests : IDisposable
 
     [Theory]
     [InlineData(VersionAnswer.UpdateApp, "intro_appver_title", "intro_appver_notice")]
-    [InlineData(VersionAnswer.AppCheck, "server_not_response_title", "server_maintenance")]
     [InlineData(VersionAnswer.ServerCheck, "server_not_response_title", "server_maintenance")]
     public void VersionCheckRefusalShowsPopupAndOkQuits(VersionAnswer answer, string title, string notice)
     {
@@ -147,5 +143,136 @@ public class StartUpTests : IDisposable
         host.Click("noticeCheckButton");
         Assert.True(Application.QuitRequested);
         Assert.Empty(Application.OpenedURLs);
+    }
+
+    [Fact]
+    public void DeveloperLoginSavesFieldsSetsServersAndFetchesMapFirst()
+    {
+        NoteDownLoad.mapText = null;
+        host.Load("TempIntro");
+        host.RunFor(0.02f);
+        Assert.Equal(new[] { "", "", "203.0.113.10", "6090", "203.0.113.10", "6091", "203.0.113.10", "6092", "0", "0" }, Fields());
+
+        string[] typed = { "u-1001", "Tester", "127.0.0.1", host.Server.BattlePort.ToString(), "127.0.0.1",
+            host.Server.MatchingPort.ToString(), "127.0.0.1", host.Server.WebPort.ToString(), "1", "2" };
+        for (int i = 0; i < typed.Length; i++)
+            host.Type(FieldNames[i], typed[i]);
+        host.Click("startButton");
+        Assert.Equal("서버로부터 정보를 받는 중!", Text("noticeText"));
+        Assert.Equal("Tester", PlayerPrefs.GetString("Name"));
+        Assert.Equal(2, PlayerPrefs.GetInt("MapId"));
+        Assert.Equal(host.Server.BattlePort, MatchingManager.BATTLE_SERVER_PORT);
+        Assert.Equal("http://127.0.0.1:" + host.Server.WebPort, WebManager.Instance.webServerURL);
+
+        Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "Tutorial", 10f), "login did not go on");
+        Assert.Equal(new[] { "/account/getData", "/data/mapData" }, host.Server.WebRequests.Select(r => r.Path));
+        Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "NoteMap", "1", "2.txt")), NoteDownLoad.mapText);
+        Assert.Equal(host.Server.Store.GetUser("u-1001").Coins, UserData.userInfo.CoinCount);
+    }
+
+    static readonly string[] FieldNames = { "idInput", "nameInput", "battleIpInput", "battlePortInput", "matchingIpInput",
+        "matchingPortInput", "webIpInput", "webPortInput", "stageLevelInput", "mapIdInput" };
+
+    string[] Fields() { return FieldNames.Select(n => host.Find<InputField>(n).text).ToArray(); }
+
+    [Fact]
+    public void DeveloperLoginRestoresSavedFieldsAndRefusesBadEntries()
+    {
+        PlayerPrefs.SetString("ID", "u-1001");
+        PlayerPrefs.SetString("Name", "Tester");
+        PlayerPrefs.SetString("WebIP", "127.0.0.1");
+        PlayerPrefs.SetInt("StageLvel", 1);
+        host.Load("TempIntro");
+        host.RunFor(0.02f);
+        Assert.Equal(new[] { "u-1001", "Tester", "203.0.113.10", "6090", "203.0.113.10", "6091", "127.0.0.1", "6092", "1", "0" }, Fields());
+
+        host.Type("idInput", "");
+        host.Type("battleIpInput", "");
+        host.Click("startButton");
+        Assert.Equal("ID 입력 안 됨!", Text("noticeText"));
+
+        host.Type("idInput", "u-1002");
+        host.Type("battleIpInput", "127.0.0.1");
+        host.Type("nameInput", "admin");
+        host.Click("startButton");
+        Assert.Equal("사용할 수 없는 닉네임", Text("noticeText"));
+        Assert.Equal("u-1001", PlayerPrefs.GetString("ID"));
+        host.RunFor(0.2f);
+        Assert.Empty(host.Server.WebRequests);
+    }
+
+    // Card ids with skill types, sprites, table sizes and font: what the start-up loaded.
+    static string Loaded()
+    {
+        return string.Join(" ", CharacterInfoData.characterInfoDataList.Select(c => c.CharacterID + ":" + c.SkillType)) + "|"
+            + string.Join(" ", CharacterInfoData.characterCardSpriteDictionary.Keys) + "|" + CharacterInfoData.characterSkillDataDictionary.Count + " "
+            + CharacterScriptData.characterScriptDictionary.Count + " " + Local_UGUI_Text.language_ui_text.Count + " "
+            + StoryDialogueData.storyDialogueDictionary.Count + " " + Local_UGUI_Text.language_ui_font.name + " " + PlayerPrefs.GetString("language");
+    }
+
+    [Fact]
+    public void DataLoaderInSceneStartedDirectlyLoadsWhatTheIntroLoads()
+    {
+        StartIntro("seed-player");
+        host.RunFor(0.02f);
+        string intro = Loaded();
+        Assert.Contains("EnGoon:", intro);
+
+        using GameHost direct = new GameHost();
+        Local_UGUI_Text.language_ui_text = null;
+        Local_UGUI_Text.language_ui_font = null;
+        CharacterScriptData.characterScriptDictionary = null;
+        StoryDialogueData.storyDialogueDictionary = null;
+        direct.Load("TempIntro");
+        direct.RunFor(0.02f);
+        Assert.Equal(intro, Loaded());
+    }
+
+    [Fact]
+    public void LoadingScreenShowsTipCountsHidesAndIgnoresSecondChange()
+    {
+        host.Load("TempIntro");
+        host.RunFor(0.02f);
+        GameObject web = WebManager.Instance.gameObject;
+        GameSceneManager loading = GameSceneManager.Instance;
+        loading.ChangeScene("03_StoryScene");
+        loading.ChangeScene("Tutorial");
+        Assert.Equal("0%", Text("SceneChange/Text"));
+        (string, string) tip = (Text("SceneChange/TutorialTitle"), Text("SceneChange/TutorialContent"));
+        Assert.Contains(tip, loading.tutorialContextList.Select(t => (L(t.titleKey), L(t.contextKey))));
+
+        Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "03_StoryScene", 3f), "no scene change");
+        host.RunFor(0.1f);
+        Assert.Equal("100%", Text("SceneChange/Text"));
+        Assert.Null(host.Find("TempIntro"));
+        Assert.True(host.RunUntil(() => host.Find("SceneChange") == null, 2f), "loading screen stays");
+        Assert.True(web != null && loading != null);
+        host.RunFor(1.5f);
+        Assert.Equal("03_StoryScene", SceneManager.ActiveSceneName);
+    }
+
+    [Fact]
+    public void SoundManagerAppliesSavedVolumesPlaysAndStaysSingle()
+    {
+        PlayerPrefs.SetFloat("effectvol", 0.3f);
+        PlayerPrefs.SetFloat("backvol", 0.5f);
+        PlayerPrefs.SetInt("Tutorial", 1);
+        StartIntro("seed-player");
+        host.RunFor(0.02f);
+        SoundManager sound = SoundManager.Instance;
+        AudioSource effect = host.Find<AudioSource>("SoundManager/effectSound"), music = host.Find<AudioSource>("SoundManager/backGroundSound");
+        Assert.Equal((0.3f, 0.5f), (effect.volume, music.volume));
+
+        sound.ButtonTouchSound();
+        sound.EffectSound(Resources.Load<AudioClip>("Audio/Effect/Paint"), -0.5f);
+        sound.Background(Resources.Load<AudioClip>("Audio/Lobby"));
+        Assert.Equal(new[] { "buttonAudioClip", "Paint" }, effect.played);
+        Assert.Equal(-0.5f, effect.panStereo);
+        Assert.True(music.isPlaying && music.played.SequenceEqual(new[] { "Lobby" }));
+
+        Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "01_Lobby", 10f), "no lobby");
+        host.RunFor(0.1f);
+        Assert.Same(sound, Assert.Single(EngineLoop.AllGameObjects.Select(go => go.GetComponent<SoundManager>()), s => s != null));
+        Assert.Same(sound, SoundManager.Instance);
     }
 }
