@@ -192,6 +192,7 @@ public static class GameScenes
         CharacterCard card = Make<CharacterCard>(name, parent, c =>
         {
             Set(c, "dragHandler", c.gameObject.AddComponent<CardDragHandler>());
+            Set(c, "grayMaterial", Resources.Load<Material>("UI/grayMaterial"));
             c.gameObject.AddComponent<CanvasGroup>();
             c.gameObject.AddComponent<LayoutElement>();
         });
@@ -229,6 +230,16 @@ public static class GameScenes
             Set(r, "latelyResultTextList", new List<Text> { null, null, null });
         });
         friendRow.gameObject.AddComponent<Button>();
+        Nest(friendRow, "addOnPanel", "deleteFriendButton", "friendShipBattleButton");
+        Nest(friendRow, "latelyResultPanel", "latelyResultBackgroundImageList");
+        List<Image> resultImages = (List<Image>)Get(friendRow, "latelyResultBackgroundImageList");
+        for (int i = 0; i < 3; i++)
+            ((List<Text>)Get(friendRow, "latelyResultTextList"))[i].transform.SetParent(resultImages[i].transform, false);
+        // Inspector sprites: the default picture, the medals of places 1-3 and the result backgrounds.
+        social.facebookDefaultProfileSprite = Resources.Load<Sprite>("UI/facebookDefaultProfile");
+        Set(social, "rankingSprites", Enumerable.Range(1, 3).Select(i => Resources.Load<Sprite>("UI/rankingMedal" + i)).ToArray());
+        foreach (string result in new[] { "Win", "Lose", "Draw" })
+            Set(social, "battle" + result + "Sprite", Resources.Load<Sprite>("UI/battle" + result));
         RankingDataChanger rankingRow = Make<RankingDataChanger>("RankingRow", social.transform);
         Set(social, "friendListRowTemplate", friendRow);
         Set(social, "rankingRowTemplate", rankingRow);
@@ -258,13 +269,19 @@ public static class GameScenes
         Hide(Get(coinBuy, "coinPrefab"));
 
         DiceGetPopup dice = Make<DiceGetPopup>("DicePopup", root);
+        // The editor wired a tap on the popup to close it.
+        dice.gameObject.AddComponent<Button>().onClick.AddListener(() => dice.gameObject.SetActive(false));
         CharacterInfoPopup info = Make<CharacterInfoPopup>("CharacterInfoPopup", root);
         ReviewPopup review = Make<ReviewPopup>("ReviewPopup", root);
+        Nest(review, "reviewPanel", "text", "yesButton", "noButton", "nextButton", "goReviewButton", "closeButton");
+        Nest(review, "feedbackPanel", "feedbackInputField", "feedbackButton", "feedbackNextButton");
+        Hide(review.nextButton, review.goReviewButton, review.closeButton, review.feedbackPanel);
 
         RewardPopup reward = Make<RewardPopup>("RewardPopup", root);
         Transform rewardPanel = Go(Get(reward, "rewardPopupObj")).transform;
         Set(reward, "cards", Enumerable.Range(0, 3).Select(i => Make<ChestCardDataChanger>("RewardCard" + i, rewardPanel)).ToArray());
-        Nest(reward, "rewardPopupObj", "itemImage", "itemText");
+        Nest(reward, "rewardPopupObj", "itemImage");
+        Nest(reward, "itemImage", "itemText");
         Hide(rewardPanel);
 
         // The popup slides down on enable and hides itself once its "PopupUp" state has played.
