@@ -10,7 +10,7 @@ public class Shield : MonoBehaviour
     int maxCnt = 5;
     public GameObject[] shields;
     public BoxCollider2D boxCollider2D;
-    int characterIdx;
+    [HideInInspector] public int characterIdx;
 
     private void OnTriggerEnter2D(Collider2D collision)
     {

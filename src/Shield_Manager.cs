@@ -10,6 +10,7 @@ public class Shield_Manager : Skill
     GameObject shieldObject;
     GameObject effectObject;
     Shield shield;
+    int index;
 
     /// <summary>
     /// Setup runs only once, while effectObject is still null.
@@ -23,6 +24,7 @@ public class Shield_Manager : Skill
             // 이펙트 비활성화
             effectObject.SetActive(false);
 
+            this.index = index;
             this.isPlayerView = isPlayerView;
             this.skillName = skillName;
             yield return null;
@@ -62,6 +64,8 @@ public class Shield_Manager : Skill
             }
 
             shield = shieldObject.GetComponent<Shield>();
+            // Hits are reported under the owner's slot, so both sides find this skill again.
+            shield.characterIdx = index;
         }
         shieldObject.SetActive(true);
         shield.Reset(isPlayerView,skillCnt);
