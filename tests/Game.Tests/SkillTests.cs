@@ -167,7 +167,7 @@ public class SkillTests
         Assert.Equal(field.MissedNoteCnt, field.RemovedNoteCnt);
         Transform wall = On(false, "Wall02")[0];
         Tap(wall.position);
-        host.RunFor(0.1f);
+        Assert.True(host.RunUntil(() => Sent(host, SKILL_STATE.SOMEON_ATTACK_TOUCH).Count == 2, 1f));
         Assert.Equal(-7f, wall.position.y, 3);
         Assert.Equal(new[] { "1:7", "2:2" }, Sent(host, SKILL_STATE.SOMEON_ATTACK_TOUCH).Select(d => d.index + ":" + d.commandData));
 
