@@ -396,6 +396,9 @@ public static class GameScenes
 
         SkillEffect_Manager skillEffects = Make<SkillEffect_Manager>("SkillEffect_Manager");
         skillEffects.GameManager = ui;
+        // A slot's effects stand where the game puts that slot's character (CreatePlayerCharacter/CreateEnemyCharacter).
+        skillEffects.player = Enumerable.Range(0, 3).Select(i => new Vector3(-3.7f + i, 0f, 0f)).ToArray();
+        skillEffects.enemy = Enumerable.Range(0, 3).Select(i => new Vector3(3.7f - i, 0f, 0f)).ToArray();
     }
 }
 

@@ -114,6 +114,7 @@ public class SkillTests
         host.Click("SkillButton0");
         Assert.True(host.RunUntil(() => field.RemovedNoteCnt == 3, 2f));
         Assert.Equal("4", host.Find<Text>("text_noteCnt").text);
+        Assert.Equal(host.Find("player0").transform.position, host.Find("BombEffectObject(Clone)").transform.position);
         host.RunFor(0.2f);
         Assert.True(host.Find<Skill_Button>("SkillButton0").skillCooldownTimeImage.gameObject.activeSelf);
         // The player's shield (slot 1) waits for the next notes; the cleared ones pass it.
