@@ -87,19 +87,19 @@ public class SkillTests
         Assert.Equal(Math.Round(steps), steps, 2);
 
         // The button only sends; the echo plays the voice and animation, then the blocks after a second.
+        Assert.True(host.RunUntil(() => host.Find<AudioSource>("effectSound").played.Contains("MagSilver_attack"), 2f));
         NetSkillData cast = Assert.Single(Sent(host, SKILL_STATE.SKILL_BUTTON_TOUCH));
         Assert.Equal(2, cast.index);
         int[] cells = { cast.commandData % 100, cast.commandData / 100 % 100, cast.commandData / 10000 };
         Assert.Equal(3, cells.Where(c => c < 20).Distinct().Count());
-        Assert.Contains("MagSilver_attack", host.Find<AudioSource>("effectSound").played);
         Assert.True(host.Find<Animator>("player2").GetCurrentAnimatorStateInfo(0).IsName("attack"));
         Assert.True(host.RunUntil(() => On(true, "IceBlock(").Count == 3, 3f));
         Assert.Equal(cells.Select(c => Cell(c, 20f).ToString()).OrderBy(p => p), On(true, "IceBlock(").Select(t => t.position.ToString()).OrderBy(p => p));
         Assert.Empty(On(false, "IceBlock("));
     }
 
-    // Map: three notes placed at the start, four more (a left and a right one among them) placed after 10 rows.
-    const string SmallMap = "40\n7\nNote_One,4,0\nNote_One,5,1\nNote_One,6,2\nNote_One,12,0\nNote_Left,13,1\nNote_Right,14,2\nNote_One,15,3\n";
+    // Map: three notes (a left and a right one among them) placed at the start, four more placed after 20 rows.
+    const string SmallMap = "40\n7\nNote_One,4,0\nNote_Left,5,1\nNote_Right,6,2\nNote_One,21,0\nNote_One,22,1\nNote_One,23,2\nNote_One,24,3\n";
 
     [Fact]
     public void DefendSkillsAndTheOpponentsCastsOnThePlayersField()
@@ -110,7 +110,14 @@ public class SkillTests
         // A passive skill stays covered.
         Assert.True(host.Find<Skill_Button>("SkillButton2").skillCooldownTimeImage.gameObject.activeSelf);
 
-        // Bomb (count 5) clears the three notes there are; its slot has no cards left and stays covered.
+        // The opponent's mirror: lane n goes to 3 - n and left and right notes trade places.
+        Opponent(bot, 1, SKILL_STATE.SKILL_BUTTON_TOUCH, 0);
+        Assert.True(host.RunUntil(() => field.activeNoteEventList.Any(n => n.GetTransform().name == "Note_Right" && n.GetNoteLineAndRow().x == 1), 3f));
+        Assert.Equal(new[] { "Note_One@Line3", "Note_Right@Line2", "Note_Left@Line1" },
+            field.activeNoteEventList.OrderBy(n => n.GetNoteLineAndRow().y).Select(n => n.GetTransform().name + "@" + n.GetTransform().parent.name));
+
+        // Bomb (count 5) clears the three notes there are, with its blast over the caster; its slot has no cards
+        // left and stays covered.
         host.Click("SkillButton0");
         Assert.True(host.RunUntil(() => field.RemovedNoteCnt == 3, 2f));
         Assert.Equal("4", host.Find<Text>("text_noteCnt").text);
@@ -133,14 +140,7 @@ public class SkillTests
         Assert.Equal(new[] { Cell(0), Cell(5), Cell(3) }.Select(p => p.ToString()).OrderBy(s => s),
             On(false, "IceBlock(").Select(t => t.position.ToString()).OrderBy(s => s));
 
-        // Mirror: lane n goes to 3 - n and left and right notes trade places.
-        Assert.True(host.RunUntil(() => field.activeNoteEventList.Count == 4, 3f));
-        Opponent(bot, 1, SKILL_STATE.SKILL_BUTTON_TOUCH, 0);
-        Assert.True(host.RunUntil(() => field.activeNoteEventList.Any(n => n.GetTransform().name == "Note_Right" && n.GetNoteLineAndRow().x == 1), 3f));
-        Assert.Equal(new[] { "Note_One@Line3", "Note_Right@Line2", "Note_Left@Line1", "Note_One@Line0" },
-            field.activeNoteEventList.OrderBy(n => n.GetNoteLineAndRow().y).Select(n => n.GetTransform().name + "@" + n.GetTransform().parent.name));
-
-        // The shield blocks three of them and reports the charges left under its slot; the last is missed.
+        // The shield blocks three of the next four and reports the charges left under its slot; the last is missed.
         Assert.True(host.RunUntil(() => field.MissedNoteCnt == 1, 8f));
         Assert.Equal(7, field.RemovedNoteCnt);
         Assert.Equal(new[] { "1:2", "1:1", "1:0" }, Sent(host, SKILL_STATE.USER_DEFEND_TOUCH).Select(d => d.index + ":" + d.commandData));
