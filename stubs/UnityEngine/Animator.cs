@@ -58,6 +58,8 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return Info(); }
 
+        internal void Rewind() { current = ""; time = 0f; }
+
         internal override void EngineUpdate()
         {
             float length = Length(current);

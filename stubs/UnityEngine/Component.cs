@@ -94,6 +94,9 @@ namespace UnityEngine
 
         internal static void Sync(Component c)
         {
+            // Unity resets a deactivated Animator: shown again, it starts with no state and calls no exit for the old one.
+            if (c is Animator animator && building == 0 && c.go != null && !c.go.activeInHierarchy)
+                animator.Rewind();
             if (building > 0 || !(c is MonoBehaviour mb) || mb.destroyed || mb.go == null)
                 return;
             if (!mb.go.activeInHierarchy)
