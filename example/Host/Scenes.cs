@@ -249,8 +249,9 @@ public static class GameScenes
         Hide(menu.PopupObject);
 
         CardBuyPopup cardBuy = Make<CardBuyPopup>("CardBuyPopup", root, p => Set(p, "hoverObjs", new Image[2]));
+        // A purchase shows a free hover, which hides itself once its "BuyCard" state has played.
         foreach (Image hover in (Image[])Get(cardBuy, "hoverObjs"))
-            hover.gameObject.AddComponent<Animator>();
+            Hide(States(hover.gameObject.AddComponent<Animator>(), ScriptableObject.CreateInstance<AnimBehaviour>(), ("BuyCard", 1f)));
 
         CoinBuyPopup coinBuy = Make<CoinBuyPopup>("CoinBuyPopup", root);
         Hide(Get(coinBuy, "coinPrefab"));
