@@ -31,6 +31,22 @@ public sealed class GameHost : IDisposable
 
     public void Load(string scene) { SceneManager.LoadScene(scene); }
 
+    // The developer login form filled for the server-seeded account u-1001 (this device has seen the tutorial) and sent.
+    public void StartDeveloperLogin()
+    {
+        PlayerPrefs.SetInt("Tutorial", 1);
+        Load("TempIntro");
+        RunFor(0.1f);
+        Type("idInput", "u-1001");
+        Type("nameInput", "Tester");
+        foreach (string server in new[] { "battle", "matching", "web" })
+            Type(server + "IpInput", "127.0.0.1");
+        Type("battlePortInput", Server.BattlePort.ToString());
+        Type("matchingPortInput", Server.MatchingPort.ToString());
+        Type("webPortInput", Server.WebPort.ToString());
+        Click("startButton");
+    }
+
     // For the production intro: the build's addresses point at this server.
     public void PointAtServer() { Settings.PointAt("127.0.0.1", Server.WebPort, Server.MatchingPort, Server.BattlePort); }
 
