@@ -37,6 +37,15 @@ public sealed class GameHost : IDisposable
 
     public void Load(string scene) { SceneManager.LoadScene(scene); }
 
+    // The developer login form filled for the server-seeded account u-1001 (this device has seen the tutorial) and sent.
+    public void StartDeveloperLogin()
+    {
+        PlayerPrefs.SetInt("Tutorial", 1);
+        Load("TempIntro");
+        RunFor(0.1f);
+        TypeLogin("u-1001");
+    }
+
     // For the production intro: the build's addresses point at this server.
     public void PointAtServer() { Settings.PointAt("127.0.0.1", Server.WebPort, Server.MatchingPort, Server.BattlePort); }
 

@@ -12,12 +12,7 @@ public class StartTests
     public void DeveloperLoginReachesLobbyAndRankMatchCountsDown()
     {
         using GameHost host = new GameHost();
-        // This device has seen the tutorial (its scene is not part of this project).
-        PlayerPrefs.SetInt("Tutorial", 1);
-        host.Load("TempIntro");
-        host.RunFor(0.1f);
-
-        host.TypeLogin("u-1001");
+        host.StartDeveloperLogin();
 
         User user = host.Server.Store.GetUser("u-1001");
         Assert.True(host.RunUntil(() => host.Find<Text>("LobbyUI/coinText")?.text.Length > 0, 15f), "lobby not reached");
