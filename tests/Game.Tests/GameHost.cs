@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Reflection.Emit;
 using StandInServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,8 +18,13 @@ public sealed class GameHost : IDisposable
     {
         EngineLoop.Reset();
         // The game's static data holders start empty, as in a freshly started app.
+        // (ConstructorInfo.Invoke on a type initializer only makes sure it ran once, so it is called from IL.)
+        DynamicMethod rerun = new DynamicMethod("RerunTypeInitializers", null, null, typeof(GameHost).Module, true);
+        ILGenerator il = rerun.GetILGenerator();
         foreach (Type holder in new[] { typeof(UserData), typeof(ShopData), typeof(CharacterInfoData), typeof(ChestInfoData), typeof(GameData) })
-            holder.TypeInitializer.Invoke(null, null);
+            il.Emit(OpCodes.Call, holder.TypeInitializer);
+        il.Emit(OpCodes.Ret);
+        rerun.CreateDelegate<Action>()();
         Application.SetPersistentDataPath(DataPath);
         Server = new GameServer(new ServerOptions
         {
