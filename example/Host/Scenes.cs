@@ -153,6 +153,7 @@ public static class GameScenes
         Make<Button>("mailButton", lobby.transform).onClick.AddListener(() => mail.gameObject.SetActive(true));
 
         Make<In_App_Purchas>("In_App_Purchas");
+        Make<In_App_Test>("In_App_Test");
         Make<AdsManager>("AdsManager");
         Make<FaceBookManager>("FaceBookManager");
         Make<RevengeTicketCounter>("RevengeTicketCounter");
@@ -249,8 +250,9 @@ public static class GameScenes
         Hide(menu.PopupObject);
 
         CardBuyPopup cardBuy = Make<CardBuyPopup>("CardBuyPopup", root, p => Set(p, "hoverObjs", new Image[2]));
+        // Each hover card is hidden until it plays "BuyCard", and hides itself when that ends.
         foreach (Image hover in (Image[])Get(cardBuy, "hoverObjs"))
-            hover.gameObject.AddComponent<Animator>();
+            Hide(States(hover.gameObject.AddComponent<Animator>(), ScriptableObject.CreateInstance<AnimBehaviour>(), ("BuyCard", 1f)));
 
         CoinBuyPopup coinBuy = Make<CoinBuyPopup>("CoinBuyPopup", root);
         Hide(Get(coinBuy, "coinPrefab"));
