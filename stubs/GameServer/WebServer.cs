@@ -13,7 +13,7 @@ internal sealed class WebServer
 	private const int Ok = 1;
 	private const int MappingFailure = 2, MappingUnknown = 3;
 	private const int GetDataFailure = 2;
-	private const int RequestError = 3, NotEnough = 4, Overflow = 5, MapNotEnough = 5;
+	private const int ServerError = 2, RequestError = 3, NotEnough = 4, Overflow = 5, MapNotEnough = 5;
 	private const int UnknownUser = 2;
 
 	private readonly GameServer server;
@@ -113,7 +113,17 @@ internal sealed class WebServer
 
 			object reply;
 			lock (store.Sync)
-				reply = Handle(path, form);
+			{
+				try
+				{
+					reply = Handle(path, form);
+				}
+				// A purchase the server fails to carry out answers the shop table's server error.
+				catch (Exception) when (path == "/shop/buyItem")
+				{
+					reply = new { resultCode = ServerError };
+				}
+			}
 			if (reply == null)
 			{
 				context.Response.StatusCode = 404;
