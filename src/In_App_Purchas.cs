@@ -159,35 +159,40 @@ public class In_App_Purchas : MonoBehaviour, IStoreListener
 
         StartCoroutine(WebManager.Instance.RequestWebServer("/shop/buyGem", form, (string wwwStr) =>
         {
-            BuyGemResult(product, wwwStr);
+            if (GemsGranted(wwwStr))
+            {
+                controller.ConfirmPendingPurchase(product);
+            }
         }));
 
         return PurchaseProcessingResult.Pending;
     }
 
-    private void BuyGemResult(Product product, string wwwStr)
+    /// <summary>
+    /// Reads the server's answer to /shop/buyGem (store or MyCard): shows the granted gems, or
+    /// tells the player why none were granted.
+    /// </summary>
+    public static bool GemsGranted(string wwwStr)
     {
         if (wwwStr == null)
         {
             ShowMessage("server_not_response_title");
-            return;
+            return false;
         }
 
         SerializeGemBuyResult result = JsonUtility.FromJson<SerializeGemBuyResult>(wwwStr);
 
-        if (result.resultCode == 1)
-        {
-            UserData.userInfo.GemCount = result.currentGemCount;
-            LobbyUI_Manager.Instance.RenewalText();
-            controller.ConfirmPendingPurchase(product);
-        }
-        else
+        if (result.resultCode != 1)
         {
             ShowMessage(result.resultCode == 2 ? "server_not_response_title" : "user_request_error");
+            return false;
         }
+        UserData.userInfo.GemCount = result.currentGemCount;
+        LobbyUI_Manager.Instance.RenewalText();
+        return true;
     }
 
-    private void ShowMessage(string key)
+    public static void ShowMessage(string key)
     {
         PopupMenu popupMenu = PopupManager.popupMenu;
         popupMenu.SetOneButton(Local_UGUI_Text.language_ui_text[key], Local_UGUI_Text.language_ui_text["popup_ok"], null);

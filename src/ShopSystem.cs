@@ -99,7 +99,7 @@ public class ShopSystem : MonoBehaviour
     {
         if (wwwStr == null)
         {
-            ShowMessage("server_not_response_title");
+            In_App_Purchas.ShowMessage("server_not_response_title");
             return;
         }
 
@@ -107,7 +107,7 @@ public class ShopSystem : MonoBehaviour
 
         if (!"1".Equals(result.ReturnCode) || string.IsNullOrEmpty(result.AuthCode))
         {
-            ShowMessage("try_agine_later");
+            In_App_Purchas.ShowMessage("try_agine_later");
             return;
         }
 
@@ -121,7 +121,7 @@ public class ShopSystem : MonoBehaviour
 
         if (!"3".Equals(result.PayResult))
         {
-            ShowMessage("try_agine_later");
+            In_App_Purchas.ShowMessage("try_agine_later");
             return;
         }
 
@@ -133,34 +133,6 @@ public class ShopSystem : MonoBehaviour
         form.AddField("product_id", AES.AESEncrypt256(In_App_Purchas.GetProductId(payItem.gemCount)));
         form.AddField("receipt", AES.AESEncrypt256(authCode));
 
-        StartCoroutine(WebManager.Instance.RequestWebServer("/shop/buyGem", form, BuyGemResult));
-    }
-
-    private void BuyGemResult(string wwwStr)
-    {
-        if (wwwStr == null)
-        {
-            ShowMessage("server_not_response_title");
-            return;
-        }
-
-        SerializeGemBuyResult result = JsonUtility.FromJson<SerializeGemBuyResult>(wwwStr);
-
-        if (result.resultCode == 1)
-        {
-            UserData.userInfo.GemCount = result.currentGemCount;
-            LobbyUI_Manager.Instance.RenewalText();
-        }
-        else
-        {
-            ShowMessage(result.resultCode == 2 ? "server_not_response_title" : "user_request_error");
-        }
-    }
-
-    private void ShowMessage(string key)
-    {
-        PopupMenu popupMenu = PopupManager.popupMenu;
-        popupMenu.SetOneButton(Local_UGUI_Text.language_ui_text[key], Local_UGUI_Text.language_ui_text["popup_ok"], null);
-        popupMenu.PopupObject.SetActive(true);
+        StartCoroutine(WebManager.Instance.RequestWebServer("/shop/buyGem", form, (string wwwStr) => In_App_Purchas.GemsGranted(wwwStr)));
     }
 }
