@@ -48,6 +48,23 @@ public sealed class GameHost : IDisposable
 
     public void Type(string name, string text) { HostUi.Type(name, text); }
 
+    // The developer login (TempIntro) as userId, typed like a user would, up to pressing start.
+    public void DeveloperLogin(string userId)
+    {
+        // This device has seen the tutorial (its scene is not part of this project).
+        PlayerPrefs.SetInt("Tutorial", 1);
+        Load("TempIntro");
+        RunFor(0.1f);
+        Type("idInput", userId);
+        Type("nameInput", "Tester");
+        foreach (string server in new[] { "battle", "matching", "web" })
+            Type(server + "IpInput", "127.0.0.1");
+        Type("battlePortInput", Server.BattlePort.ToString());
+        Type("matchingPortInput", Server.MatchingPort.ToString());
+        Type("webPortInput", Server.WebPort.ToString());
+        Click("startButton");
+    }
+
     public void RunFor(float seconds) { RunUntil(() => false, seconds); }
 
     // Steps 20 ms frames, never ahead of real time (the servers answer in real time), until cond holds.

@@ -12,19 +12,7 @@ public class StartTests
     public void DeveloperLoginReachesLobbyAndRankMatchCountsDown()
     {
         using GameHost host = new GameHost();
-        // This device has seen the tutorial (its scene is not part of this project).
-        PlayerPrefs.SetInt("Tutorial", 1);
-        host.Load("TempIntro");
-        host.RunFor(0.1f);
-
-        host.Type("idInput", "u-1001");
-        host.Type("nameInput", "Tester");
-        foreach (string server in new[] { "battle", "matching", "web" })
-            host.Type(server + "IpInput", "127.0.0.1");
-        host.Type("battlePortInput", host.Server.BattlePort.ToString());
-        host.Type("matchingPortInput", host.Server.MatchingPort.ToString());
-        host.Type("webPortInput", host.Server.WebPort.ToString());
-        host.Click("startButton");
+        host.DeveloperLogin("u-1001");
 
         User user = host.Server.Store.GetUser("u-1001");
         Assert.True(host.RunUntil(() => host.Find<Text>("LobbyUI/coinText")?.text.Length > 0, 15f), "lobby not reached");
