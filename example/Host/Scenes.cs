@@ -153,6 +153,7 @@ public static class GameScenes
         Make<Button>("mailButton", lobby.transform).onClick.AddListener(() => mail.gameObject.SetActive(true));
 
         Make<In_App_Purchas>("In_App_Purchas");
+        Make<In_App_Test>("In_App_Test");
         Make<AdsManager>("AdsManager");
         Make<FaceBookManager>("FaceBookManager");
         Make<RevengeTicketCounter>("RevengeTicketCounter");
