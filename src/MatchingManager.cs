@@ -49,7 +49,6 @@ public class MatchingManager : MonoBehaviour
     //1.매칭 시작(호출)
     public void MatchingStart()
     {
-        LobbyUI_Manager.Instance.SetScrollSnap(false);
         if (matchingState != MatchingState.START)
         {
             matchingSequence = MatchingSequence();
@@ -221,6 +220,7 @@ public class MatchingManager : MonoBehaviour
         }
 
         matchingState = MatchingState.START;
+        LobbyUI_Manager.Instance.SetScrollSnap(false);
         if (matchingState != MatchingState.DISCONNECTED)
         {
             MatchingSend(MatchingProtocol.DATA);
