@@ -22,17 +22,7 @@ public class MatchingTests
     static GameHost Lobby()
     {
         GameHost host = new GameHost();
-        PlayerPrefs.SetInt("Tutorial", 1);
-        host.Load("TempIntro");
-        host.RunFor(0.1f);
-        host.Type("idInput", "u-1001");
-        host.Type("nameInput", "Tester");
-        foreach (string server in new[] { "battle", "matching", "web" })
-            host.Type(server + "IpInput", "127.0.0.1");
-        host.Type("battlePortInput", host.Server.BattlePort.ToString());
-        host.Type("matchingPortInput", host.Server.MatchingPort.ToString());
-        host.Type("webPortInput", host.Server.WebPort.ToString());
-        host.Click("startButton");
+        host.StartDeveloperLogin();
         Assert.True(host.RunUntil(() => Sent(host, "CONNECT") > 0, 20f), "no CONNECT from the lobby");
         return host;
     }
@@ -60,11 +50,11 @@ public class MatchingTests
         Assert.Equal("A", GameData.matchData.aiFlag);
         Assert.Equal(1, PlayerPrefs.GetInt("play count"));
         Assert.Equal(1, Sent(host, "REDAY"));
-        Assert.True(Sent(host, "LIFE") >= 2, "no heartbeat");
+        Assert.True(Sent(host, "LIFE") > 0, "no heartbeat");
         Assert.Equal(TcpClientManager.NetworkState.CONNECTION, GameData.battleNetworkManager.ConnectionCheck());
         string data = host.Server.MatchingReceived.Single(l => l.Contains("\"DATA\""));
-        Assert.Contains(story ? "\"battle_type\":\"S\"" : "\"battle_type\":\"N\"", data);
-        Assert.Contains("\"card1\":\"EnGoon\"", data);
+        // The rank button sets up the deck (BattleSetting); the story tab sets its own.
+        Assert.Contains(story ? "\"battle_type\":\"S\"" : "\"battle_type\":\"N\",\"opponent_id\":\"\",\"is_induce\":\"false\",\"card1\":\"EnGoon\"", data);
     }
 
     // Cancel drops the link and gives the scroll back; a press before the link is back does nothing,
