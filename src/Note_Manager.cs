@@ -396,6 +396,7 @@ public class Note_Manager : MonoBehaviour
         Vector3 screenPos = touchCamera.ScreenToWorldPoint(new Vector3(x, y, 15));
         Vector2 worldPos = new Vector2(screenPos.x, screenPos.y);
         // 화면상 터치된 위치의 (2d)충돌 체크 리스트
+        touchNoteList[id] = null;
         Collider2D[] collider2Ds = Physics2D.OverlapPointAll(worldPos);
 
 
@@ -442,8 +443,7 @@ public class Note_Manager : MonoBehaviour
         // 위 for문을 지나면서 클릭시 레이어가 급격히 변경될 수 있으므로 터치될 오브젝트 수집 해야 되는데 리스트로 수집
         if (collider2D != null && collider2D.CompareTag("Note_TouchPoint"))
         {
-            // This slot is never cleared, so move and end events for this id keep going to this
-            // note until a later begin on the same id replaces it.
+            // Move and end events for this id go to this note until the next begin on the same id.
             touchNoteList[id] = collider2D.GetComponent<Note_TouchPoint>();
             touchNoteList[id].BeginTouch();
         }

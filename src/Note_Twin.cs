@@ -84,15 +84,24 @@ public class Note_Twin : Note, Note_Event
     }
 
     /// <summary>
-    /// Sent on both views once both touch points have reached the end line.
+    /// Runs once both touch points have reached the end line. As with Note_One, a cleared note only
+    /// goes back to the pool, and an uncleared one is reported missed from the player's own view; the
+    /// opponent's copy waits for the ENDLINE message.
     /// </summary>
     public void EndLine(int _idx)
     {
         if (endLineCnt == 1)
         {
             endLineCnt = 0;
-            GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.ENDLINE, NOTE_TOUCH_STATE.END)).ToString());
-            NoteReSet();
+            if (note_state == NOTE_STATE.CLEAR)
+            {
+                NoteReSet();
+            }
+            else if (isPlayerView)
+            {
+                GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.ENDLINE, NOTE_TOUCH_STATE.END)).ToString());
+                NoteReSet();
+            }
         }
         else
         {

@@ -152,6 +152,7 @@ public static class GameScenes
         Make<Button>("settingButton", lobby.transform).onClick.AddListener(() => setting.gameObject.SetActive(true));
         Make<Button>("mailButton", lobby.transform).onClick.AddListener(() => mail.gameObject.SetActive(true));
 
+        Make<StageSetting>("StageSetting", canvas);
         Make<In_App_Purchas>("In_App_Purchas");
         Make<AdsManager>("AdsManager");
         Make<FaceBookManager>("FaceBookManager");
@@ -346,7 +347,7 @@ public static class GameScenes
         ui.emoticon = Make<Emoticon>("Emoticon", main.transform, e =>
         {
             e.emoticonButtons = new Button[4];
-            e.emoticonImages = new Sprite[4];
+            e.emoticonImages = new Sprite[8]; // two frames per emoticon
             e.emoticonAudios = new AudioClip[4];
         });
 
@@ -361,6 +362,8 @@ public static class GameScenes
             result.panel_Level_Up = levelUp.gameObject;
             if (name.StartsWith("Reveng"))
                 result.revengePopup = Make<Revenge_popup>("Revenge_popup", popup.transform);
+            // Next stays on screen when the popup gives way to the level panel, for the press that goes on to the lobby.
+            result.nextButton.transform.SetParent(main.transform, false);
             Hide(result.nextButton, popup);
         }
         Hide(ui.resultBackground, ui.centerBlock, ui.warning, ui.disconnectionOpponentPopup);
