@@ -19,8 +19,8 @@ public class StageSetting : MonoBehaviour
 
         closeButton.onClick.AddListener(delegate ()
         {
-            // Convert.ToInt32 throws on text that is not a number. An empty field converts to 0,
-            // because a null or empty string converts to zero.
+            // Convert.ToInt32 throws on text that is not a number, an empty field included (only a
+            // null string converts to zero), and then nothing is written.
             NoteDownLoad.stage_level = System.Convert.ToInt32(stage_level_text.text);
             NoteDownLoad.map_id = System.Convert.ToInt32(map_id_text.text);
 

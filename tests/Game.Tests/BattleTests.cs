@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using StandInServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -10,6 +11,11 @@ public class BattleTests
     // Developer login up to the lobby's matching link, as the README session does.
     static void Lobby(GameHost host)
     {
+        // Lists left over from an earlier test in this process (GameHost's re-run of the static initializers does not take).
+        UserData.userDataList.Clear();
+        UserData.userGetChestBoxList.Clear();
+        CharacterInfoData.characterInfoDataList.Clear();
+        CharacterInfoData.characterCardSpriteDictionary.Clear();
         PlayerPrefs.SetInt("Tutorial", 1);
         host.Server.Options.AiMatchDelay = TimeSpan.Zero;
         host.Load("TempIntro");
@@ -57,6 +63,11 @@ public class BattleTests
 
     // What the battle server received, with the message's inner quotes as '.
     static bool Sent(GameHost host, string part) { return host.Server.BattleReceived.Any(l => l.Replace("\\\"", "'").Contains(part)); }
+
+    // Two notes far apart: the first is missed, then the field stays quiet.
+    const string Quiet = "60\n2\nNote_One,4,0\nNote_One,59,0\n";
+
+    static string Message(int protocol, object message) { return JsonConvert.SerializeObject(new { protocol_id = protocol, user_id = "u-1001", message = message as string ?? JsonConvert.SerializeObject(message) }); }
 
     static string Popup() { return HostUi.Popups().Select(p => p.name).Single(n => n.EndsWith("Popup")); }
 
@@ -122,5 +133,176 @@ public class BattleTests
         Assert.Equal(("2", 1), (levelUp.level_top.text, levelUp.cardListObject.transform.childCount));
         host.Click("nextButton");
         Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "01_Lobby", 5f));
+    }
+
+    [Fact]
+    public void PauseForfeitsAndTheLossLowersTheLevelOnTheLevelPanel()
+    {
+        using GameHost host = new GameHost();
+        host.Server.Store.GetUser("u-1001").MagnetPoint = 100;
+        Battle(host, Quiet);
+        Application.SendPause(true);
+        Assert.True(host.RunUntil(() => host.Find("losePopup") != null, 5f));
+        Assert.True(Sent(host, "\"protocol_id\":8,"));
+        Assert.Equal(("-10", 90), (host.Find<Result_Popup>("losePopup").magnetPointText.text, UserData.userInfo.MagnetPoint));
+        Assert.True(host.RunUntil(() => host.Find("nextButton") != null, 2f));
+        host.Click("nextButton");
+        host.RunFor(0.1f);
+        Assert.Equal("1", host.Find<Level_Up>("Level_Up").level_top.text);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void SilenceOrALostLinkDuringPlayShowsTheDisconnectionPopup(bool lostLink)
+    {
+        using GameHost host = new GameHost();
+        GameScenes_UI_Manager ui = Battle(host, Quiet);
+        if (lostLink)
+            host.Server.Dispose();
+        else
+        {
+            Assert.True(host.RunUntil(() => Sent(host, "'noteState':2"), 5f));
+            host.RunFor(4.7f);
+            Assert.Null(host.Find("disconnectionPopup"));
+        }
+        Assert.True(host.RunUntil(() => host.Find("disconnectionPopup") != null, 1f));
+        Assert.True(ui.centerBlock.activeSelf);
+    }
+
+    [Fact]
+    public void NoOpponentDataShowsTheOpponentMissingPopupWhoseButtonGoesToTheLobby()
+    {
+        using GameHost host = new GameHost();
+        Lobby(host);
+        host.Click("Fight/rankMatchButton");
+        // The battle server goes away once the match is made, before the game asks for the opponent.
+        Assert.True(host.RunUntil(() => host.Server.MatchingReceived.Any(l => l.Contains("REDAY")), 10f));
+        host.RunFor(0.3f);
+        host.Server.Dispose();
+        Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "02_Game", 5f));
+        host.RunFor(4.5f);
+        Assert.Null(host.Find("disconnectionOpponentPopup"));
+        Assert.True(host.RunUntil(() => host.Find("disconnectionOpponentPopup") != null, 1f));
+        host.Click("disconnectionOpponentPopupButton");
+        Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "01_Lobby", 5f));
+    }
+
+    [Fact]
+    public void ClearedAndMissedNotesCostHpAndGameEndShowsThePopupOfTheBattleType()
+    {
+        using GameHost host = new GameHost();
+        GameScenes_UI_Manager ui = Battle(host, Quiet, false);
+        // Emoticons: the player's goes to the server and shows at once; the opponent's shows on the other side.
+        host.Click("Emoticon/emoticonButtons3");
+        host.RunFor(0.3f);
+        Assert.Contains(host.Server.BattleReceived, l => l.StartsWith("{\"protocol_id\":12,") && l.EndsWith("\"message\":\"3\"}"));
+        Assert.Equal((true, false), (ui.emoticon.playerEmoticon.gameObject.activeSelf, ui.emoticon.enemyEmoticon.gameObject.activeSelf));
+        ui.On_message(Message(12, "2"));
+        Assert.True(ui.emoticon.enemyEmoticon.gameObject.activeSelf);
+        Assert.True(host.RunUntil(() => !ui.count.activeSelf, 5f));
+
+        // A note missed on one side and cleared or missed on the other costs the missing side 10 HP.
+        Slider hp = ui.userInfo_UI_Player.slider_hp, enemyHp = ui.userInfo_UI_Enemy.slider_hp;
+        Vector2 note = new Vector2(1, 7);
+        NOTE_STATE C = NOTE_STATE.CLEAR, E = NOTE_STATE.ENDLINE;
+        foreach ((bool playerFirst, NOTE_STATE mine, NOTE_STATE theirs, int left, int enemyLeft) in new[] { (true, C, E, 300, 290), (false, E, C, 290, 300), (true, E, E, 290, 290), (false, C, C, 300, 300) })
+        {
+            hp.value = enemyHp.value = 300;
+            ui.playerClearNoteList.Clear();
+            ui.enemyClearNoteList.Clear();
+            ui.ClearNoteManager(playerFirst, note, playerFirst ? mine : theirs, 5);
+            ui.ClearNoteManager(!playerFirst, note, playerFirst ? theirs : mine, 5);
+            Assert.Equal((left, enemyLeft), ((int)hp.value, (int)enemyHp.value));
+        }
+        ui.enemyClearNoteList.Clear();
+        ui.playerClearNoteList.Clear();
+        ui.ClearNoteManager(true, note, E, 5);
+        ui.ClearNoteManager(false, new Vector2(1, 8), C, 5);
+        Assert.Equal((1, 1), (ui.playerClearNoteList.Count, ui.enemyClearNoteList.Count));
+        // Each loss is reported; at 50 the warning shows, at 0 the notes stop and the server ends the game.
+        hp.value = 60;
+        ui.ClearNoteManager(true, new Vector2(1, 8), E, 5);
+        Assert.True(ui.warning.activeSelf);
+        hp.value = 10;
+        ui.ClearNoteManager(false, note, C, 4);
+        Assert.Equal(Vector2.zero, ui.note_Manager_Player.lineHeapTransform.GetComponent<Rigidbody2D>().velocity);
+        Assert.True(host.RunUntil(() => host.Find("losePopup") != null, 3f));
+        Assert.True(Sent(host, "{'hp':50,'noteCnt':5}") && Sent(host, "{'hp':0,'noteCnt':4}"));
+        ui.losePopup.SetActive(false);
+
+        // GAME_END: the popup per battle type and result; rewards add up (points not below 0, map pieces up to 20, cards up to 1000).
+        int revenge = UserData.userInfo.RevengePoint;
+        string[,] popups = { { "winPopup", "losePopup", "drawPopup" }, { "storyWinPopup", "nonLosePopup", "nonDrawPopup" }, { "RevengWinPopup", "RevengLosePopup", "nonDrawPopup" }, { "nonWinPopup", "nonLosePopup", "nonDrawPopup" } };
+        BATTLE_TYPE[] types = { BATTLE_TYPE.N, BATTLE_TYPE.S, BATTLE_TYPE.R, BATTLE_TYPE.F };
+        for (int t = 0; t < 4; t++)
+            for (int r = 0; r < 3; r++)
+            {
+                GameData.battleType = types[t];
+                ui.On_message(Message(6, new { game_result = r, magnet_point = -1000, coin = 5, map_piece = 30, revenge_point = 3, get_card_name = "EnGoon", get_card_cnt = 2000 }));
+                Assert.Equal(popups[t, r], Popup());
+                host.Find(popups[t, r]).SetActive(false);
+            }
+        Assert.Equal((0, 20, 1000), (UserData.userInfo.MagnetPoint, UserData.userInfo.MapCount, UserData.userDataList.Single(c => c.CharacterName == "EnGoon").CardCount));
+        Revenge_popup bar = ui.RevengWinPopup.GetComponent<Result_Popup>().revengePopup;
+        Assert.Equal((revenge + 3) + "/12", bar.revengeCntText.text);
+        Assert.True(bar.chestList[(revenge + 3) / 3 - 1].GetCurrentAnimatorStateInfo(0).IsName("Chest"));
+        Assert.Equal(revenge + 6, UserData.userInfo.RevengePoint);
+
+        // The opponent leaving or dropping: the reason first, then the win popup.
+        GameData.battleType = BATTLE_TYPE.N;
+        foreach ((int result, string reason) in new[] { (3, "opponent_go_out"), (4, "opponent_disconnection") })
+        {
+            ui.On_message(Message(6, new { game_result = result }));
+            host.RunFor(0.1f);
+            Assert.Equal((Local_UGUI_Text.language_ui_text[reason], null), (ui.count.GetComponent<Text>().text, host.Find("winPopup")));
+            Assert.True(host.RunUntil(() => host.Find("winPopup") != null, 3.1f));
+            ui.winPopup.SetActive(false);
+        }
+        // A story result goes back to the story scene.
+        GameData.battleType = BATTLE_TYPE.S;
+        ui.On_message(Message(6, new { game_result = 0 }));
+        Assert.True(host.RunUntil(() => host.Find("nextButton") != null, 2f));
+        host.Click("nextButton");
+        Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "03_StoryScene", 5f));
+        Assert.Equal(StoryType.AfterBattle, UserData.storyType);
+    }
+
+    [Fact]
+    public void ComputerClearsTheCharmsAndIceBlocksCastOnItsSide()
+    {
+        using GameHost host = new GameHost();
+        User user = host.Server.Store.GetUser("u-1001");
+        user.Deck[0] = "Gangsi";
+        user.Cards["Gangsi"] = 1;
+        GameScenes_UI_Manager ui = Battle(host, Quiet);
+        Note_Manager computer = ui.note_Manager_Enemy;
+        computer.gameObject.AddComponent<AiController>();
+        host.Click("SkillButton0");
+        host.Click("SkillButton2");
+        Func<string, int> shown = name => HostUi.Active().Count(g => g.name == name);
+        Assert.True(host.RunUntil(() => shown("Amulet(Clone)") == 1 && shown("IceBlock(Clone)") == 3, 3f));
+        // The computer clears the charm, and ice blocks before they would melt by themselves (5 s).
+        Assert.True(host.RunUntil(() => shown("Amulet(Clone)") == 0 && shown("IceBlock(Clone)") < 3, 3f));
+        // AiController takes the notes it sees off the field's list but touches none (no note is ever NO_TOUCH).
+        Assert.Empty(computer.createdNotes);
+        Assert.All(computer.activeNoteEventList, n => Assert.Equal(NOTE_STATE.NORMAL, n.GetNoteState()));
+    }
+
+    [Fact]
+    public void StagePanelWritesStageAndMapWhenClosed()
+    {
+        using GameHost host = new GameHost();
+        Lobby(host);
+        Assert.Equal("0", host.Find<InputField>("StageSetting/map_id_text").text);
+        host.Type("StageSetting/stage_level_text", "1");
+        host.Type("StageSetting/map_id_text", "2");
+        host.Click("StageSetting/closeButton");
+        Assert.Equal((1, 2), (NoteDownLoad.stage_level, NoteDownLoad.map_id));
+        // Convert refuses an empty field, as it does text that is not a number: nothing is written.
+        host.Type("StageSetting/stage_level_text", "");
+        host.Type("StageSetting/map_id_text", "3");
+        host.Click("StageSetting/closeButton");
+        Assert.Equal((1, 2), (NoteDownLoad.stage_level, NoteDownLoad.map_id));
     }
 }
