@@ -22,11 +22,11 @@ public class BattleTests
         host.RunFor(0.1f);
         host.Type("idInput", "u-1001");
         host.Type("nameInput", "Tester");
-        foreach (string server in new[] { "battle", "matching", "web" })
+        foreach ((string server, int port) in new[] { ("battle", host.Server.BattlePort), ("matching", host.Server.MatchingPort), ("web", host.Server.WebPort) })
+        {
             host.Type(server + "IpInput", "127.0.0.1");
-        host.Type("battlePortInput", host.Server.BattlePort.ToString());
-        host.Type("matchingPortInput", host.Server.MatchingPort.ToString());
-        host.Type("webPortInput", host.Server.WebPort.ToString());
+            host.Type(server + "PortInput", port.ToString());
+        }
         host.Click("startButton");
         Assert.True(host.RunUntil(() => host.Server.MatchingReceived.Any(l => l.Contains("\"protocol\":\"CONNECT\"")), 15f));
     }
@@ -43,7 +43,7 @@ public class BattleTests
         return ui;
     }
 
-    static Note Note(GameHost host, Note_Manager field, string name, float y = -2f)
+    static Note Note(GameHost host, Note_Manager field, string name, float y = -2f) // once it is below y
     {
         Note note = null;
         Assert.True(host.RunUntil(() => (note = field.activeNoteEventList.OfType<Note>().FirstOrDefault(n => n.name == name)) != null, 5f));
@@ -58,8 +58,6 @@ public class BattleTests
         HostUi.Touch(Screen(c).x, Screen(c).y, dx);
         host.RunFor(0.1f);
     }
-
-    static NOTE_STATE State(Note note) { return note.note_state; }
 
     // What the battle server received, with the message's inner quotes as '.
     static bool Sent(GameHost host, string part) { return host.Server.BattleReceived.Any(l => l.Replace("\\\"", "'").Contains(part)); }
@@ -89,18 +87,19 @@ public class BattleTests
         Assert.Equal(4.05f, twin.right_Note_TouchPoint.transform.position.x, 2);
         Note one = Note(host, field, "Note_One");
         Touch(host, one);
-        Assert.Equal((NOTE_STATE.CLEAR, "5"), (State(one), ui.text_noteCnt.text));
+        Assert.Equal((NOTE_STATE.CLEAR, "5"), (one.note_state, ui.text_noteCnt.text));
+        Assert.NotNull(host.Find("TouchEffect"));
         // A tap on a slide note does nothing, nor does a later swipe of that finger on empty space.
         Note left = Note(host, field, "Note_Left");
         Touch(host, left);
         HostUi.Touch(1000f, 1700f, -100f);
         host.RunFor(0.1f);
-        Assert.Equal(NOTE_STATE.NORMAL, State(left));
+        Assert.Equal(NOTE_STATE.NORMAL, left.note_state);
         Touch(host, left, -100f);
-        Assert.Equal(NOTE_STATE.CLEAR, State(left));
+        Assert.Equal(NOTE_STATE.CLEAR, left.note_state);
         Note right = Note(host, field, "Note_Right");
         Touch(host, right, 100f);
-        Assert.Equal(NOTE_STATE.CLEAR, State(right));
+        Assert.Equal(NOTE_STATE.CLEAR, right.note_state);
         Assert.True(host.RunUntil(() => twin.transform.position.y < -2f, 5f));
         Input.InjectTouch(1, TouchPhase.Began, Screen(twin.right_Note_TouchPoint));
         Touch(host, twin.left_Note_TouchPoint);
