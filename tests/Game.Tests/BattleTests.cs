@@ -11,23 +11,8 @@ public class BattleTests
     // Developer login up to the lobby's matching link, as the README session does.
     static void Lobby(GameHost host)
     {
-        // Lists left over from an earlier test in this process (GameHost's re-run of the static initializers does not take).
-        UserData.userDataList.Clear();
-        UserData.userGetChestBoxList.Clear();
-        CharacterInfoData.characterInfoDataList.Clear();
-        CharacterInfoData.characterCardSpriteDictionary.Clear();
-        PlayerPrefs.SetInt("Tutorial", 1);
         host.Server.Options.AiMatchDelay = TimeSpan.Zero;
-        host.Load("TempIntro");
-        host.RunFor(0.1f);
-        host.Type("idInput", "u-1001");
-        host.Type("nameInput", "Tester");
-        foreach ((string server, int port) in new[] { ("battle", host.Server.BattlePort), ("matching", host.Server.MatchingPort), ("web", host.Server.WebPort) })
-        {
-            host.Type(server + "IpInput", "127.0.0.1");
-            host.Type(server + "PortInput", port.ToString());
-        }
-        host.Click("startButton");
+        host.StartDeveloperLogin();
         Assert.True(host.RunUntil(() => host.Server.MatchingReceived.Any(l => l.Contains("\"protocol\":\"CONNECT\"")), 15f));
     }
 
