@@ -52,6 +52,8 @@ public class BattleTests
 
     static string Message(int protocol, object message) { return JsonConvert.SerializeObject(new { protocol_id = protocol, user_id = "u-1001", message = message as string ?? JsonConvert.SerializeObject(message) }); }
 
+    static Revenge_popup RevengeBar(GameScenes_UI_Manager ui) { return ui.RevengWinPopup.GetComponent<Result_Popup>().revengePopup; }
+
     static string Popup() { return HostUi.Popups().Select(p => p.name).Single(n => n.EndsWith("Popup")); }
 
     [Fact]
@@ -225,12 +227,12 @@ public class BattleTests
                 GameData.battleType = types[t];
                 ui.On_message(Message(6, new { game_result = r, magnet_point = -1000, coin = 5, map_piece = 30, revenge_point = 3, get_card_name = "EnGoon", get_card_cnt = 2000 }));
                 Assert.Equal(popups[t, r], Popup());
+                if (t == 2 && r == 0)
+                    Assert.True(RevengeBar(ui).chestList[(revenge + 3) / 3 - 1].GetCurrentAnimatorStateInfo(0).IsName("Chest"));
                 host.Find(popups[t, r]).SetActive(false);
             }
         Assert.Equal((0, 20, 1000), (UserData.userInfo.MagnetPoint, UserData.userInfo.MapCount, UserData.userDataList.Single(c => c.CharacterName == "EnGoon").CardCount));
-        Revenge_popup bar = ui.RevengWinPopup.GetComponent<Result_Popup>().revengePopup;
-        Assert.Equal((revenge + 3) + "/12", bar.revengeCntText.text);
-        Assert.True(bar.chestList[(revenge + 3) / 3 - 1].GetCurrentAnimatorStateInfo(0).IsName("Chest"));
+        Assert.Equal((revenge + 3) + "/12", RevengeBar(ui).revengeCntText.text);
         Assert.Equal(revenge + 6, UserData.userInfo.RevengePoint);
 
         // The opponent leaving or dropping: the reason first, then the win popup.
