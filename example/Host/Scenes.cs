@@ -154,7 +154,9 @@ public static class GameScenes
         Make<Button>("settingButton", lobby.transform).onClick.AddListener(() => setting.gameObject.SetActive(true));
         Make<Button>("mailButton", lobby.transform).onClick.AddListener(() => mail.gameObject.SetActive(true));
 
+        Make<StageSetting>("StageSetting", canvas);
         Make<In_App_Purchas>("In_App_Purchas");
+        Make<In_App_Test>("In_App_Test");
         Make<AdsManager>("AdsManager");
         Make<FaceBookManager>("FaceBookManager");
         Make<RevengeTicketCounter>("RevengeTicketCounter");
@@ -262,8 +264,9 @@ public static class GameScenes
         Hide(menu.PopupObject);
 
         CardBuyPopup cardBuy = Make<CardBuyPopup>("CardBuyPopup", root, p => Set(p, "hoverObjs", new Image[2]));
+        // A purchase shows a free hover, which hides itself once its "BuyCard" state has played.
         foreach (Image hover in (Image[])Get(cardBuy, "hoverObjs"))
-            hover.gameObject.AddComponent<Animator>();
+            Hide(States(hover.gameObject.AddComponent<Animator>(), ScriptableObject.CreateInstance<AnimBehaviour>(), ("BuyCard", 1f)));
 
         CoinBuyPopup coinBuy = Make<CoinBuyPopup>("CoinBuyPopup", root);
         Hide(Get(coinBuy, "coinPrefab"));
@@ -367,7 +370,7 @@ public static class GameScenes
         ui.emoticon = Make<Emoticon>("Emoticon", main.transform, e =>
         {
             e.emoticonButtons = new Button[4];
-            e.emoticonImages = new Sprite[4];
+            e.emoticonImages = new Sprite[8]; // two frames per emoticon
             e.emoticonAudios = new AudioClip[4];
         });
 
@@ -382,6 +385,8 @@ public static class GameScenes
             result.panel_Level_Up = levelUp.gameObject;
             if (name.StartsWith("Reveng"))
                 result.revengePopup = Make<Revenge_popup>("Revenge_popup", popup.transform);
+            // Next stays on screen when the popup gives way to the level panel, for the press that goes on to the lobby.
+            result.nextButton.transform.SetParent(main.transform, false);
             Hide(result.nextButton, popup);
         }
         Hide(ui.resultBackground, ui.centerBlock, ui.warning, ui.disconnectionOpponentPopup);

@@ -37,6 +37,17 @@ public sealed class GameHost : IDisposable
 
     public void Load(string scene) { SceneManager.LoadScene(scene); }
 
+    // The developer login (TempIntro) as userId on a device that has seen the tutorial, typed and sent.
+    public void DeveloperLogin(string userId)
+    {
+        PlayerPrefs.SetInt("Tutorial", 1);
+        Load("TempIntro");
+        RunFor(0.1f);
+        TypeLogin(userId);
+    }
+
+    public void StartDeveloperLogin() { DeveloperLogin("u-1001"); }
+
     // For the production intro: the build's addresses point at this server.
     public void PointAtServer() { Settings.PointAt("127.0.0.1", Server.WebPort, Server.MatchingPort, Server.BattlePort); }
 
