@@ -17,12 +17,6 @@ public class SkillTests
     {
         GameHost host = new GameHost();
         host.Server.Options.AiMatchDelay = TimeSpan.Zero;
-        if (map != null)
-        {
-            Directory.CreateDirectory(Path.Combine(host.DataPath, "maps", "1"));
-            File.WriteAllText(Path.Combine(host.DataPath, "maps", "1", "1.txt"), map);
-            host.Server.Options.NoteMapRoot = Path.Combine(host.DataPath, "maps");
-        }
         lock (host.Server.Store.Sync)
         {
             User user = host.Server.Store.GetUser(Me);
@@ -32,11 +26,10 @@ public class SkillTests
             foreach (AiOpponent bot in host.Server.Store.AiPool)
                 bot.Cards = opponent;
         }
-        PlayerPrefs.SetInt("Tutorial", 1);
-        host.Load("TempIntro");
-        host.RunFor(0.1f);
-        host.TypeLogin(Me);
+        host.DeveloperLogin(Me);
         Assert.True(host.RunUntil(() => host.Server.MatchingReceived.Any(l => l.Contains("\"CONNECT\"")), 15f));
+        // `map` stands in for the downloaded note map.
+        NoteDownLoad.mapText = map ?? NoteDownLoad.mapText;
         host.Click("Fight/rankMatchButton");
         Assert.True(host.RunUntil(() => host.Find("Main Camera/count") != null, 15f));
         Assert.True(host.RunUntil(() => host.Find("Main Camera/count") == null, 15f));
