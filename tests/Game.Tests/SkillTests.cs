@@ -58,6 +58,7 @@ public class SkillTests
             .Select(g => g.transform).ToList();
     }
 
+    // Cell n of the skill grid (row n % 5, column n / 5) on the field whose view starts at viewX.
     static Vector3 Cell(int n, float viewX = 0f) { return new Vector3(viewX - 6.3f + n / 5 * 4.2f, -9.7f + n % 5 * 3.6f, -0.2f); }
 
     static void Tap(Vector3 world) { HostUi.Touch(world.x * 100f + 540f, world.y * 100f + 960f, 0f); }
