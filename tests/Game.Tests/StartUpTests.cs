@@ -217,6 +217,14 @@ public class StartUpTests : IDisposable
         host.RunFor(0.02f);
         string intro = Loaded();
         Assert.Contains("EnGoon:", intro);
+        // Every character has its card, its texts, a skill manager (all 13 are someone's skill) and a model with an Animator.
+        Assert.Equal(13, CharacterInfoData.characterInfoDataList.Select(c => c.SkillName).Distinct().Count());
+        foreach (Character c in CharacterInfoData.characterInfoDataList)
+        {
+            Assert.True(CharacterInfoData.characterCardSpriteDictionary.ContainsKey(c.CharacterID) && CharacterScriptData.characterScriptDictionary.ContainsKey(c.CharacterID));
+            Assert.True(CharacterInfoData.characterSkillDataDictionary.ContainsKey(c.SkillName) && typeof(Skill).Assembly.GetType(c.SkillName + "_Manager") != null);
+            Assert.NotNull(UnityEngine.Object.Instantiate(Resources.Load<Transform>("Character/" + c.CharacterID)).GetComponent<Animator>());
+        }
 
         using GameHost direct = new GameHost();
         Local_UGUI_Text.language_ui_text = null;
