@@ -23,7 +23,7 @@ public static class GameScenes
     // Sets a serialized field, private ones too, as the inspector does.
     public static void Set(object target, string field, object value) { Field(target, field).SetValue(target, value); }
 
-    static object Get(object target, string field) { return Field(target, field).GetValue(target); }
+    public static object Get(object target, string field) { return Field(target, field).GetValue(target); }
 
     static FieldInfo Field(object target, string field)
     {

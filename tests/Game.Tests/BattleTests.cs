@@ -12,8 +12,7 @@ public class BattleTests
     static void Lobby(GameHost host)
     {
         host.Server.Options.AiMatchDelay = TimeSpan.Zero;
-        host.StartDeveloperLogin();
-        Assert.True(host.RunUntil(() => host.Server.MatchingReceived.Any(l => l.Contains("\"protocol\":\"CONNECT\"")), 15f));
+        host.EnterLobby();
     }
 
     // A rank match against the computer up to the countdown; `map` stands in for the downloaded note map.

@@ -43,10 +43,33 @@ public sealed class GameHost : IDisposable
         PlayerPrefs.SetInt("Tutorial", 1);
         Load("TempIntro");
         RunFor(0.1f);
-        TypeLogin(userId);
+        Type("idInput", userId);
+        Type("nameInput", "Tester");
+        foreach (string server in new[] { "battle", "matching", "web" })
+            Type(server + "IpInput", "127.0.0.1");
+        Type("battlePortInput", Server.BattlePort.ToString());
+        Type("matchingPortInput", Server.MatchingPort.ToString());
+        Type("webPortInput", Server.WebPort.ToString());
+        Click("startButton");
     }
 
     public void StartDeveloperLogin() { DeveloperLogin("u-1001"); }
+
+    // DeveloperLogin, then until the lobby's matching link has said CONNECT (matching can start from then on).
+    public void EnterLobby(string userId = "u-1001")
+    {
+        DeveloperLogin(userId);
+        Assert.True(RunUntil(() => Server.MatchingReceived.Any(l => l.Contains("\"protocol\":\"CONNECT\"")), 20f), "no CONNECT from the lobby");
+    }
+
+    // A serialized (private) field, as the inspector shows it.
+    public static T F<T>(object o, string field) { return (T)GameScenes.Get(o, field); }
+
+    // The active rows of type T made from templates at run time.
+    public static List<T> Rows<T>() where T : Component
+    {
+        return EngineLoop.AllGameObjects.Where(g => g.activeInHierarchy && g.name.EndsWith("(Clone)")).Select(g => g.GetComponent<T>()).Where(c => c != null).ToList();
+    }
 
     // For the production intro: the build's addresses point at this server.
     public void PointAtServer() { Settings.PointAt("127.0.0.1", Server.WebPort, Server.MatchingPort, Server.BattlePort); }
@@ -58,19 +81,6 @@ public sealed class GameHost : IDisposable
     public void Click(string name) { HostUi.Click(name); }
 
     public void Type(string name, string text) { HostUi.Type(name, text); }
-
-    // The developer login of TempIntro (loaded), typed as a user would, with this server's addresses.
-    public void TypeLogin(string id)
-    {
-        Type("idInput", id);
-        Type("nameInput", "Tester");
-        foreach (string server in new[] { "battle", "matching", "web" })
-            Type(server + "IpInput", "127.0.0.1");
-        Type("battlePortInput", Server.BattlePort.ToString());
-        Type("matchingPortInput", Server.MatchingPort.ToString());
-        Type("webPortInput", Server.WebPort.ToString());
-        Click("startButton");
-    }
 
     public void RunFor(float seconds) { RunUntil(() => false, seconds); }
 

@@ -1,8 +1,8 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static GameHost;
 
 // Jobs J10 deck, J11 friends, J12 ranking and J13 mailbox: the lobby's panels after a developer login as the seeded u-1001.
 public class LobbyListsTests
@@ -13,31 +13,10 @@ public class LobbyListsTests
         if (seed != null)
             lock (host.Server.Store.Sync)
                 seed(host.Server.Store);
-        PlayerPrefs.SetInt("Tutorial", 1);
-        host.Load("TempIntro");
-        host.RunFor(0.1f);
-        host.Type("idInput", "u-1001");
-        host.Type("nameInput", "Tester");
-        foreach (string server in new[] { "battle", "matching", "web" })
-            host.Type(server + "IpInput", "127.0.0.1");
-        host.Type("battlePortInput", host.Server.BattlePort.ToString());
-        host.Type("matchingPortInput", host.Server.MatchingPort.ToString());
-        host.Type("webPortInput", host.Server.WebPort.ToString());
-        host.Click("startButton");
+        host.DeveloperLogin("u-1001");
         Assert.True(host.RunUntil(() => Rows<RankingDataChanger>().Count == 4 && Rows<FriendListDataChanger>().Count == 2, 15f), "lobby lists not loaded");
         host.RunFor(0.1f);
         return host;
-    }
-
-    // A serialized (private) field, as the inspector shows it.
-    static T F<T>(object o, string field)
-    {
-        return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
-    }
-
-    static List<T> Rows<T>() where T : Component
-    {
-        return EngineLoop.AllGameObjects.Where(g => g.activeInHierarchy && g.name.EndsWith("(Clone)")).Select(g => g.GetComponent<T>()).Where(c => c != null).ToList();
     }
 
     static CharacterCard Card(string id) { return Rows<CharacterCard>().First(c => c.CharacterName == id); }

@@ -14,15 +14,11 @@ public class LobbyStorySettingTests
     static GameHost Lobby(Action<User> seed = null)
     {
         GameHost host = new GameHost();
-        PlayerPrefs.SetInt("Tutorial", 1);
         lock (host.Server.Store.Sync)
             seed?.Invoke(host.Server.Store.GetUser(Id));
-        host.Load("TempIntro");
-        host.RunFor(0.1f);
-        host.TypeLogin(Id);
-        Assert.True(host.RunUntil(() => host.Find<Text>("LobbyUI/coinText")?.text.Length > 0, 15f), "lobby not reached");
         // Matching (the story match too) can start once the lobby's link has said CONNECT.
-        Assert.True(host.RunUntil(() => host.Server.MatchingReceived.Any(l => l.Contains("\"protocol\":\"CONNECT\"")), 10f));
+        host.EnterLobby(Id);
+        Assert.True(host.Find<Text>("LobbyUI/coinText")?.text.Length > 0, "lobby not reached");
         return host;
     }
 

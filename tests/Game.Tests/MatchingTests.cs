@@ -22,8 +22,7 @@ public class MatchingTests
     static GameHost Lobby()
     {
         GameHost host = new GameHost();
-        host.StartDeveloperLogin();
-        Assert.True(host.RunUntil(() => Sent(host, "CONNECT") > 0, 20f), "no CONNECT from the lobby");
+        host.EnterLobby();
         return host;
     }
 

@@ -1,9 +1,9 @@
-using System.Reflection;
 using StandInServer;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static GameHost;
 
 // Jobs J7 time-sale cards, J8 coin packs and J9 gems: the lobby's shop after a developer login as the seeded u-1001
 // (1000 coins, 50 gems, two MagX cards).
@@ -25,17 +25,7 @@ public class ShopTests
             seed?.Invoke(host.Server.Store.GetUser("u-1001"));
     }
 
-    static T F<T>(object o, string field)
-    {
-        return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
-    }
-
     static string Text(object o, string field) { return F<Text>(o, field).text; }
-
-    static List<T> Rows<T>() where T : Component
-    {
-        return EngineLoop.AllGameObjects.Where(g => g.activeInHierarchy && g.name.EndsWith("(Clone)")).Select(g => g.GetComponent<T>()).Where(c => c != null).ToList();
-    }
 
     // Each row's fields as shown: texts, and images by their sprite's name.
     static string[] Show<T>(params string[] fields) where T : Component

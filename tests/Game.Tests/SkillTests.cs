@@ -26,8 +26,7 @@ public class SkillTests
             foreach (AiOpponent bot in host.Server.Store.AiPool)
                 bot.Cards = opponent;
         }
-        host.DeveloperLogin(Me);
-        Assert.True(host.RunUntil(() => host.Server.MatchingReceived.Any(l => l.Contains("\"CONNECT\"")), 15f));
+        host.EnterLobby(Me);
         // `map` stands in for the downloaded note map.
         NoteDownLoad.mapText = map ?? NoteDownLoad.mapText;
         host.Click("Fight/rankMatchButton");
