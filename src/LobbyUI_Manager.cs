@@ -53,6 +53,11 @@ public class LobbyUI_Manager : MonoBehaviour
     {
         RenewalText();
         CheckLevelUp();
+        // Asked once, when the lobby opens after the third match (MatchingManager counts them).
+        if (PlayerPrefs.GetInt("play count") == 3)
+        {
+            PopupManager.reviewPopup.GetComponent<ReviewPopup>().ShowReview();
+        }
     }
 
     public void RenewalText()

@@ -123,9 +123,11 @@ public class MatchingManager : MonoBehaviour
     public void DisConnect()
     {
         LobbyUI_Manager.Instance.SetScrollSnap(true);
-        // StopCoroutine with a null enumerator throws, so this needs matchingSequence to have been
-        // set by MatchingStart first.
-        StopCoroutine(matchingSequence);
+        // matchingSequence is null until MatchingStart, and StopCoroutine(null) throws.
+        if (matchingSequence != null)
+        {
+            StopCoroutine(matchingSequence);
+        }
         matchingState = MatchingState.DISCONNECTED;
         matchingNetworkManager.Disconnect();
     }
@@ -297,6 +299,8 @@ public class MatchingManager : MonoBehaviour
                 // Skipped when the opponent already dropped, so only that popup stays up.
                 if (matchingState != MatchingState.OTHERDISCONNECT)
                 {
+                    // Shown here too, for a drop while idle, when no matching popup is open.
+                    popupMenu.PopupObject.SetActive(true);
                     popupMenu.SetOneButton(Local_UGUI_Text.language_ui_text["network_unstable"],
                     Local_UGUI_Text.language_ui_text["popup_cancel"],
                     () => { DisConnect(); });

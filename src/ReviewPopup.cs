@@ -122,8 +122,19 @@ public class ReviewPopup : MonoBehaviour
         });
     }
 
+    /// <summary>
+    /// Shows the popup in its first state: the question with yes and no.
+    /// </summary>
     public void ShowReview()
     {
-       
+        text.text = Local_UGUI_Text.language_ui_text["review_question"];
+        yesButton.gameObject.SetActive(true);
+        noButton.gameObject.SetActive(true);
+        goReviewButton.gameObject.SetActive(false);
+        nextButton.gameObject.SetActive(false);
+        closeButton.gameObject.SetActive(false);
+        reviewPanel.SetActive(true);
+        feedbackPanel.SetActive(false);
+        gameObject.SetActive(true);
     }
 }

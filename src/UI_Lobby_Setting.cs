@@ -208,13 +208,9 @@ public class UI_Lobby_Setting : MonoBehaviour
         SaveData();
     }
 
-    /// <summary>
-    /// The difficulty is taken from RalvilorData rather than from the dropdown, so a dropdown
-    /// change only persists if something else copies it into RalvilorData.
-    /// </summary>
     private void SaveData()
     {
-        PlayerPrefs.SetInt("difficulty", (int)RalvilorData.difficulty);
+        PlayerPrefs.SetInt("difficulty", difficulty.value);
         PlayerPrefs.SetFloat("effectvol", effectSlider.value);
         PlayerPrefs.SetFloat("backvol", backGroundSlider.value);
         PlayerPrefs.Save();

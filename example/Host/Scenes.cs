@@ -135,7 +135,7 @@ public static class GameScenes
         UI_LobbyFight fight = Make<UI_LobbyFight>("Fight", canvas);
         Set(fight, "matchingManager", matching);
 
-        Story(canvas);
+        Story(canvas, (Text)Get(lobby, "mapText"));
         UI_Lobby_Setting setting = Make<UI_Lobby_Setting>("Setting", canvas);
         setting.lobbyFight = fight;
         Hide(setting);
@@ -163,9 +163,10 @@ public static class GameScenes
         Make<MatchRequestCounter>("MatchRequestCounter");
     }
 
-    static void Story(Transform canvas)
+    // The story tab shows its map count in the lobby's map Text, so every RenewalText refreshes it.
+    static void Story(Transform canvas, Text mapText)
     {
-        UI_Lobby_Story story = Make<UI_Lobby_Story>("Story", canvas);
+        UI_Lobby_Story story = Make<UI_Lobby_Story>("Story", canvas, s => Set(s, "mapCountText", mapText));
         Set(story, "storyScroll", Make<ScrollRectEx>("storyScroll", story.transform));
         Transform stages = Go(Get(story, "storyRect")).transform;
         Set(story, "storyStages", Enumerable.Range(0, 3).Select(i => Make<StoryStage>("StoryStage" + i, stages, s =>

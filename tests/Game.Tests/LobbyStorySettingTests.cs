@@ -35,13 +35,14 @@ public class LobbyStorySettingTests
     {
         using GameHost host = Lobby();
         // Level 2: stages of level 1 and 2 are open, level 3 is locked.
-        Assert.Equal("10/20", Text(host, "Story/mapCountText"));
+        Text storyCount = GameHost.F<Text>(host.Find<UI_Lobby_Story>("Story"), "mapCountText");
+        Assert.Equal("10/20", storyCount.text);
         Assert.Equal(new[] { true, true, false }, Enumerable.Range(0, 3).Select(i => host.Find<Button>("StoryStage" + i + "/storyButton").enabled));
         Assert.Equal("x2", Text(host, "StoryStage1/needCountText"));
 
         host.Click("Story/adsButton");
         Assert.True(host.RunUntil(() => Text(host, "rewardPopupObj/itemImage/itemText") == "1", 5f), "no map reward shown");
-        Assert.Equal("11/20", Text(host, "LobbyUI/mapText"));
+        Assert.Equal(("11/20", "11/20"), (Text(host, "LobbyUI/mapText"), storyCount.text));
         Assert.True(host.RunUntil(() => host.Find("RewardPopup/rewardPopupObj") == null, 3f), "reward popup stays");
 
         host.Click("StoryStage1/storyButton");
@@ -97,16 +98,18 @@ public class LobbyStorySettingTests
         host.Click("settingButton");
         host.RunFor(0.1f);
         Assert.Equal(1, host.Find<Dropdown>("Setting/difficulty").value);
+        host.Find<Dropdown>("Setting/difficulty").value = 2;
         Assert.Equal((0.8f, 0.5f), (host.Find<Slider>("effectSlider").value, host.Find<Slider>("backGroundSlider").value));
         host.Find<Slider>("effectSlider").value = 0.3f;
         Assert.Equal(0.3f, host.Find<AudioSource>("SoundManager/effectSound").volume);
         host.Click("Setting/close");
         Assert.Null(host.Find("Setting"));
-        Assert.Equal(0.3f, PlayerPrefs.GetFloat("effectvol"));
+        Assert.Equal((0.3f, 2), (PlayerPrefs.GetFloat("effectvol"), PlayerPrefs.GetInt("difficulty")));
 
         FB.SetLoginAllowedForTests(true);
         host.Click("settingButton");
         Assert.Equal(Ui("account_link"), Text(host, "accountConnectButtonText"));
+        Assert.Equal(AIDifficulty.Hard, (AIDifficulty)host.Find<Dropdown>("Setting/difficulty").value);
         host.Click("accountConnectButton");
         Assert.True(host.RunUntil(() => Text(host, "accountConnectButtonText") == Ui("account_unbind"), 5f), "not linked");
         FB.SetLoginAllowedForTests(false);
@@ -153,11 +156,17 @@ public class LobbyStorySettingTests
         Assert.Contains(HostUi.Active(), g => HostUi.PathOf(g).EndsWith("Card(Clone)/cardCountText") && g.GetComponent<Text>().text == "x3");
     }
 
+    // The lobby asks after the third match; yes leads to the store page, and the popup shown again starts over.
     [Fact]
-    public void ReviewYesOpensTheStorePageAndNextCloses()
+    public void ReviewAskedAfterTheThirdMatchYesOpensTheStorePageAndNextCloses()
     {
-        using GameHost host = Lobby();
-        PopupManager.reviewPopup.SetActive(true);
+        using GameHost host = Lobby(u => PlayerPrefs.SetInt("play count", 2));
+        host.Server.Options.AiMatchDelay = TimeSpan.Zero;
+        Assert.Null(host.Find("ReviewPopup"));
+        host.Click("Fight/rankMatchButton");
+        Assert.True(host.RunUntil(() => host.Find<Text>("Main Camera/count")?.text == "3", 15f), "no countdown");
+        Application.SendPause(true);
+        Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "01_Lobby", 8f), "not back in the lobby");
         host.RunFor(0.1f);
         Assert.Equal(Ui("review_question"), Text(host, "reviewPanel/text"));
         host.Click("yesButton");
@@ -166,7 +175,9 @@ public class LobbyStorySettingTests
         Assert.StartsWith("market://details?id=", Application.OpenedURLs.Last());
         Assert.Null(host.Find("ReviewPopup"));
 
-        PopupManager.reviewPopup.SetActive(true);
+        PopupManager.reviewPopup.GetComponent<ReviewPopup>().ShowReview();
+        Assert.Equal((Ui("review_question"), null), (Text(host, "reviewPanel/text"), host.Find("reviewPanel/nextButton")));
+        host.Click("yesButton");
         host.Click("reviewPanel/nextButton");
         Assert.Null(host.Find("ReviewPopup"));
     }
@@ -175,8 +186,7 @@ public class LobbyStorySettingTests
     [Fact]
     public void ReviewNoSendsFeedbackEvenEmptyAndCloseCloses()
     {
-        using GameHost host = Lobby();
-        PopupManager.reviewPopup.SetActive(true);
+        using GameHost host = Lobby(u => PlayerPrefs.SetInt("play count", 3));
         host.RunFor(0.1f);
         host.Click("noButton");
         Assert.Equal(Ui("write_feedback"), Text(host, "reviewPanel/text"));

@@ -139,13 +139,16 @@ public class MatchingTests
         Assert.True(host.RunUntil(() => Sent(host, "CONNECT") == 2, 5f), "link not dropped");
     }
 
-    // No network while matching: the link is dropped and the popup says so.
-    [Fact]
-    public void NoNetworkSaysNetworkUnstable()
+    // No network, while matching or idle in the lobby: the link is dropped and the popup says so.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void NoNetworkSaysNetworkUnstable(bool matching)
     {
         using GameHost host = Lobby();
         host.Server.Options.AiMatchDelay = TimeSpan.FromSeconds(10);
-        host.Click("Fight/rankMatchButton");
+        if (matching)
+            host.Click("Fight/rankMatchButton");
         try
         {
             Application.internetReachabilityOverride = NetworkReachability.NotReachable;
@@ -156,6 +159,8 @@ public class MatchingTests
             Application.internetReachabilityOverride = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
         Assert.True(ScrollOn(host));
+        host.Click("popupPanel/oneBtn");
+        Assert.Null(host.Find("PopupMenu/popupPanel"));
     }
 
     // The matching server goes away and comes back on its port: the lobby connects again from scratch.
