@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    const string Help = "commands: show | click NAME | type NAME TEXT | set NAME VALUE | drag NAME NAME | touch X Y | swipe X Y DX | wait SECONDS | scene | quit";
+    const string Help = "commands: show | click NAME | type NAME TEXT | set NAME VALUE | drag NAME NAME | touch X Y | swipe X Y DX | wait SECONDS | network on|off | scene | quit";
 
     static readonly ConcurrentQueue<string> commands = new ConcurrentQueue<string>();
     static readonly HashSet<GameObject> shownPopups = new HashSet<GameObject>();
@@ -121,6 +121,7 @@ public static class Program
                     HostUi.Touch(float.Parse(xy[1]), float.Parse(xy[2]), float.Parse(xy[3]));
                     break;
                 case "wait": waitUntil = now + double.Parse(w[1]); break;
+                case "network": Application.internetReachabilityOverride = w[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; break;
                 case "scene": Console.WriteLine(SceneManager.ActiveSceneName); break;
                 case "quit": quit = true; break;
                 default: Console.WriteLine(Help); break;
