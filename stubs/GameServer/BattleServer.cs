@@ -11,6 +11,8 @@ internal sealed class BattleServer
 	private const int StageAnnounce = 1, Ready = 2, HpReport = 5, Forfeit = 8;
 	private const int UserData = 3, StartGame = 4, GameEnd = 6, Note = 10, Skill = 11, Emoticon = 12;
 	private const int Win = 0, Lose = 1, Draw = 2, ExitWin = 3, NetworkWin = 4;
+	// NOTE_STATE CLEAR and ENDLINE; both sides start at 300 HP and a missed note costs 10 (GameData.noteDamage).
+	private const int Cleared = 1, Missed = 2, StartHp = 300, NoteDamage = 10;
 
 	private sealed class Room
 	{
@@ -19,6 +21,8 @@ internal sealed class BattleServer
 		public HashSet<string> ReadySet = new HashSet<string>();
 		public HashSet<string> Finished = new HashSet<string>();
 		public Dictionary<string, int> Hp = new Dictionary<string, int>();
+		/// <summary>Each side's played notes (user id + lineAndRow).</summary>
+		public HashSet<string> Played = new HashSet<string>();
 		public int Stage, Map;
 		public bool Started, Ended;
 	}
@@ -60,7 +64,7 @@ internal sealed class BattleServer
 			{
 				case StageAnnounce: AnswerUserData(room, userId, message); break;
 				case Ready: MarkReady(room, userId); break;
-				case Note:
+				case Note: Relay(room, protocol, userId, message, true); PlayNote(room, userId, JObject.Parse(message)); break;
 				case Skill: Relay(room, protocol, userId, message, true); break;
 				case Emoticon: Relay(room, protocol, userId, message, false); break;
 				case HpReport: ReportHp(room, userId, JObject.Parse(message)); break;
@@ -92,6 +96,8 @@ internal sealed class BattleServer
 			if (!server.Matches.TryGetValue(battleId, out MatchInfo match))
 				match = new MatchInfo { BattleId = battleId, Players = { PlayerFromStore(userId) }, Ai = PickAi(userId) };
 			room = new Room { Match = match };
+			if (match.Ai != null)
+				room.Hp[match.Ai.Name] = StartHp;
 			rooms[battleId] = room;
 		}
 		room.Links[userId] = link;
@@ -167,9 +173,27 @@ internal sealed class BattleServer
 	}
 
 	/// <summary>
+	/// A side's first clear or miss of a note counts (a cleared slide note still reports the end line).
+	/// Against the computer, each note the player clears or misses gets the computer's own result for that
+	/// note under the computer's name: a clear at the set accuracy, else a miss, which costs the computer
+	/// 10 HP as the game's rule does; at 0 HP it loses at once.
+	/// </summary>
+	private void PlayNote(Room room, string userId, JObject note)
+	{
+		int state = (int?)note["noteState"] ?? 0;
+		if ((state != Cleared && state != Missed) || !room.Played.Add(userId + note["lineAndRow"])) return;
+		AiOpponent ai = room.Match.Ai;
+		if (ai == null || room.Ended) return;
+		bool clear = Random.Shared.NextDouble() < server.Options.AiAccuracy;
+		note["noteState"] = clear ? Cleared : Missed;
+		Relay(room, Note, ai.Name, note.ToString(Formatting.None), true);
+		if (!clear && (room.Hp[ai.Name] -= NoteDamage) <= 0)
+			End(room, new Dictionary<string, int> { [userId] = Win });
+	}
+
+	/// <summary>
 	/// A report with hp 0 loses at once. A report with no notes left finishes that side; when every
-	/// human side has finished, the higher hp wins (equal hp is a draw; a player alone against the
-	/// computer wins with hp left).
+	/// human side has finished, the higher hp wins (equal hp is a draw), the computer's hp included.
 	/// </summary>
 	private void ReportHp(Room room, string userId, JObject hp)
 	{
@@ -184,14 +208,9 @@ internal sealed class BattleServer
 		if (((int?)hp["noteCnt"] ?? 0) > 0) return;
 		room.Finished.Add(userId);
 		if (!room.Match.Players.All(p => room.Finished.Contains(p.UserId))) return;
-		if (room.Match.Ai != null)
-		{
-			End(room, new Dictionary<string, int> { [userId] = Win });
-			return;
-		}
 		int best = room.Hp.Values.Max();
 		bool tie = room.Hp.Values.Count(v => v == best) > 1;
-		End(room, room.Hp.Keys.ToDictionary(id => id, id => tie ? Draw : room.Hp[id] == best ? Win : Lose));
+		End(room, room.Match.Players.ToDictionary(p => p.UserId, p => tie ? Draw : room.Hp[p.UserId] == best ? Win : Lose));
 	}
 
 	private void End(Room room, Dictionary<string, int> results)

@@ -14,6 +14,8 @@ public sealed class ServerOptions
 	public VersionAnswer VersionAnswer = VersionAnswer.Success;
 	/// <summary>How long a lone rank-match player waits before a computer opponent is matched.</summary>
 	public TimeSpan AiMatchDelay = TimeSpan.FromSeconds(3);
+	/// <summary>The share of notes the computer opponent clears (each note drawn at random).</summary>
+	public double AiAccuracy = 0.8;
 	/// <summary>How long a friendly/revenge request waits for its opponent before NOTFOUND.</summary>
 	public TimeSpan FriendMatchWait = TimeSpan.FromSeconds(15);
 	/// <summary>Folder of note maps as &lt;stage&gt;/&lt;map&gt;.txt, served by /data/mapData.</summary>

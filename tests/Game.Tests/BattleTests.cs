@@ -59,6 +59,7 @@ public class BattleTests
     public void BattleClearsEachNoteKindThenWinRewardsAndLevelUpLeadToLobby()
     {
         using GameHost host = new GameHost();
+        host.Server.Options.AiAccuracy = 0;
         host.Server.Store.GetUser("u-1001").MagnetPoint = 90;
         host.Server.Store.GetUser("u-1001").Level = 1;
         GameScenes_UI_Manager ui = Battle(host, "30\n6\nNote_One,4,0\nNote_Left,8,1\nNote_Right,12,2\nNote_Twin,16,0,0,3\nNote_Long,20,1,3,1\nNote_One,24,3\n");
@@ -94,14 +95,16 @@ public class BattleTests
         Input.InjectTouch(2, TouchPhase.Began, Screen(hold));
         host.RunFor(0.7f);
         Assert.Equal((NOTE_STATE.CLEAR, "1"), (hold.note_state, ui.text_noteCnt.text));
+        Touch(host, Note(host, field, "Note_One"));
 
-        // The last note is missed; the computer plays no notes, so no HP changes, and the player wins.
+        // The computer (set to clear nothing) misses each note the player plays, 10 HP each, and loses (the cleared
+        // slide notes still report the end line).
         Assert.True(host.RunUntil(() => host.Find("winPopup") != null, 8f));
         Assert.Equal(new[] { "noteEffectAudioClips0", "noteEffectAudioClips1", "noteEffectAudioClips3", "noteEffectAudioClips4" }, field.leftAudioSource.played);
-        Assert.Equal(new[] { "noteEffectAudioClips2", "missNoteAudioClip" }, field.rightAudioSource.played);
-        Assert.Equal(("0", "300", "300"), (ui.text_noteCnt.text, ui.userInfo_UI_Player.text_hp.text, ui.userInfo_UI_Enemy.text_hp.text));
+        Assert.Equal(new[] { "noteEffectAudioClips2", "noteEffectAudioClips5" }, field.rightAudioSource.played);
+        Assert.Equal(("0", "300", "240", 6), (ui.text_noteCnt.text, ui.userInfo_UI_Player.text_hp.text, ui.userInfo_UI_Enemy.text_hp.text, ui.note_Manager_Enemy.MissedNoteCnt));
         Assert.True(ui.image_rowCntCircle.fillAmount < 1f);
-        Assert.True(Sent(host, "'y':24.0},'noteState':2") && Sent(host, "'y':16.0},'noteState':1") && Sent(host, "{'hp':300,'noteCnt':0}"));
+        Assert.True(Sent(host, "'y':24.0},'noteState':1") && Sent(host, "'y':16.0},'noteState':1") && Sent(host, "{'hp':300,'noteCnt':0}"));
         Assert.False(Sent(host, "'y':16.0},'noteState':2"));
 
         // Rewards go into the player's data; next shows the level-up panel with the new level's cards, then the lobby.
@@ -118,6 +121,19 @@ public class BattleTests
         Assert.Equal(("2", 1), (levelUp.level_top.text, levelUp.cardListObject.transform.childCount));
         host.Click("nextButton");
         Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "01_Lobby", 5f));
+    }
+
+    [Fact]
+    public void MissedNotesLoseToAComputerThatClearsThem()
+    {
+        using GameHost host = new GameHost();
+        host.Server.Options.AiAccuracy = 1;
+        GameScenes_UI_Manager ui = Battle(host, "12\n2\nNote_One,4,0\nNote_One,5,3\n");
+        // The computer (set to clear everything) clears on its field each note the player misses; the lower HP loses.
+        Assert.True(host.RunUntil(() => host.Find("losePopup") != null, 8f));
+        Assert.Equal(new[] { "missNoteAudioClip" }, ui.note_Manager_Player.rightAudioSource.played);
+        Assert.Equal(("280", "300", 2, 0), (ui.userInfo_UI_Player.text_hp.text, ui.userInfo_UI_Enemy.text_hp.text, ui.note_Manager_Enemy.RemovedNoteCnt, ui.note_Manager_Enemy.MissedNoteCnt));
+        Assert.True(Sent(host, "'y':5.0},'noteState':2") && Sent(host, "{'hp':280,'noteCnt':0}"));
     }
 
     [Fact]
