@@ -127,6 +127,7 @@ internal sealed class BattleServer
 		link?.Send(JsonConvert.SerializeObject(envelope));
 	}
 
+	/// <summary>Against the computer the answer comes at once; two players are answered together once both have their battle link.</summary>
 	private void AnswerUserData(Room room, string userId, string message)
 	{
 		if (room.Stage == 0)
@@ -135,6 +136,14 @@ internal sealed class BattleServer
 			room.Stage = Math.Max(1, (int?)stage["stage_level"] ?? 0);
 			room.Map = Math.Max(1, (int?)stage["map_id"] ?? 0);
 		}
+		string[] sides = room.Match.Ai != null ? new[] { userId } : room.Match.Players.Select(p => p.UserId).ToArray();
+		if (sides.All(room.Links.ContainsKey))
+			foreach (string side in sides)
+				SendUserData(room, side);
+	}
+
+	private void SendUserData(Room room, string userId)
+	{
 		object opponent;
 		if (room.Match.Ai != null)
 		{

@@ -175,13 +175,13 @@ public class BattleTests
     public void NoOpponentDataShowsTheOpponentMissingPopupWhoseButtonGoesToTheLobby()
     {
         using GameHost host = new GameHost();
-        Lobby(host);
+        host.EnterLobby();
+        host.Server.Options.AiMatchDelay = TimeSpan.FromSeconds(10);
         host.Click("Fight/rankMatchButton");
-        // The battle server goes away once the match is made, before the game asks for the opponent.
-        Assert.True(host.RunUntil(() => host.Server.MatchingReceived.Any(l => l.Contains("REDAY")), 10f));
-        host.RunFor(0.3f);
-        host.Server.Dispose();
-        Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "02_Game", 5f));
+        // The matched player never links to the battle server, so the server holds back the opponent's data.
+        using MatchingTests.Rival rival = new MatchingTests.Rival(host.Server.MatchingPort);
+        rival.Send("DATA");
+        Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "02_Game", 10f));
         host.RunFor(4.5f);
         Assert.Null(host.Find("disconnectionOpponentPopup"));
         Assert.True(host.RunUntil(() => host.Find("disconnectionOpponentPopup") != null, 1f));

@@ -175,7 +175,7 @@ public class MatchingTests
     }
 
     // The second player of a match: a raw matching-server client (JSON lines, NetUserData fields).
-    sealed class Rival : IDisposable
+    internal sealed class Rival : IDisposable
     {
         readonly TcpClient tcp;
         readonly StreamReader reader;
