@@ -387,7 +387,9 @@ public static class GameScenes
                 result.revengePopup = Make<Revenge_popup>("Revenge_popup", popup.transform);
             // Next stays on screen when the popup gives way to the level panel, for the press that goes on to the lobby.
             result.nextButton.transform.SetParent(main.transform, false);
-            Hide(result.nextButton, popup);
+            // The perfect mark (its art here a text) and the map-piece count show only with a map piece.
+            result.perfectObject.AddComponent<Text>().text = "perfect";
+            Hide(result.nextButton, result.perfectObject, result.mapPieceObejct, result.mapPieceCntText, popup);
         }
         Hide(ui.resultBackground, ui.centerBlock, ui.warning, ui.disconnectionOpponentPopup);
 

@@ -21,8 +21,8 @@ internal sealed class BattleServer
 		public HashSet<string> ReadySet = new HashSet<string>();
 		public HashSet<string> Finished = new HashSet<string>();
 		public Dictionary<string, int> Hp = new Dictionary<string, int>();
-		/// <summary>Each side's played notes (user id + lineAndRow).</summary>
-		public HashSet<string> Played = new HashSet<string>();
+		/// <summary>Each side's played notes (user id + lineAndRow), and the sides that missed one.</summary>
+		public HashSet<string> Played = new HashSet<string>(), Missers = new HashSet<string>();
 		public int Stage, Map;
 		public bool Started, Ended;
 	}
@@ -182,15 +182,16 @@ internal sealed class BattleServer
 	}
 
 	/// <summary>
-	/// A side's first clear or miss of a note counts (a cleared slide note still reports the end line).
-	/// Against the computer, each note the player clears or misses gets the computer's own result for that
-	/// note under the computer's name: a clear at the set accuracy, else a miss, which costs the computer
-	/// 10 HP as the game's rule does; at 0 HP it loses at once.
+	/// A side's first clear or miss of a note counts (a cleared slide note still reports the end line); a miss
+	/// is kept for the perfect bonus. Against the computer, each note the player clears or misses gets the
+	/// computer's own result for that note under the computer's name: a clear at the set accuracy, else a
+	/// miss, which costs the computer 10 HP as the game's rule does; at 0 HP it loses at once.
 	/// </summary>
 	private void PlayNote(Room room, string userId, JObject note)
 	{
 		int state = (int?)note["noteState"] ?? 0;
 		if ((state != Cleared && state != Missed) || !room.Played.Add(userId + note["lineAndRow"])) return;
+		if (state == Missed) room.Missers.Add(userId);
 		AiOpponent ai = room.Match.Ai;
 		if (ai == null || room.Ended) return;
 		bool clear = Random.Shared.NextDouble() < server.Options.AiAccuracy;
@@ -229,7 +230,7 @@ internal sealed class BattleServer
 		{
 			MatchPlayer player = room.Match.Players.FirstOrDefault(p => p.UserId == result.Key) ?? PlayerFromStore(result.Key);
 			MatchPlayer other = room.Match.Players.FirstOrDefault(p => p.UserId != result.Key);
-			object endData = Reward(player, other, result.Value);
+			object endData = Reward(player, other, result.Value, !room.Missers.Contains(result.Key));
 			room.Links.TryGetValue(result.Key, out LineConnection link);
 			Send(link, new { protocol_id = GameEnd, user_id = result.Key, message = JsonConvert.SerializeObject(endData) });
 		}
@@ -238,9 +239,10 @@ internal sealed class BattleServer
 	/// <summary>
 	/// NetEndData for one side, written to the store too. Win: +20 points (rank and revenge
 	/// battles), +50 coins, one card, the first chest kind in the first empty slot; revenge win +10 revenge
-	/// points. Lose: -10 points (rank and revenge), +10 coins. Draw: +20 coins.
+	/// points; a win with no missed note (perfect) one map piece, up to the map limit. Lose: -10 points
+	/// (rank and revenge), +10 coins. Draw: +20 coins.
 	/// </summary>
-	private object Reward(MatchPlayer player, MatchPlayer other, int result)
+	private object Reward(MatchPlayer player, MatchPlayer other, int result, bool perfect)
 	{
 		bool won = result == Win || result == ExitWin || result == NetworkWin;
 		bool ranked = player.BattleType == "N" || player.BattleType == "R";
@@ -248,7 +250,7 @@ internal sealed class BattleServer
 		int coins = won ? 50 : result == Lose ? 10 : 20;
 		int revenge = won && player.BattleType == "R" ? 10 : 0;
 		string card = won ? Store.CharacterIds[Random.Shared.Next(Store.CharacterIds.Length)] : null;
-		int level = 0, chest = 0, chestIndex = 0;
+		int level = 0, chest = 0, chestIndex = 0, maps = 0;
 
 		lock (server.Store.Sync)
 		{
@@ -260,6 +262,8 @@ internal sealed class BattleServer
 				points = user.MagnetPoint - before;
 				user.Coins = Math.Min(Store.MaxCoins, user.Coins + coins);
 				user.RevengePoint += revenge;
+				maps = result == Win && perfect && user.Maps < Store.MaxMaps ? 1 : 0;
+				user.Maps += maps;
 				if (card != null) user.Cards[card] = Store.CardCount(user, card) + 1;
 				int slot = won ? Array.IndexOf(user.Chests, 0) : -1;
 				if (slot >= 0)
@@ -284,7 +288,7 @@ internal sealed class BattleServer
 
 		return new {
 			level, game_result = result, magnet_point = points, coin = coins, chest_index = chestIndex, chest,
-			map_piece = 0, revenge_point = revenge, get_card_name = card, get_card_cnt = card != null ? 1 : 0,
+			map_piece = maps, revenge_point = revenge, get_card_name = card, get_card_cnt = card != null ? 1 : 0,
 		};
 	}
 }

@@ -97,7 +97,7 @@ public class BattleTests
         Assert.Equal((NOTE_STATE.CLEAR, "1"), (hold.note_state, ui.text_noteCnt.text));
         Touch(host, Note(host, field, "Note_One"));
 
-        // The computer (set to clear nothing) misses each note the player plays, 10 HP each, and loses (the cleared
+        // The computer (set to clear nothing) misses each note the player plays, 10 HP each: a perfect win (the cleared
         // slide notes still report the end line).
         Assert.True(host.RunUntil(() => host.Find("winPopup") != null, 8f));
         Assert.Equal(new[] { "noteEffectAudioClips0", "noteEffectAudioClips1", "noteEffectAudioClips3", "noteEffectAudioClips4" }, field.leftAudioSource.played);
@@ -110,8 +110,8 @@ public class BattleTests
         // Rewards go into the player's data; next shows the level-up panel with the new level's cards, then the lobby.
         Result_Popup result = host.Find<Result_Popup>("winPopup");
         User user = host.Server.Store.GetUser("u-1001");
-        Assert.Equal(("+20", "+50", "x1"), (result.magnetPointText.text, result.coinText.text, result.cardCntText.text));
-        Assert.Equal((110, user.Coins), (UserData.userInfo.MagnetPoint, UserData.userInfo.CoinCount));
+        Assert.Equal(("+20", "+50", "x1", "+1", true), (result.magnetPointText.text, result.coinText.text, result.cardCntText.text, result.mapPieceCntText.text, result.perfectObject.activeSelf));
+        Assert.Equal((110, user.Coins, 11, 11), (UserData.userInfo.MagnetPoint, UserData.userInfo.CoinCount, UserData.userInfo.MapCount, user.Maps));
         Assert.All(user.Cards, c => Assert.Equal(c.Value, UserData.userDataList.Single(u => u.CharacterName == c.Key).CardCount));
         Assert.Contains(UserData.userGetChestBoxList, c => c.invenIdx == 2 && c.chestId == user.Chests[1]);
         Assert.True(host.RunUntil(() => host.Find("nextButton") != null, 2f));
