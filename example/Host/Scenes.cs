@@ -396,6 +396,11 @@ public static class GameScenes
             Skill_Button skill = Make<Skill_Button>("SkillButton" + i, main.transform);
             skill.gameObject.AddComponent<Image>();
             skill.gameObject.AddComponent<Button>();
+            // Side by side at the foot of the screen, each with its cover drawn over it (a later sibling), which
+            // takes the press while it is shown.
+            skill.transform.localPosition = new Vector3(-300f + 300f * i, -800f, 0f);
+            skill.skillCooldownTimeImage.transform.SetParent(main.transform, false);
+            skill.skillCooldownTimeImage.transform.localPosition = skill.transform.localPosition;
             return skill.gameObject;
         }).ToArray();
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity's EventSystems handler interfaces and pointer events, with a host-side injector for clicks and drags.
 using System;
+using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
@@ -50,10 +51,30 @@ namespace UnityEngine.EventSystems
     // Host side: delivers what Unity's EventSystem would after a raycast hit on the given objects.
     public static class PointerInput
     {
+        // A press on the target lands on the topmost raycast-target graphic over it, as Unity's raycast picks it.
         public static void Click(GameObject target)
         {
-            var data = new PointerEventData { pointerEnter = target };
-            Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
+            GameObject hit = Over(target);
+            var data = new PointerEventData { pointerEnter = hit };
+            Send<IPointerClickHandler>(hit, h => h.OnPointerClick(data));
+        }
+
+        // Layout is not modelled: objects left at their parent's origin are taken as laid out apart, and only a
+        // later sibling placed over the target is drawn over it (an active, enabled raycast-target Graphic
+        // whose rect holds the target's position).
+        static GameObject Over(GameObject target)
+        {
+            Transform t = target.transform, parent = t.parent;
+            for (int i = parent == null ? -1 : parent.childCount - 1; i >= 0 && parent.GetChild(i) != t; i--)
+            {
+                Transform s = parent.GetChild(i);
+                if (s is RectTransform r && r.localPosition != Vector3.zero && s.gameObject.activeInHierarchy
+                    && s.GetComponent<Graphic>() is Graphic g && g.enabled && g.raycastTarget
+                    && Math.Abs(r.localPosition.x - t.localPosition.x) <= r.sizeDelta.x / 2
+                    && Math.Abs(r.localPosition.y - t.localPosition.y) <= r.sizeDelta.y / 2)
+                    return s.gameObject;
+            }
+            return target;
         }
 
         public static void Drag(GameObject source, GameObject dropTarget, Vector2 screenPosition)

@@ -11,6 +11,8 @@ namespace UnityEngine.UI
         public Color color = Color.white;
         // null stands for the default UI material.
         public Material material;
+        // Whether a press on it is caught here (see PointerInput.Click).
+        public bool raycastTarget = true;
     }
 
     public abstract class MaskableGraphic : Graphic

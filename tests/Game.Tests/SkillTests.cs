@@ -110,13 +110,15 @@ public class SkillTests
             field.activeNoteEventList.OrderBy(n => n.GetNoteLineAndRow().y).Select(n => n.GetTransform().name + "@" + n.GetTransform().parent.name));
 
         // Bomb (count 5) clears the three notes there are, with its blast over the caster; its slot has no cards
-        // left and stays covered.
+        // left and stays covered, and the cover takes a press.
         host.Click("SkillButton0");
         Assert.True(host.RunUntil(() => field.RemovedNoteCnt == 3, 2f));
         Assert.Equal("4", host.Find<Text>("text_noteCnt").text);
         Assert.Equal(host.Find("player0").transform.position, host.Find("BombEffectObject(Clone)").transform.position);
         host.RunFor(0.2f);
         Assert.True(host.Find<Skill_Button>("SkillButton0").skillCooldownTimeImage.gameObject.activeSelf);
+        host.Click("SkillButton0");
+        Assert.Equal("0", host.Find<Skill_Button>("SkillButton0").skillCnt.text);
         // The player's shield (slot 1) waits for the next notes; the cleared ones pass it.
         host.Click("SkillButton1");
 
