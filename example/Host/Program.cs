@@ -9,11 +9,13 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    const string Help = "commands: show | click NAME | type NAME TEXT | set NAME VALUE | drag NAME NAME | touch X Y | swipe X Y DX | wait SECONDS | scene | quit";
+    const string Help = "commands: show | click NAME | type NAME TEXT | set NAME VALUE | drag NAME NAME | touch X Y [SECONDS] | swipe X Y DX | wait SECONDS | scene | quit"
+        + " (NAME#N: the N-th object of that name, in the order show lists them)";
 
     static readonly ConcurrentQueue<string> commands = new ConcurrentQueue<string>();
     static readonly HashSet<GameObject> shownPopups = new HashSet<GameObject>();
     static double waitUntil;
+    static (double time, Vector2 at)? release;
     static bool quit;
 
     public static int Main(string[] args)
@@ -87,6 +89,11 @@ public static class Program
                 else
                     Run(line.Trim(), now);
             }
+            if (release is (double time, Vector2 at) && now >= time)
+            {
+                Input.InjectTouch(0, TouchPhase.Ended, at);
+                release = null;
+            }
             EngineLoop.Step((float)Math.Min(now - last, 0.1));
             last = now;
             WatchPopups();
@@ -115,7 +122,17 @@ public static class Program
                 case "type": HostUi.Type(w[1], w.Length > 2 ? w[2] : ""); break;
                 case "set": HostUi.SetValue(w[1], w[2]); break;
                 case "drag": HostUi.Drag(w[1], w[2]); break;
-                case "touch": HostUi.Touch(float.Parse(w[1]), float.Parse(w[2]), 0f); break;
+                case "touch":
+                    string[] t = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (t.Length > 3)
+                    {
+                        // Held: the finger goes down now and up once the seconds have passed.
+                        release = (now + double.Parse(t[3]), new Vector2(float.Parse(t[1]), float.Parse(t[2])));
+                        Input.InjectTouch(0, TouchPhase.Began, release.Value.at);
+                    }
+                    else
+                        HostUi.Touch(float.Parse(t[1]), float.Parse(t[2]), 0f);
+                    break;
                 case "swipe":
                     string[] xy = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
                     HostUi.Touch(float.Parse(xy[1]), float.Parse(xy[2]), float.Parse(xy[3]));
@@ -171,15 +188,28 @@ public static class HostUi
         return path == name || path.EndsWith("/" + name);
     }
 
-    // The active object with a T whose name or path ends with `name` (null when there is none).
+    // The active object with a T whose name or path ends with `name` (null when there is none);
+    // `name#N` is the N-th such object, in the order `show` lists them.
     public static T Find<T>(string name) where T : Component
     {
-        return Active().Where(go => Named(go, name)).Select(go => go.GetComponent<T>()).FirstOrDefault(c => c != null);
+        return Matches(name, out int n).Select(go => go.GetComponent<T>()).Where(c => c != null).ElementAtOrDefault(n);
     }
 
     public static GameObject Find(string name)
     {
-        return Active().FirstOrDefault(go => Named(go, name));
+        return Matches(name, out int n).ElementAtOrDefault(n);
+    }
+
+    static IEnumerable<GameObject> Matches(string name, out int index)
+    {
+        int at = name.LastIndexOf('#');
+        index = 0;
+        if (at > 0 && int.TryParse(name[(at + 1)..], out int n) && n > 0)
+        {
+            index = n - 1;
+            name = name[..at];
+        }
+        return Active().Where(go => Named(go, name));
     }
 
     static GameObject Require(string name)
