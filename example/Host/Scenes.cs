@@ -150,9 +150,10 @@ public static class GameScenes
         Set(mail, "mailRowTemplate", mailRow);
         Nest(mail, "mailSubPopup", "mailSubTitleText", "mailSubContentText", "mailSubDateText", "mailSubCloseButton");
         Hide(mailRow, mail);
-        // Buttons the editor wired to open the setting and mail panels.
+        // Buttons the editor wired to open the setting and mail panels, and to close the mail panel.
         Make<Button>("settingButton", lobby.transform).onClick.AddListener(() => setting.gameObject.SetActive(true));
         Make<Button>("mailButton", lobby.transform).onClick.AddListener(() => mail.gameObject.SetActive(true));
+        Make<Button>("mailCloseButton", mail.transform).onClick.AddListener(() => mail.gameObject.SetActive(false));
 
         Make<StageSetting>("StageSetting", canvas);
         Make<In_App_Purchas>("In_App_Purchas");
