@@ -375,15 +375,17 @@ public static class GameScenes
             e.emoticonAudios = new AudioClip[4];
         });
 
+        // The level panels: the lose popups give way to the level-down art (no cards), the others to the level-up art and cards.
         Level_Up levelUp = Make<Level_Up>("Level_Up", main.transform);
         levelUp.isLelveUp = true;
-        Hide(levelUp.cardImage, levelUp);
+        Level_Up levelDown = Make<Level_Up>("Level_Down", main.transform);
+        Hide(levelUp.cardImage, levelUp, levelDown.cardImage, levelDown);
         foreach (string name in new[] { "winPopup", "losePopup", "drawPopup", "storyWinPopup", "nonWinPopup", "nonLosePopup", "nonDrawPopup", "RevengWinPopup", "RevengLosePopup", "disconnectionPopup" })
         {
             GameObject popup = (GameObject)Get(ui, name);
             Result_Popup result = Add<Result_Popup>(popup);
             result.key = string.Empty;
-            result.panel_Level_Up = levelUp.gameObject;
+            result.panel_Level_Up = (name.Contains("lose", StringComparison.OrdinalIgnoreCase) ? levelDown : levelUp).gameObject;
             if (name.StartsWith("Reveng"))
                 result.revengePopup = Make<Revenge_popup>("Revenge_popup", popup.transform);
             // Next stays on screen when the popup gives way to the level panel, for the press that goes on to the lobby.

@@ -133,7 +133,8 @@ public class BattleTests
         Assert.True(host.RunUntil(() => host.Find("nextButton") != null, 2f));
         host.Click("nextButton");
         host.RunFor(0.1f);
-        Assert.Equal("1", host.Find<Level_Up>("Level_Up").level_top.text);
+        Level_Up levelDown = host.Find<Level_Up>("Level_Down");
+        Assert.Equal(("1", "tx_leveldown", 0), (levelDown.level_top.text, levelDown.imageText.sprite.name, levelDown.cardListObject.transform.childCount));
     }
 
     [Theory]
