@@ -150,9 +150,10 @@ public static class GameScenes
         Set(mail, "mailRowTemplate", mailRow);
         Nest(mail, "mailSubPopup", "mailSubTitleText", "mailSubContentText", "mailSubDateText", "mailSubCloseButton");
         Hide(mailRow, mail);
-        // Buttons the editor wired to open the setting and mail panels.
+        // Buttons the editor wired to open the setting and mail panels, and to close the mail panel.
         Make<Button>("settingButton", lobby.transform).onClick.AddListener(() => setting.gameObject.SetActive(true));
         Make<Button>("mailButton", lobby.transform).onClick.AddListener(() => mail.gameObject.SetActive(true));
+        Make<Button>("mailCloseButton", mail.transform).onClick.AddListener(() => mail.gameObject.SetActive(false));
 
         Make<StageSetting>("StageSetting", canvas);
         Make<In_App_Purchas>("In_App_Purchas");
@@ -375,15 +376,17 @@ public static class GameScenes
             e.emoticonAudios = new AudioClip[4];
         });
 
+        // The level panels: the lose popups give way to the level-down art (no cards), the others to the level-up art and cards.
         Level_Up levelUp = Make<Level_Up>("Level_Up", main.transform);
         levelUp.isLelveUp = true;
-        Hide(levelUp.cardImage, levelUp);
+        Level_Up levelDown = Make<Level_Up>("Level_Down", main.transform);
+        Hide(levelUp.cardImage, levelUp, levelDown.cardImage, levelDown);
         foreach (string name in new[] { "winPopup", "losePopup", "drawPopup", "storyWinPopup", "nonWinPopup", "nonLosePopup", "nonDrawPopup", "RevengWinPopup", "RevengLosePopup", "disconnectionPopup" })
         {
             GameObject popup = (GameObject)Get(ui, name);
             Result_Popup result = Add<Result_Popup>(popup);
             result.key = string.Empty;
-            result.panel_Level_Up = levelUp.gameObject;
+            result.panel_Level_Up = (name.Contains("lose", StringComparison.OrdinalIgnoreCase) ? levelDown : levelUp).gameObject;
             if (name.StartsWith("Reveng"))
                 result.revengePopup = Make<Revenge_popup>("Revenge_popup", popup.transform);
             // Next stays on screen when the popup gives way to the level panel, for the press that goes on to the lobby.
@@ -399,6 +402,11 @@ public static class GameScenes
             Skill_Button skill = Make<Skill_Button>("SkillButton" + i, main.transform);
             skill.gameObject.AddComponent<Image>();
             skill.gameObject.AddComponent<Button>();
+            // Side by side at the foot of the screen, each with its cover drawn over it (a later sibling), which
+            // takes the press while it is shown.
+            skill.transform.localPosition = new Vector3(-300f + 300f * i, -800f, 0f);
+            skill.skillCooldownTimeImage.transform.SetParent(main.transform, false);
+            skill.skillCooldownTimeImage.transform.localPosition = skill.transform.localPosition;
             return skill.gameObject;
         }).ToArray();
 
