@@ -7,7 +7,6 @@ using UnityEngine;
 [Serializable]
 public class RewardData
 {
-    public int resultCode;
     public string itemType;
     public string resultData;
 }

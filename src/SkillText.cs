@@ -1,11 +1,9 @@
 using System;
 
 /// <summary>
-/// One skill's localised name and description.
+/// One skill's localised texts; the game reads none of them.
 /// </summary>
 [Serializable]
 public class SkillText
 {
-    public string name;
-    public string description;
 }

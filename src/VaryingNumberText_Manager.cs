@@ -22,7 +22,6 @@ public class VaryingNumberText_Manager : MonoBehaviour
     static VaryingNumberText_Manager instance = null;
 
     [SerializeField] Text varyingNumberText;
-    [SerializeField] Animator varyingNumberAnimator;
 
     Vector3 defaultLocalPosition;
 
@@ -30,17 +29,6 @@ public class VaryingNumberText_Manager : MonoBehaviour
     {
         instance = this;
         defaultLocalPosition = varyingNumberText.transform.localPosition;
-    }
-
-    /// <summary>
-    /// 숫자를 띄운다. Positive values get a "+" sign.
-    /// </summary>
-    public void ShowNumber(int number)
-    {
-        varyingNumberText.text = number > 0 ? "+" + number : number.ToString();
-        VaryingNumberDefaultTrans();
-        VaryingNumberActive(true);
-        varyingNumberAnimator.Play("Varying", 0, 0f);
     }
 
     /// <summary>

@@ -1,10 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// One key/value pair of a web request.
+/// One key/value pair of a web request; the game only makes an empty list of them.
 /// </summary>
 public class WebParameter
 {
-    public string key;
-    public string value;
 }

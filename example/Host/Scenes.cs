@@ -312,10 +312,9 @@ public static class GameScenes
         States((Animator)Get(toast, "toastAnimator"), ScriptableObject.CreateInstance<ToastAnimBehaviour>(), ("Toast", 2f));
         Hide(Get(toast, "toastObject"));
 
-        VaryingNumberText_Manager varying = Make<VaryingNumberText_Manager>("VaryingNumberText", canvas);
-        Nest(varying, "varyingNumberText", "varyingNumberAnimator");
-        States((Animator)Get(varying, "varyingNumberAnimator"), ScriptableObject.CreateInstance<VaryingNumber>(), ("Varying", 1f));
-        Hide(Get(varying, "varyingNumberText"));
+        Text varying = (Text)Get(Make<VaryingNumberText_Manager>("VaryingNumberText", canvas), "varyingNumberText");
+        States(varying.gameObject.AddComponent<Animator>(), ScriptableObject.CreateInstance<VaryingNumber>(), ("Varying", 1f));
+        Hide(varying);
     }
 
     // A note field: a moving line heap (Rigidbody2D) with four lanes, and the EndLine trigger below it.

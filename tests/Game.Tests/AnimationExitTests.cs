@@ -59,11 +59,12 @@ public class AnimationExitTests
     public void VaryingNumberIsPutBackAndHidden()
     {
         using GameHost host = new GameHost();
+        host.PointAtServer();
         host.Load("01_Lobby");
-        VaryingNumberText_Manager.Instance.ShowNumber(30);
-        Transform text = host.Find<Text>("varyingNumberText").transform;
+        Transform text = GameHost.F<Text>(VaryingNumberText_Manager.Instance, "varyingNumberText").transform;
         Vector3 start = text.localPosition;
-        Assert.Equal("+30", text.GetComponent<Text>().text);
+        text.gameObject.SetActive(true);
+        text.GetComponent<Animator>().Play("Varying", 0, 0f);
         text.localPosition = start + Vector3.up * 50f; // where the "Varying" clip carries it
         host.RunFor(1.1f);
         Assert.Null(host.Find("varyingNumberText"));

@@ -49,7 +49,9 @@ public class LobbyStorySettingTests
         Assert.Equal(Ui("story_start_check") + "\n", Text(host, "popupPanel/popupText"));
         Assert.Equal("2", Text(host, "popupPanel/subText"));
         host.Click("popupPanel/oneBtn");
+        Assert.True(host.RunUntil(() => Text(host, "popupPanel/popupText") == Ui("match_find_ai"), 5f), "no story matching popup");
         Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "03_StoryScene", 15f), "story match not started");
+        Assert.Equal("A", GameData.matchData.aiFlag);
         Assert.Equal(9, Stored(host).Maps);
         Assert.Equal(9, UserData.userInfo.MapCount);
         Assert.True(Sent(host, "/account/checkSession"));
@@ -83,9 +85,12 @@ public class LobbyStorySettingTests
     [Fact]
     public void LevelUpUnlocksTheNewLevelsStageAndSavesAttainLevel()
     {
-        using GameHost host = Lobby(u => PlayerPrefs.SetInt("AttainLevel", 1));
-        Button stage = host.Find<Button>("StoryStage1/storyButton");
-        Assert.True(host.RunUntil(() => !stage.enabled, 2f), "stage not locked for its unlock");
+        // Not Lobby(): the unlock runs from the lobby's start, before its matching link need be up.
+        using GameHost host = new GameHost();
+        PlayerPrefs.SetInt("AttainLevel", 1);
+        host.DeveloperLogin(Id);
+        Button stage = null;
+        Assert.True(host.RunUntil(() => (stage = host.Find<Button>("StoryStage1/storyButton")) != null && !stage.enabled, 15f), "stage not locked for its unlock");
         Assert.True(host.RunUntil(() => stage.enabled, 2f), "stage not unlocked");
         Assert.True(host.Find<Animator>("StoryStage1/unLockAnim").GetCurrentAnimatorStateInfo(0).IsName("StageButton"));
         Assert.True(host.RunUntil(() => PlayerPrefs.GetInt("AttainLevel") == 2, 2f), "AttainLevel not saved");

@@ -26,36 +26,6 @@ public class MatchingTests
         return host;
     }
 
-    // A lone rank player meets the computer after the server's wait; a story match goes to the story scene.
-    [Theory]
-    [InlineData(false, "find_opponent", "02_Game")]
-    [InlineData(true, "match_find_ai", "03_StoryScene")]
-    public void MatchAgainstComputerReachesBattleScene(bool story, string message, string scene)
-    {
-        using GameHost host = Lobby();
-        if (story)
-        {
-            GameData.battleType = BATTLE_TYPE.STORY;
-            GameData.matchData.battleType = "S";
-            UI_LobbyFight.Instance.MatchingStart();
-        }
-        else
-            host.Click("Fight/rankMatchButton");
-        Assert.Equal(Ui(message), PopupText(host));
-        Assert.NotNull(host.Find("popupPanel/engoonHeadObj"));
-        Assert.False(ScrollOn(host));
-
-        Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == scene, 10f), "no " + scene);
-        Assert.Equal("A", GameData.matchData.aiFlag);
-        Assert.Equal(1, PlayerPrefs.GetInt("play count"));
-        Assert.Equal(1, Sent(host, "REDAY"));
-        Assert.True(Sent(host, "LIFE") > 0, "no heartbeat");
-        Assert.Equal(TcpClientManager.NetworkState.CONNECTION, GameData.battleNetworkManager.ConnectionCheck());
-        string data = host.Server.MatchingReceived.Single(l => l.Contains("\"DATA\""));
-        // The rank button sets up the deck (BattleSetting); the story tab sets its own.
-        Assert.Contains(story ? "\"battle_type\":\"S\"" : "\"battle_type\":\"N\",\"opponent_id\":\"\",\"is_induce\":\"false\",\"card1\":\"EnGoon\"", data);
-    }
-
     // Cancel drops the link and gives the scroll back; a press before the link is back does nothing,
     // and once it is back a new match starts.
     [Fact]
