@@ -8,7 +8,7 @@ public class CardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, I
 
     /// <summary>
     /// Only one card can be dragged at a time. A second drag that starts while one is in progress
-    /// is ignored, and tr stays unset.
+    /// is ignored, and tr stays unset (it is cleared when a drag ends).
     /// </summary>
     public void OnBeginDrag(PointerEventData eventData)
     {
@@ -23,13 +23,14 @@ public class CardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, I
     {
         Vector3 pos = Camera.main.ScreenToWorldPoint(eventData.position);
         Vector3 dragPos = new Vector3(pos.x, pos.y, 1);
-        // tr is set only when the drag actually began, so an ignored drag does not move the card.
+        // tr is set only while this card's own drag is in progress, so an ignored drag does not move the card.
         if (tr != null)
             tr.position = dragPos;
     }
 
     public void OnEndDrag(PointerEventData eventData)
     {
+        tr = null;
         // pointerEnter is whatever was under the pointer on release. Only an object tagged Card or
         // Slot counts as a drop target.
         GameObject eventObj = eventData.pointerEnter;

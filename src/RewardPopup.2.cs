@@ -110,14 +110,13 @@ public class RewardPopup : MonoBehaviour {
             int _cardCount = rewardCards.cardList[i].getCardCount;
             int _currentCount = rewardCards.cardList[i].currentCardCount;
 
-            // Find returns null when no local character has this ID, and reading
-            // _card.CharacterLevel would then throw.
+            // Find returns null when no local character has this ID; such a card is shown at level 0.
             Character _card = CharacterInfoData.characterInfoDataList.Find(delegate (Character card)
             {
                 return card.CharacterID.Equals(cardName);
             });
 
-            cards[i].SettingCardData(cardName, _card.CharacterLevel, _cardCount);
+            cards[i].SettingCardData(cardName, _card == null ? 0 : _card.CharacterLevel, _cardCount);
            
 
             CharacterSelectManager.Instance.SetCard(cardName, _currentCount);

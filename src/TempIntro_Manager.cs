@@ -223,12 +223,11 @@ public class TempIntro_Manager : MonoBehaviour
         webIP = webIpInput.text;
         webPort = webPortInput.text;
 
-        // Convert.ToInt32 throws on text that is not a number. It runs before the empty-field
-        // checks, so bad stage or map input ends the handler before any notice is shown.
-        stageLvel = System.Convert.ToInt32(stageLevelInput.text);
-        mapId = System.Convert.ToInt32(mapIdInput.text);
+        // Empty or non-numeric stage or map text is read as 0, the value a match resets them to.
+        int.TryParse(stageLevelInput.text, out stageLvel);
+        int.TryParse(mapIdInput.text, out mapId);
 
-        // Each required field is checked in order and only the first empty one is reported.
+        // Each required field is checked in order and only the first empty one (or non-numeric port) is reported.
         if (userId.Length == 0)
         {
             noticeText.text = "ID 입력 안 됨!" ;
@@ -247,7 +246,7 @@ public class TempIntro_Manager : MonoBehaviour
             return;
         }
 
-        if (battlePort.Length == 0)
+        if (battlePort.Length == 0 || !int.TryParse(battlePort, out _))
         {
             noticeText.text = "Battle서버 Port 입력 안 됨!";
             return;
@@ -259,7 +258,7 @@ public class TempIntro_Manager : MonoBehaviour
             return;
         }
 
-        if (matchingPort.Length == 0)
+        if (matchingPort.Length == 0 || !int.TryParse(matchingPort, out _))
         {
             noticeText.text = "Matching서버 Port 입력 안 됨!";
             return;
@@ -290,8 +289,7 @@ public class TempIntro_Manager : MonoBehaviour
             UserData.userInfo.MagnetPoint = 0;
 
             MatchingManager.BATTLE_SERVER_IP = battleIP;
-            // int.Parse throws if the port text is not numeric. The prefs are already saved by
-            // then, so a bad port is persisted.
+            // Both ports were checked to be numeric above, so int.Parse does not throw here.
             MatchingManager.BATTLE_SERVER_PORT = int.Parse(battlePort);
 
             MatchingManager.MATCHING_SERVER_IP = matchingIP;
@@ -304,6 +302,7 @@ public class TempIntro_Manager : MonoBehaviour
             NoteDownLoad.stage_level = stageLvel;
             NoteDownLoad.map_id = mapId;
 
+            startButton.interactable = false;
             GetUserData(userId);
 
             noticeText.text = "서버로부터 정보를 받는 중!";
@@ -339,6 +338,8 @@ public class TempIntro_Manager : MonoBehaviour
     /// </summary>
     private void SetUserData(string wwwStr)
     {
+        // Start stays off until the answer so only one login is sent; a failed request gives it back.
+        startButton.interactable = wwwStr == null;
         SerializeUserLoginData serializeUserData = JsonUtility.FromJson<SerializeUserLoginData>(wwwStr);
 
         // User info is optional. When it is null the values set in StartButtonEvent stay.

@@ -159,6 +159,16 @@ public class LobbyStorySettingTests
         Assert.True(host.RunUntil(() => Text(host, "RewardCard0/cardCountText") == "x1", 5f), "card not shown");
         Assert.Equal(3, Stored(host).Cards["MagX"]);
         Assert.Contains(HostUi.Active(), g => HostUi.PathOf(g).EndsWith("Card(Clone)/cardCountText") && g.GetComponent<Text>().text == "x3");
+
+        // A card with no local character is still shown and kept.
+        lock (host.Server.Store.Sync)
+            host.Server.Store.Coupons.Add("CARD2", new Coupon { ItemType = "card", Amount = 2, CardName = "Nobody" });
+        host.Click("settingButton");
+        host.Click("couponButton");
+        host.Type("couponInput", "CARD2");
+        host.Click("okButton");
+        Assert.True(host.RunUntil(() => Text(host, "RewardCard0/cardCountText") == "x2", 5f), "unknown card not shown");
+        Assert.Contains(UserData.userDataList, c => c.CharacterName == "Nobody" && c.CardCount == 2);
     }
 
     // The lobby asks after the third match; yes leads to the store page, and the popup shown again starts over.

@@ -158,6 +158,8 @@ public class StartUpTests : IDisposable
         for (int i = 0; i < typed.Length; i++)
             host.Type(FieldNames[i], typed[i]);
         host.Click("startButton");
+        // A second press before the answer sends no second login.
+        host.Click("startButton");
         Assert.Equal("서버로부터 정보를 받는 중!", Text("noticeText"));
         Assert.Equal("Tester", PlayerPrefs.GetString("Name"));
         Assert.Equal(2, PlayerPrefs.GetInt("MapId"));
@@ -168,6 +170,7 @@ public class StartUpTests : IDisposable
         Assert.Equal(new[] { "/account/getData", "/data/mapData" }, host.Server.WebRequests.Select(r => r.Path));
         Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "NoteMap", "1", "2.txt")), NoteDownLoad.mapText);
         Assert.Equal(host.Server.Store.GetUser("u-1001").Coins, UserData.userInfo.CoinCount);
+        Assert.Equal(host.Server.Store.GetUser("u-1001").Cards.Keys.OrderBy(k => k), UserData.userDataList.Select(c => c.CharacterName).OrderBy(k => k));
     }
 
     static readonly string[] FieldNames = { "idInput", "nameInput", "battleIpInput", "battlePortInput", "matchingIpInput",
@@ -197,8 +200,27 @@ public class StartUpTests : IDisposable
         host.Click("startButton");
         Assert.Equal("사용할 수 없는 닉네임", Text("noticeText"));
         Assert.Equal("u-1001", PlayerPrefs.GetString("ID"));
+
+        // A non-numeric port is refused like an empty one and nothing is saved.
+        host.Type("nameInput", "Tester");
+        host.Type("battlePortInput", "60x0");
+        host.Click("startButton");
+        Assert.Equal("Battle서버 Port 입력 안 됨!", Text("noticeText"));
+        Assert.Equal(("u-1001", ""), (PlayerPrefs.GetString("ID"), PlayerPrefs.GetString("BattlePort")));
         host.RunFor(0.2f);
         Assert.Empty(host.Server.WebRequests);
+
+        // An empty stage field is read as 0 and the login goes on.
+        PlayerPrefs.SetInt("Tutorial", 1);
+        host.Type("idInput", "u-1001");
+        host.Type("stageLevelInput", "");
+        host.Type("battlePortInput", host.Server.BattlePort.ToString());
+        host.Type("matchingIpInput", "127.0.0.1");
+        host.Type("matchingPortInput", host.Server.MatchingPort.ToString());
+        host.Type("webPortInput", host.Server.WebPort.ToString());
+        host.Click("startButton");
+        Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "01_Lobby", 10f), "empty stage stopped the login");
+        Assert.Equal(0, NoteDownLoad.stage_level);
     }
 
     // Card ids with skill types, sprites, table sizes and font: what the start-up loaded.
