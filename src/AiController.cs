@@ -25,6 +25,7 @@ public class AiController : MonoBehaviour
     void Start()
     {
         noteManager = GetComponent<Note_Manager>();
+        SetDifficulty();
 
         StartCoroutine(StartCognize());
         StartCoroutine(EndCognize());
@@ -115,9 +116,8 @@ public class AiController : MonoBehaviour
     {
         while (true)
         {
-            // This local hides the field, so the fingers counted here are not the ones
-            // DiscoveryDangerNote adds to.
-            int curFingerNumber = maxFingerNumber;
+            // The free fingers of this pass; DiscoveryDangerNote gives back the ones it releases.
+            curFingerNumber = maxFingerNumber;
 
             for (int i = 0; i < cognizeNotes.Count; i++)
             {
@@ -159,12 +159,11 @@ public class AiController : MonoBehaviour
                         (note as Note_Long).BeginTouch(0);
                         curFingerNumber--;
                     }
-                    else if (note is Note_Twin)
+                    else if (note is Note_Twin && curFingerNumber >= 2)
                     {
                         (note as Note_Twin).BeginTouch(0);
                         (note as Note_Twin).BeginTouch(1);
-                        // A twin note takes two fingers, so the count can reach -1 when only one
-                        // was free.
+                        // A twin note takes two fingers, so it waits while only one is free.
                         curFingerNumber -= 2;
                     }
                 }

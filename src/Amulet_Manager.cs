@@ -57,8 +57,8 @@ public class Amulet_Manager : Skill, EffectManager
 
     public override void StartSkillEvent(int idx, float skillContinuosTime)
     {
-        // With all 20 slots active there is no free slot to pick, so the call does nothing.
-        if (activeAmuletObjectList.Count == 20) { return; }
+        // With all 20 slots taken or picked there is no free slot to pick, so the call does nothing.
+        if (Array.IndexOf(amuletCheck, false) < 0) { return; }
 
         if (!isPlayerView)
         {
@@ -211,7 +211,7 @@ public class Amulet_Manager : Skill, EffectManager
 
     /// <summary>
     /// Every 1.75 s clears the next listed slot that is still active. Slots that have already gone
-    /// are skipped by TryGetValue.
+    /// are skipped by TryGetValue, and taken off the list after each pass.
     /// </summary>
     IEnumerator AIwork()
     {
@@ -228,6 +228,7 @@ public class Amulet_Manager : Skill, EffectManager
                         StartCoroutine(amulet.Reset());
                     }
                 }
+                amuletIndex.RemoveAll(number => !activeAmuletObjectList.ContainsKey(number));
             }
             yield return null;
         }

@@ -281,8 +281,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
 		// after START.
 		for (int i = 3; i >= 0; i--)
 		{
-			// At zero the count sound fires here and again below, so it plays twice on the start
-			// frame.
+			// The count sound plays once for each number and once for the start text.
 			if(i == 0)
 			{
 				SoundManager.Instance.EffectSound(countSound);
@@ -293,9 +292,9 @@ public class GameScenes_UI_Manager : MonoBehaviour
             else
             {
 				countText.text = i.ToString();
+				SoundManager.Instance.EffectSound(countSound);
 			}
 			countTextAni.Play ("Count",0,0f);
-			SoundManager.Instance.EffectSound(countSound);
 
 			yield return new WaitForSeconds(1f);
 		}      
@@ -518,8 +517,8 @@ public class GameScenes_UI_Manager : MonoBehaviour
 	IEnumerator WaiteWinner(NetEndData result, string waiteText)
 	{
         // The countdown is stopped so that a result arriving mid-countdown cannot start play
-        // afterwards. gameStart is set only by a START message, so it is null if none has arrived.
-        StopCoroutine(gameStart);
+        // afterwards. gameStart is set only by a START message, so there is none to stop before one.
+        if (gameStart != null) StopCoroutine(gameStart);
 
         count.SetActive(true);
 		countBackground.SetActive(true);

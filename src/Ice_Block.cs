@@ -18,6 +18,11 @@ public class Ice_Block : MonoBehaviour,Note_Event
     public Note_TouchPoint note_TouchPoint;
 
     IEnumerator reset;
+    /// <summary>
+    /// The running ActiveTime of this use, which the manager starts; stopped when the block goes back
+    /// to the pool so it cannot clear the block's next use.
+    /// </summary>
+    [HideInInspector] public IEnumerator activeTimer;
 
     /// <summary>
     /// The network message carries the manager index and this block's cell so the other side can
@@ -87,6 +92,7 @@ public class Ice_Block : MonoBehaviour,Note_Event
 
         // Cleared before handing back to the manager so the next use can start a new fade.
         reset = null;
+        ice_Block_Manager.StopCoroutine(activeTimer);
 
 
         ice_Block_Manager.ResetObject(gameObject, activeIndex);

@@ -54,14 +54,15 @@ public class Ice_Block_Manager : Skill,EffectManager
     }
     public override void StartSkillEvent(int idx, float skillContinuosTime)
     {
-        // All 20 cells are taken, so no free cell could be found.
-        if (activeBlockList.Count == 20)
-            return;
-
         // Each cell number is 0 to 19 and goes in its own two decimal digits: for cells 3, 7 and
         // 12 the command is 3 + 700 + 120000 = 120703. With skillCnt above 20 free cells would run
         // out.
         int skillCnt = GameData.characterInfoData_Player[idx].SkillCnt;
+
+        // Fewer cells free (not taken or picked) than blocks to place, so not every free cell
+        // could be found.
+        if (System.Array.FindAll(iceBlockCheck, taken => !taken).Length < skillCnt)
+            return;
 
         if (!isPlayerView)
         {
@@ -128,10 +129,12 @@ public class Ice_Block_Manager : Skill,EffectManager
     /// </summary>
     public override void ProgressEvent(int _commandData)
     {
-        if (!isPlayerView)
+        Ice_Block iceBlock;
+        // A block that already timed out here is gone from the list.
+        if (!isPlayerView && activeBlockList.TryGetValue(_commandData, out iceBlock))
         {
             Debug.Log(_commandData);
-            activeBlockList[_commandData].IceBlockReset();
+            iceBlock.IceBlockReset();
         }
     }
     public void Clear(int _commandData)
@@ -179,7 +182,7 @@ public class Ice_Block_Manager : Skill,EffectManager
 
         Ice_Block ice_Block = iceBlockObject.GetComponent<Ice_Block>();
         ice_Block.SetPosInfo(number);
-        StartCoroutine(ice_Block.ActiveTime(skillContinuosTime));
+        StartCoroutine(ice_Block.activeTimer = ice_Block.ActiveTime(skillContinuosTime));
         // Add throws if the cell already has a live block.
         activeBlockList.Add(number, ice_Block);
         iceBlockIndex.Add(number);
@@ -241,7 +244,7 @@ public class Ice_Block_Manager : Skill,EffectManager
 
     /// <summary>
     /// Waits 1 s once blocks exist, then clears random listed cells 0.175 to 0.375 s apart. Cells
-    /// no longer active are skipped by TryGetValue.
+    /// no longer active are skipped by TryGetValue, and taken off the list after each pass.
     /// </summary>
     IEnumerator AIwork()
     {
@@ -259,6 +262,7 @@ public class Ice_Block_Manager : Skill,EffectManager
                         iceBlock.IceBlockReset();
                     }
                 }
+                iceBlockIndex.RemoveAll(number => !activeBlockList.ContainsKey(number));
             }
             yield return null;
         }

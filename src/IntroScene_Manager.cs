@@ -414,9 +414,8 @@ public class IntroScene_Manager : MonoBehaviour
 
 	private void LoadLanguageData()
 	{
-		// Reads the key "Language", with a capital L, while LoadGameData writes "language".
-		// PlayerPrefs keys are case-sensitive.
-		string language = PlayerPrefs.GetString("Language");
+		// The key LoadGameData writes the chosen language under.
+		string language = PlayerPrefs.GetString("language");
 
 		if(language.Equals(string.Empty))
 		{
@@ -503,6 +502,7 @@ public class IntroScene_Manager : MonoBehaviour
 		if(server_bundle_info.bundleList == null)
 		{
 			Debug.Log("리스트 비어있음!");
+			yield break;
 		}
 		Debug.Log("local version: " + local_bundle_info.version + ", server version: " + server_bundle_info.version);
 

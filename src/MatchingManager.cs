@@ -49,7 +49,8 @@ public class MatchingManager : MonoBehaviour
     //1.매칭 시작(호출)
     public void MatchingStart()
     {
-        if (matchingState != MatchingState.START)
+        // Only from the idle connected state, so a running sequence keeps its handle.
+        if (matchingState == MatchingState.CONNECT)
         {
             matchingSequence = MatchingSequence();
             StartCoroutine(matchingSequence);
@@ -295,8 +296,8 @@ public class MatchingManager : MonoBehaviour
             // 인터넷 연결 체크
             if (Application.internetReachability == NetworkReachability.NotReachable)
             {
-                DisConnect();
-                // Skipped when the opponent already dropped, so only that popup stays up.
+                // Skipped when the opponent already dropped, so only that popup stays up; checked
+                // before DisConnect, which resets the state.
                 if (matchingState != MatchingState.OTHERDISCONNECT)
                 {
                     // Shown here too, for a drop while idle, when no matching popup is open.
@@ -305,6 +306,7 @@ public class MatchingManager : MonoBehaviour
                     Local_UGUI_Text.language_ui_text["popup_cancel"],
                     () => { DisConnect(); });
                 }
+                DisConnect();
                 break;
             }
             // 매칭 서버 체크

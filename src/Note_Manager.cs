@@ -177,7 +177,7 @@ public class Note_Manager : MonoBehaviour
         }
 
         // 노트 리플레이스 생성, nowRowCnt 화면에 흐른 row 수 값 표시용으로도 쓰는데, 이동의 기준으로도 사용됨.
-        if (Mathf.Abs(lineHeapTransform.position.y - addY) > (nowRowCnt * noteSpace) - addY)
+        if (Mathf.Abs(lineHeapTransform.position.y - addY) > (nowRowCnt * noteSpace))
         {
             nowRowCnt++;
 
@@ -187,13 +187,13 @@ public class Note_Manager : MonoBehaviour
                 gameScenes_UI_Manager.SetRowCntCircle(nowRowCnt, allRowCnt);
             }
 
-            // When the scrolled rows reach the current batch limit, the next batch of rows is
-            // placed and the limit moves up by addNoteRow.
+            // When the scrolled rows reach the current batch limit, the limit moves up by
+            // addNoteRow and the next batch of rows, up to the new limit, is placed.
             if (nowRowCnt >= createNoteRow)
             {
                 // 노트 리플레이스 생성 후 다시 만들어야 하는 노트 행수 증가
-                NoteReplacementSet();
                 createNoteRow += addNoteRow;
+                NoteReplacementSet();
             }
         }
     }
@@ -581,7 +581,7 @@ public class Note_Manager : MonoBehaviour
         {
             System.Type type = System.Type.GetType(tempSkillName.ToString());
             skill = gameObject.AddComponent(type) as Skill;
-            skill.note_manager = this;
+            if (skill != null) skill.note_manager = this;
             skillEvents.Add(skillName, skill);
         }
 

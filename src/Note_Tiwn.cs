@@ -41,11 +41,12 @@ public class Note_Tiwn : Note, Note_Event
             if (note_state == NOTE_STATE.NORMAL)
             {
                 note_state = NOTE_STATE.CLEAR;
-                // Only the local player's side reports the clear, so the opponent's mirrored copy
-                // never echoes it back.
+                // Only the local player's side reports the clear and shows it, so the opponent's
+                // mirrored copy never echoes it back.
                 if (isPlayerView)
                 {
                     GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)).ToString());
+                    NoteClear();
                 }
             }
         }

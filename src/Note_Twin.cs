@@ -32,12 +32,15 @@ public class Note_Twin : Note, Note_Event
     IEnumerator rightTouch;
 
     /// <summary>
-    /// Same clear rule as the other twin note, but here the local clear visuals also run, and only
-    /// on the player's own view.
+    /// Marks one end as held; the note clears the moment both ends are held, and the player's own
+    /// view also sends the clear and shows it.
     /// </summary>
     public void BeginTouch(int _idx)
     {
         isTouchs[_idx] = true;
+        // A press again within the grace period keeps the end held: its pending release is dropped.
+        IEnumerator release = _idx == 0 ? leftTouch : rightTouch;
+        if (release != null) { StopCoroutine(release); }
 
         if (isTouchs[0] && isTouchs[1])
         {

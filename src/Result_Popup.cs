@@ -157,8 +157,9 @@ public class Result_Popup : MonoBehaviour
             }
         }
 
-        // Auto-advance after 5 seconds unless the button is pressed first.
-        IEnumerator change = ChangeScene();
+        // Auto-advance after 5 seconds unless the button is pressed first; a level change is shown
+        // first, as a press does.
+        IEnumerator change = ChangeScene(endData.level != 0);
         StartCoroutine(change);
 
         GameData.characterInfoData_Enemy[0] = null;
@@ -262,9 +263,10 @@ public class Result_Popup : MonoBehaviour
 
     }
     /// <summary>
-    /// Shows the next button after 1 second, then changes scene 4 seconds later.
+    /// Shows the next button after 1 second, then changes scene 4 seconds later; with pressNext it
+    /// presses the next button instead, which saves and shows a level change first.
     /// </summary>
-    private IEnumerator ChangeScene()
+    private IEnumerator ChangeScene(bool pressNext = false)
     {
         SoundManager.Instance.BackGroundAudioStop();
         GameData.UserInfo_Enemy = null;
@@ -272,6 +274,11 @@ public class Result_Popup : MonoBehaviour
         nextButton.gameObject.SetActive(true);
         
         yield return new WaitForSeconds(4f);
+        if (pressNext)
+        {
+            nextButton.onClick.Invoke();
+            yield break;
+        }
         NoteDownLoad.stage_level = 0;
         NoteDownLoad.map_id = 0;
         if (GameData.battleType == BATTLE_TYPE.STORY)

@@ -21,12 +21,13 @@ public class Revenge_popup : MonoBehaviour
     public void Setting(int beforeRevengePoint, int addRevengePoint)
     {
         // A zero gain clears the bar: slots from the old count up are blanked now, lower ones by
-        // Remove.
+        // Remove. Large slots are every third one: 2, 5, 8 and 11.
         if(addRevengePoint == 0)
         {
+            revengeCntText.text = "0/12";
             for (int i = beforeRevengePoint; i < pointImageList.Length; i++)
             {
-                if (i != 0 && i % 3 == 0)
+                if ((i + 1) % 3 == 0)
                 {
                     pointImageList[i].sprite = blankLarge_pt;
                 }
@@ -34,9 +35,8 @@ public class Revenge_popup : MonoBehaviour
                 {
                     pointImageList[i].sprite = blankSmall_pt;
                 }
-                // Inside the loop, so Remove starts once for each cleared slot.
-                StartCoroutine(Remove(beforeRevengePoint));
             }
+            StartCoroutine(Remove(beforeRevengePoint));
 
             return;
         }
@@ -47,7 +47,7 @@ public class Revenge_popup : MonoBehaviour
         revengeCntText.text = builder.ToString();
         for (int i = changeCount; i < pointImageList.Length; i++)
         {
-            if (i != 0 && i % 3 == 0)
+            if ((i + 1) % 3 == 0)
             {
                 pointImageList[i].sprite = blankLarge_pt;
             }
@@ -101,7 +101,7 @@ public class Revenge_popup : MonoBehaviour
 
         for (int i = index - 1; i >= 0; i--)
         {
-            if (i != 0 && i % 3 == 0)
+            if ((i + 1) % 3 == 0)
             {
                 pointImageList[i].sprite = blankLarge_pt;
                 

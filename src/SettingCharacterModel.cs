@@ -80,9 +80,7 @@ public class SettingCharacterModel : MonoBehaviour
                 GameObject characterView = (GameObject)Instantiate(Resources.Load<GameObject>(prefebsPath));
                 characterView.transform.SetParent(characterViewPos1);
                 characterView.transform.localPosition = new Vector3(0, 0, 0);
-                // All four components are zero, which is not a unit quaternion, so this is not the
-                // same as Quaternion.identity.
-                characterView.transform.rotation = new Quaternion(0, 0, 0, 0);
+                characterView.transform.rotation = Quaternion.identity;
                 // This name must match the one built in FindCharacterObject, or the next call will
                 // not find the object and will spawn it again.
                 characterView.name = "CharacterView_" + characterName;
@@ -114,7 +112,7 @@ public class SettingCharacterModel : MonoBehaviour
                 GameObject characterView = (GameObject)Instantiate(Resources.Load<GameObject>(prefebsPath));
                 characterView.transform.SetParent(characterViewPos2);
                 characterView.transform.localPosition = new Vector3(0, 0, 0);
-                characterView.transform.rotation = new Quaternion(0, 0, 0, 0);
+                characterView.transform.rotation = Quaternion.identity;
                 characterView.name = "CharacterView_" + characterName;
                 characterViewObjectList2.Add(characterView);
             }
@@ -144,7 +142,7 @@ public class SettingCharacterModel : MonoBehaviour
                 GameObject characterView = (GameObject)Instantiate(Resources.Load<GameObject>(prefebsPath));
                 characterView.transform.SetParent(characterViewPos3);
                 characterView.transform.localPosition = new Vector3(0, 0, 0);
-                characterView.transform.rotation = new Quaternion(0, 0, 0, 0);
+                characterView.transform.rotation = Quaternion.identity;
                 characterView.name = "CharacterView_" + characterName;
                 characterViewObjectList3.Add(characterView);
             }

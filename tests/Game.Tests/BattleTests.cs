@@ -68,7 +68,9 @@ public class BattleTests
         Assert.Equal(Local_UGUI_Text.language_ui_text["stage1"] + "1", ui.stageNameText.text);
         Assert.Equal(("RookieBot", "50"), (ui.opponentNameText.text, ui.opponentMagPointText.text));
 
-        // Rows past the first batch are placed later, above the top of the screen (9.6).
+        // Rows past the first batch are placed once the scrolled rows reach its limit, above the top of the screen (9.6).
+        Assert.True(host.RunUntil(() => field.createNoteRow == 20, 5f));
+        Assert.Contains(field.activeNoteEventList, n => n is Note_Twin);
         Note_Twin twin = Note(host, field, "Note_Twin", 21f).GetComponent<Note_Twin>();
         Assert.True(twin.transform.position.y > 9.6f);
         Assert.Equal(4.05f, twin.right_Note_TouchPoint.transform.position.x, 2);
@@ -88,7 +90,13 @@ public class BattleTests
         Touch(host, right, 100f);
         Assert.Equal(NOTE_STATE.CLEAR, right.note_state);
         Assert.True(host.RunUntil(() => twin.transform.position.y < -2f, 5f));
-        Input.InjectTouch(1, TouchPhase.Began, Screen(twin.right_Note_TouchPoint));
+        // One end let go and pressed again at once stays held after the release's grace time (0.2 s).
+        foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended, TouchPhase.Began })
+        {
+            Input.InjectTouch(1, phase, Screen(twin.right_Note_TouchPoint));
+            host.RunFor(0.1f);
+        }
+        host.RunFor(0.2f);
         Touch(host, twin.left_Note_TouchPoint);
         Assert.Equal(NOTE_STATE.CLEAR, twin.note_state);
         Note_Long hold = Note(host, field, "Note_Long").GetComponent<Note_Long>();
@@ -146,9 +154,10 @@ public class BattleTests
         Assert.True(host.RunUntil(() => host.Find("losePopup") != null, 5f));
         Assert.True(Sent(host, "\"protocol_id\":8,"));
         Assert.Equal(("-10", 90), (host.Find<Result_Popup>("losePopup").magnetPointText.text, UserData.userInfo.MagnetPoint));
-        Assert.True(host.RunUntil(() => host.Find("nextButton") != null, 2f));
-        host.Click("nextButton");
+        // Left alone, the popup goes on after 5 s as next does: the level is saved and the level panel shown.
+        Assert.True(host.RunUntil(() => host.Find("Level_Down") != null, 5.5f));
         host.RunFor(0.1f);
+        Assert.Equal(1, UserData.userInfo.UserLevel);
         Level_Up levelDown = host.Find<Level_Up>("Level_Down");
         Assert.Equal(("1", "tx_leveldown", 0), (levelDown.level_top.text, levelDown.imageText.sprite.name, levelDown.cardListObject.transform.childCount));
     }
@@ -186,6 +195,9 @@ public class BattleTests
         host.RunFor(4.5f);
         Assert.Null(host.Find("disconnectionOpponentPopup"));
         Assert.True(host.RunUntil(() => host.Find("disconnectionOpponentPopup") != null, 1f));
+        // The opponent leaving before any START still ends in the win popup after the reason.
+        host.Find<GameScenes_UI_Manager>("Main Camera").On_message(Message(6, new { game_result = 3 }));
+        Assert.True(host.RunUntil(() => host.Find("winPopup") != null, 3.5f));
         host.Click("disconnectionOpponentPopupButton");
         Assert.True(host.RunUntil(() => SceneManager.ActiveSceneName == "01_Lobby", 5f));
     }
@@ -250,6 +262,23 @@ public class BattleTests
         Assert.Equal((0, 20, 1000), (UserData.userInfo.MagnetPoint, UserData.userInfo.MapCount, UserData.userDataList.Single(c => c.CharacterName == "EnGoon").CardCount));
         Assert.Equal((revenge + 3) + "/12", RevengeBar(ui).revengeCntText.text);
         Assert.Equal(revenge + 6, UserData.userInfo.RevengePoint);
+        // The bar's large slots are 2, 5, 8 and 11: the slots past the new count are blanked to their size, and a
+        // zero gain clears a full bar and its count.
+        Revenge_popup bar = RevengeBar(ui);
+        foreach (string sprite in new[] { "large_pt", "small_pt", "blankLarge_pt", "blankSmall_pt" })
+            typeof(Revenge_popup).GetField(sprite).SetValue(bar, Resources.Load<Sprite>("UI/" + sprite));
+        Func<int, string> slots = from => string.Join(",", bar.pointImageList.Skip(from).Select(i => i.sprite?.name.Replace("_pt", "")));
+        GameData.battleType = BATTLE_TYPE.R;
+        foreach ((int before, int gain, int from, string shown) in new[] { (3, 3, 6, "blankSmall,blankSmall,blankLarge,blankSmall,blankSmall,blankLarge"), (12, 0, 0, "") })
+        {
+            UserData.userInfo.RevengePoint = before;
+            ui.On_message(Message(6, new { game_result = 0, revenge_point = gain }));
+            if (gain == 0)
+                Assert.True(host.RunUntil(() => slots(0) == string.Join(",", Enumerable.Repeat("blankSmall,blankSmall,blankLarge", 4)), 2.5f));
+            else
+                Assert.Equal((shown, "6/12"), (slots(from), bar.revengeCntText.text));
+            ui.RevengWinPopup.SetActive(false);
+        }
 
         // The opponent leaving or dropping: the reason first, then the win popup.
         GameData.battleType = BATTLE_TYPE.N;
@@ -279,13 +308,17 @@ public class BattleTests
         user.Cards["Gangsi"] = 1;
         GameScenes_UI_Manager ui = Battle(host, Quiet);
         Note_Manager computer = ui.note_Manager_Enemy;
-        computer.gameObject.AddComponent<AiController>();
+        RalvilorData.difficulty = AIDifficulty.Hard;
+        AiController ai = computer.gameObject.AddComponent<AiController>();
         host.Click("SkillButton0");
         host.Click("SkillButton2");
         Func<string, int> shown = name => HostUi.Active().Count(g => g.name == name);
         Assert.True(host.RunUntil(() => shown("Amulet(Clone)") == 1 && shown("IceBlock(Clone)") == 3, 3f));
         // The computer clears the charm, and ice blocks before they would melt by themselves (5 s).
         Assert.True(host.RunUntil(() => shown("Amulet(Clone)") == 0 && shown("IceBlock(Clone)") < 3, 3f));
+        // It plays at the chosen difficulty: Hard touches with three fingers.
+        (int fingers, RalvilorData.difficulty) = (GameHost.F<int>(ai, "maxFingerNumber"), AIDifficulty.Easy);
+        Assert.Equal(3, fingers);
         // AiController takes the notes it sees off the field's list but touches none (no note is ever NO_TOUCH).
         Assert.Empty(computer.createdNotes);
         Assert.All(computer.activeNoteEventList, n => Assert.Equal(NOTE_STATE.NORMAL, n.GetNoteState()));

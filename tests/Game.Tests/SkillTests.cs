@@ -89,6 +89,10 @@ public class SkillTests
         Assert.True(host.RunUntil(() => On(true, "IceBlock(").Count == 3, 3f));
         Assert.Equal(cells.Select(c => Cell(c, 20f).ToString()).OrderBy(p => p), On(true, "IceBlock(").Select(t => t.position.ToString()).OrderBy(p => p));
         Assert.Empty(On(false, "IceBlock("));
+
+        // Casts that leave fewer free cells than blocks (3) do nothing rather than search on.
+        Ice_Block_Manager iceCells = host.Find<Ice_Block_Manager>("EnemyField");
+        Assert.True(Task.Run(() => { for (int i = 0; i < 7; i++) iceCells.StartSkillEvent(2, 5f); }).Wait(5000), "cell search never ends");
     }
 
     // Map: three notes (a left and a right one among them) placed at the start, four more placed after 20 rows.
@@ -134,6 +138,14 @@ public class SkillTests
         Assert.True(host.RunUntil(() => On(false, "IceBlock(").Count == 3, 3f));
         Assert.Equal(new[] { Cell(0), Cell(5), Cell(3) }.Select(p => p.ToString()).OrderBy(s => s),
             On(false, "IceBlock(").Select(t => t.position.ToString()).OrderBy(s => s));
+        // A block tapped early goes back to the pool; the next cast (cells 9, 8, 1) that reuses it keeps it its own 5 s.
+        Tap(Cell(3));
+        host.RunFor(0.6f);
+        Opponent(bot, 2, SKILL_STATE.SKILL_BUTTON_TOUCH, 10809);
+        Assert.True(host.RunUntil(() => On(false, "IceBlock(").Count == 5, 3f));
+        Assert.True(host.RunUntil(() => On(false, "IceBlock(").Count < 5, 5f));
+        host.RunFor(0.5f);
+        Assert.Equal(3, On(false, "IceBlock(").Count);
 
         // The shield blocks three of the next four and reports the charges left under its slot; the last is missed.
         Assert.True(host.RunUntil(() => field.MissedNoteCnt == 1, 8f));
@@ -187,5 +199,9 @@ public class SkillTests
         Assert.Equal(-7f, On(true, "Wall02")[0].position.y, 3);
         // Paint sends a cell every 0.5 s of its 3 s.
         Assert.True(host.RunUntil(() => Sent(host, SKILL_STATE.SOMEON_ATTACK_EVENT).Count == 6, 4f));
+
+        // Charms picked for all 20 slots but not yet shown: a further cast does nothing rather than search on.
+        Amulet_Manager charms = host.Find<Amulet_Manager>("EnemyField");
+        Assert.True(Task.Run(() => { for (int i = 0; i < 21; i++) charms.StartSkillEvent(1, 0f); }).Wait(5000), "slot search never ends");
     }
 }
