@@ -62,6 +62,14 @@ public class SkillTests
 
     static void Tap(Vector3 world) { HostUi.Touch(world.x * 100f + 540f, world.y * 100f + 960f, 0f); }
 
+    // Whether the calls return within 5 s (on a background thread, so a search that never ends fails the test).
+    static bool Returns(Action calls)
+    {
+        Thread thread = new Thread(() => calls()) { IsBackground = true };
+        thread.Start();
+        return thread.Join(5000);
+    }
+
     [Fact]
     public void CastGoesFromTheButtonThroughTheServerEchoToTheField()
     {
@@ -92,7 +100,7 @@ public class SkillTests
 
         // Casts that leave fewer free cells than blocks (3) do nothing rather than search on.
         Ice_Block_Manager iceCells = host.Find<Ice_Block_Manager>("EnemyField");
-        Assert.True(Task.Run(() => { for (int i = 0; i < 7; i++) iceCells.StartSkillEvent(2, 5f); }).Wait(5000), "cell search never ends");
+        Assert.True(Returns(() => { for (int i = 0; i < 7; i++) iceCells.StartSkillEvent(2, 5f); }), "cell search never ends");
     }
 
     // Map: three notes (a left and a right one among them) placed at the start, four more placed after 20 rows.
@@ -202,6 +210,6 @@ public class SkillTests
 
         // Charms picked for all 20 slots but not yet shown: a further cast does nothing rather than search on.
         Amulet_Manager charms = host.Find<Amulet_Manager>("EnemyField");
-        Assert.True(Task.Run(() => { for (int i = 0; i < 21; i++) charms.StartSkillEvent(1, 0f); }).Wait(5000), "slot search never ends");
+        Assert.True(Returns(() => { for (int i = 0; i < 21; i++) charms.StartSkillEvent(1, 0f); }), "slot search never ends");
     }
 }
