@@ -246,7 +246,7 @@ public class TempIntro_Manager : MonoBehaviour
             return;
         }
 
-        if (battlePort.Length == 0 || !int.TryParse(battlePort, out _))
+        if (!int.TryParse(battlePort, out _))
         {
             noticeText.text = "Battle서버 Port 입력 안 됨!";
             return;
@@ -258,7 +258,7 @@ public class TempIntro_Manager : MonoBehaviour
             return;
         }
 
-        if (matchingPort.Length == 0 || !int.TryParse(matchingPort, out _))
+        if (!int.TryParse(matchingPort, out _))
         {
             noticeText.text = "Matching서버 Port 입력 안 됨!";
             return;

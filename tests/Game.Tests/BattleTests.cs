@@ -269,16 +269,14 @@ public class BattleTests
             typeof(Revenge_popup).GetField(sprite).SetValue(bar, Resources.Load<Sprite>("UI/" + sprite));
         Func<int, string> slots = from => string.Join(",", bar.pointImageList.Skip(from).Select(i => i.sprite?.name.Replace("_pt", "")));
         GameData.battleType = BATTLE_TYPE.R;
-        foreach ((int before, int gain, int from, string shown) in new[] { (3, 3, 6, "blankSmall,blankSmall,blankLarge,blankSmall,blankSmall,blankLarge"), (12, 0, 0, "") })
-        {
-            UserData.userInfo.RevengePoint = before;
-            ui.On_message(Message(6, new { game_result = 0, revenge_point = gain }));
-            if (gain == 0)
-                Assert.True(host.RunUntil(() => slots(0) == string.Join(",", Enumerable.Repeat("blankSmall,blankSmall,blankLarge", 4)), 2.5f));
-            else
-                Assert.Equal((shown, "6/12"), (slots(from), bar.revengeCntText.text));
-            ui.RevengWinPopup.SetActive(false);
-        }
+        UserData.userInfo.RevengePoint = 3;
+        ui.On_message(Message(6, new { game_result = 0, revenge_point = 3 }));
+        Assert.Equal(("blankSmall,blankSmall,blankLarge,blankSmall,blankSmall,blankLarge", "6/12"), (slots(6), bar.revengeCntText.text));
+        ui.RevengWinPopup.SetActive(false);
+        UserData.userInfo.RevengePoint = 12;
+        ui.On_message(Message(6, new { game_result = 0, revenge_point = 0 }));
+        Assert.True(host.RunUntil(() => slots(0) == string.Join(",", Enumerable.Repeat("blankSmall,blankSmall,blankLarge", 4)), 2.5f));
+        ui.RevengWinPopup.SetActive(false);
 
         // The opponent leaving or dropping: the reason first, then the win popup.
         GameData.battleType = BATTLE_TYPE.N;
@@ -317,7 +315,8 @@ public class BattleTests
         // The computer clears the charm, and ice blocks before they would melt by themselves (5 s).
         Assert.True(host.RunUntil(() => shown("Amulet(Clone)") == 0 && shown("IceBlock(Clone)") < 3, 3f));
         // It plays at the chosen difficulty: Hard touches with three fingers.
-        (int fingers, RalvilorData.difficulty) = (GameHost.F<int>(ai, "maxFingerNumber"), AIDifficulty.Easy);
+        int fingers = GameHost.F<int>(ai, "maxFingerNumber");
+        RalvilorData.difficulty = AIDifficulty.Easy;
         Assert.Equal(3, fingers);
         // AiController takes the notes it sees off the field's list but touches none (no note is ever NO_TOUCH).
         Assert.Empty(computer.createdNotes);
