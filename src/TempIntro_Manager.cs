@@ -42,7 +42,7 @@ public class TempIntro_Manager : MonoBehaviour
     private string webIP;
     private string webPort;
 
-    private int stageLvel;
+    private int stageLevel;
     private int mapId;
 
     private List<NameFilter> nameFilterList = new List<NameFilter>();
@@ -84,7 +84,7 @@ public class TempIntro_Manager : MonoBehaviour
         webIP = PlayerPrefs.GetString("WebIP");
         webPort = PlayerPrefs.GetString("WebPort");
 
-        stageLvel = PlayerPrefs.GetInt("StageLvel");
+        stageLevel = PlayerPrefs.GetInt("StageLvel");
         mapId = PlayerPrefs.GetInt("MapId");
 
         // The Length checks below never see null, because PlayerPrefs returns an empty string
@@ -105,7 +105,7 @@ public class TempIntro_Manager : MonoBehaviour
 
         // GetInt returns 0 for a missing key, and 0 is shown as "0" either way, so the field is
         // never left empty.
-        stageLevelInput.text = stageLvel != 0 ? stageLvel.ToString() : "0";
+        stageLevelInput.text = stageLevel != 0 ? stageLevel.ToString() : "0";
         mapIdInput.text = mapId != 0 ? mapId.ToString() : "0";
 
 
@@ -153,12 +153,12 @@ public class TempIntro_Manager : MonoBehaviour
 
             sb.Append("Intro/NameFilter_").Append(countryCodeList[i]);
 
-            // If an asset for a code is missing, t is null and reading t.text throws, which stops
-            // the rest of the load.
-            TextAsset t = Resources.Load<TextAsset>(sb.ToString());
+            // If an asset for a code is missing, textAsset is null and reading textAsset.text throws,
+            // which stops the rest of the load.
+            TextAsset textAsset = Resources.Load<TextAsset>(sb.ToString());
 
   
-            SerializeNameFilter serializeNameFilter =  JsonUtility.FromJson<SerializeNameFilter>(t.text);
+            SerializeNameFilter serializeNameFilter =  JsonUtility.FromJson<SerializeNameFilter>(textAsset.text);
 
             NameFilter nameFilter = new NameFilter(countryCodeList[i], serializeNameFilter.filterList);
 
@@ -224,7 +224,7 @@ public class TempIntro_Manager : MonoBehaviour
         webPort = webPortInput.text;
 
         // Empty or non-numeric stage or map text is read as 0, the value a match resets them to.
-        int.TryParse(stageLevelInput.text, out stageLvel);
+        int.TryParse(stageLevelInput.text, out stageLevel);
         int.TryParse(mapIdInput.text, out mapId);
 
         // Each required field is checked in order and only the first empty one (or non-numeric port) is reported.
@@ -299,7 +299,7 @@ public class TempIntro_Manager : MonoBehaviour
             WebManager.Instance.webPort = webPort;
             WebManager.Instance.webServerURL = "http://" + webIP + ":" + webPort;
 
-            NoteDownLoad.stage_level = stageLvel;
+            NoteDownLoad.stage_level = stageLevel;
             NoteDownLoad.map_id = mapId;
 
             startButton.interactable = false;
@@ -319,7 +319,6 @@ public class TempIntro_Manager : MonoBehaviour
     /// <param name="userId"></param>
     private void GetUserData(string userId)
     {
-        List<WebParameter> parameterList = new List<WebParameter>();
         // Payment type 1 is stored on the manager and also sent, encrypted, with the request.
         WebManager.Instance.paymentTypeCode = 1;
 
@@ -463,16 +462,16 @@ public class TempIntro_Manager : MonoBehaviour
         for (i = 0; i < cnt; i++)
         {
             shopItemListData = serializeUserData.shopitemlist[i];
-            ShopItem shopItme = new ShopItem();
+            ShopItem shopItem = new ShopItem();
 
-            shopItme.itemId = shopItemListData.itemId;
-            shopItme.itemType = shopItemListData.itemType;
-            shopItme.itemName = Local_UGUI_Text.language_ui_text[shopItemListData.itemName];
-            shopItme.payType = shopItemListData.payType;
-            shopItme.price = shopItemListData.price;
-            shopItme.amount = shopItemListData.amount;
+            shopItem.itemId = shopItemListData.itemId;
+            shopItem.itemType = shopItemListData.itemType;
+            shopItem.itemName = Local_UGUI_Text.language_ui_text[shopItemListData.itemName];
+            shopItem.payType = shopItemListData.payType;
+            shopItem.price = shopItemListData.price;
+            shopItem.amount = shopItemListData.amount;
 
-            ShopData.shopItemDataList.Add(shopItme);
+            ShopData.shopItemDataList.Add(shopItem);
         }
         ShopData.SorttingShopItmeData();
 
@@ -542,7 +541,7 @@ public class TempIntro_Manager : MonoBehaviour
         PlayerPrefs.SetString("MatchingPort", matchingPort);
         PlayerPrefs.SetString("WebIP", webIP);
         PlayerPrefs.SetString("WebPort", webPort);
-        PlayerPrefs.SetInt("StageLvel", stageLvel);
+        PlayerPrefs.SetInt("StageLvel", stageLevel);
         PlayerPrefs.SetInt("MapId", mapId);
         PlayerPrefs.Save();
     }
