@@ -197,22 +197,22 @@ public class IntroScene_Manager : MonoBehaviour
 		// for any real screen size.
 		int screenRatio = Screen.width * 2960 / Screen.height;
 		// 10000 acts as a sentinel that is larger than any possible difference, so the first
-		// preset always sets value3.
-		int value1 = 10000;
-		int value3 = 0;
+		// preset always sets closestIndex.
+		int minDifference = 10000;
+		int closestIndex = 0;
 
 		for(int i = 0; i < ratio.Length; i++)
 		{
-			if(value1 > Mathf.Abs(ratio[i] - screenRatio))
+			if(minDifference > Mathf.Abs(ratio[i] - screenRatio))
 			{
-				value1 = Mathf.Abs(ratio[i] - screenRatio);
-				value3 = i;
+				minDifference = Mathf.Abs(ratio[i] - screenRatio);
+				closestIndex = i;
 			}
 		}
 
 		// The index is cast directly, so the order of ScreenRatio must match the order of the
 		// array above.
-		GameData.screenRatio = (ScreenRatio)value3;
+		GameData.screenRatio = (ScreenRatio)closestIndex;
 	}
 
 	/// <summary>
@@ -376,7 +376,7 @@ public class IntroScene_Manager : MonoBehaviour
 		// The array is sized from spriteCount, so GetSprites fills every slot.
 		Sprite[] sprites = new Sprite[spriteAtlas.spriteCount];
 
-		int spriteNumber = spriteAtlas.GetSprites(sprites);
+		spriteAtlas.GetSprites(sprites);
 
 		for(int i = 0; i < sprites.Length; i++)
 		{
@@ -398,7 +398,7 @@ public class IntroScene_Manager : MonoBehaviour
 
 		Sprite[] sprites = new Sprite[spriteAtlas.spriteCount];
 
-		int spriteNumber = spriteAtlas.GetSprites(sprites);
+		spriteAtlas.GetSprites(sprites);
 
 		for(int i = 0; i < sprites.Length; i++)
 		{
@@ -484,11 +484,11 @@ public class IntroScene_Manager : MonoBehaviour
 		Debug.Log("value = " + JsonUtility.ToJson(server_bundle_info));
 
 		// An empty string means BundleVersion.dat does not exist yet.
-		string bvs = this.LoadCurrentBundleVersion();
+		string localBundleVersion = this.LoadCurrentBundleVersion();
 
-		Debug.Log("local ver = " + bvs);
+		Debug.Log("local ver = " + localBundleVersion);
 		AssetBundle_Info local_bundle_info;
-		if(bvs.Equals(string.Empty))
+		if(localBundleVersion.Equals(string.Empty))
 		{
 			local_bundle_info = JsonUtility.FromJson<AssetBundle_Info>(www.text);
 			// With no local file, the local version is set one below the server's, so the versions
@@ -496,7 +496,7 @@ public class IntroScene_Manager : MonoBehaviour
 			local_bundle_info.version--;
 		}else
 		{
-			local_bundle_info = JsonUtility.FromJson<AssetBundle_Info>(bvs);
+			local_bundle_info = JsonUtility.FromJson<AssetBundle_Info>(localBundleVersion);
 		}
 
 		if(server_bundle_info.bundleList == null)
@@ -545,13 +545,13 @@ public class IntroScene_Manager : MonoBehaviour
 	private string LoadCurrentBundleVersion()
 	{
 		StringBuilder stringBuilder = new StringBuilder().Append(Application.persistentDataPath).Append("/BundleVersion.dat");
-		string s = stringBuilder.ToString();
+		string path = stringBuilder.ToString();
 
 		string data = string.Empty;
 		
-		if(File.Exists(s))
+		if(File.Exists(path))
 		{
-			data = File.ReadAllText(s);
+			data = File.ReadAllText(path);
 		}
 
 		return data;
