@@ -23,7 +23,6 @@ public class IntroPopup_Manager : MonoBehaviour {
     private List<NameFilter> nameFilterList;
     private int codeCaseValue = 0;
 
-    public IntroPopup_Manager() { }
 	#region Unity Functions
 	void Awake ()	{
         // Each code names a resource file "Intro/NameFilter_<code>" that LoadUserNameFilteringData
@@ -247,13 +246,13 @@ public class IntroPopup_Manager : MonoBehaviour {
 		SoundManager.Instance.ButtonTouchSound ();
 
 		if (codeCaseValue == 4) {
-        	string userId = userNameInput.text;
+        	string userName = userNameInput.text;
 
 			// The length limits are inclusive: "ab" (2) and an 11-character name pass, while a 1-
 			// or 12-character name falls to case 5, the same as an empty field.
-			if (!string.IsNullOrEmpty (userId) && userId.Length >= 2 && userId.Length <= 11 ) {
-                if (!CheckUserNameFiltering(userId)){
-                    introScene_Manager.CreateUserId(userId);
+			if (!string.IsNullOrEmpty (userName) && userName.Length >= 2 && userName.Length <= 11 ) {
+                if (!CheckUserNameFiltering(userName)){
+                    introScene_Manager.CreateUserId(userName);
                     // The button is hidden after the name is sent so it can't be submitted again
                     // while the request is pending. Case 4 shows it again when the form is
                     // reopened.
@@ -367,5 +366,4 @@ public class NameFilter {
 [Serializable]
 public class SerializeNameFilter {
     public List<string> filterList;
-    public SerializeNameFilter() { }
 }
