@@ -138,8 +138,8 @@ public class UI_Tap
 }
 
 /// <summary>
-/// Lacks [System.Serializable], so JsonUtility leaves its fields unfilled; it needs a serializer
-/// that does not require the attribute, such as Newtonsoft.Json.
+/// Lacks [System.Serializable]; JsonUtility still fills it when it is the type read, since only
+/// nested classes need the attribute.
 /// </summary>
 public class SerializeCostModifyResult
 {
