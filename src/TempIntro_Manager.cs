@@ -50,7 +50,7 @@ public class TempIntro_Manager : MonoBehaviour
     private List<string> countryCodeList = new List<string>();
 
     /// <summary>
-    /// IGAWorks plugin sessionStart, sessionFinish in backgournd
+    /// IGAWorks plugin sessionStart, sessionFinish in background
     /// </summary>
     /// <param name="pauseStatus"></param>
     void OnApplicationPause(bool pauseStatus)
