@@ -17,7 +17,7 @@ public class Amulet : MonoBehaviour, Note_Event
     public void BeginTouch(int idx)
     {
         // Tells the opponent which slot was tapped, then clears it locally as well.
-        GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.SKILL, JsonUtility.ToJson(new NetSkillData(amulet_Manager.index, SKILL_STATE.SOMEON_ATTACK_TOUCH, number)).ToString());
+        GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.SKILL, JsonUtility.ToJson(new NetSkillData(amulet_Manager.index, SKILL_STATE.SOMEON_ATTACK_TOUCH, number)));
         amulet_Manager.Clear(number);
     }
 

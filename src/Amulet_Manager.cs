@@ -74,7 +74,7 @@ public class Amulet_Manager : Skill, EffectManager
                     break;
                 }
             }
-            GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, num)).ToString());
+            GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, num)));
         }
     }
 

@@ -31,7 +31,7 @@ public class Bomb_Manager : Skill
 
         if (isPlayerView)
         {
-            GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, 0)).ToString());
+            GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, 0)));
         }
     }
 

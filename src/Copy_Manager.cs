@@ -30,7 +30,7 @@ public class Copy_Manager : Skill
         {
             // 스킬 버튼을 눌렀을 때
             // 특정 커맨드를 보내준다. 
-            GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH)).ToString());
+            GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH)));
         }
         else Direction(isPlayerView); // 이 경우는 AI일 때만
     }

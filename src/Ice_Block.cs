@@ -30,7 +30,7 @@ public class Ice_Block : MonoBehaviour,Note_Event
     /// </summary>
     public void BeginTouch(int idx)
     {
-        GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(ice_Block_Manager.index, SKILL_STATE.SOMEON_ATTACK_TOUCH, activeIndex)).ToString());
+        GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(ice_Block_Manager.index, SKILL_STATE.SOMEON_ATTACK_TOUCH, activeIndex)));
         ice_Block_Manager.Clear(activeIndex);
     }
     public void SetPosInfo(int _activeIndex)

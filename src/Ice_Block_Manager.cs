@@ -97,7 +97,7 @@ public class Ice_Block_Manager : Skill,EffectManager
                 Debug.Log(commandNumber);
             }
             // 스킬 버튼을 눌렀을 때
-            GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, commandNumber)).ToString()); // 특정 커맨드를 보내준다.                                                         
+            GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, commandNumber))); // 특정 커맨드를 보내준다.                                                         
         }
     }
 

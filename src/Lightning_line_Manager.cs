@@ -39,7 +39,7 @@ public class Lightning_line_Manager : Skill
         if (isPlayerView)
         {
             // 스킬 버튼을 눌렀을 때
-            GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH)).ToString()); // 특정 커맨드를 보내준다.                                                         
+            GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH))); // 특정 커맨드를 보내준다.                                                         
         }
     }
 

@@ -38,7 +38,7 @@ public class Paint_Manager : Skill, EffectManager
         if (!isPlayerView)
         {
             // 스킬 버튼을 눌렀을 때
-            GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, 0)).ToString()); // 특정 커맨드를 보내준다.                                                         
+            GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, 0))); // 특정 커맨드를 보내준다.                                                         
         }
     }
 
@@ -71,7 +71,7 @@ public class Paint_Manager : Skill, EffectManager
             }
             // 스킬을 발동 시킨 캐릭터가 적용을 받는 캐릭터이므로 극복키를 받는 캐릭터와는 다르게 넣어줘야한다.
             GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(
-                new NetSkillData(_characterIdx, SKILL_STATE.SOMEON_ATTACK_EVENT, number)).ToString());
+                new NetSkillData(_characterIdx, SKILL_STATE.SOMEON_ATTACK_EVENT, number)));
             
             yield return new WaitForSeconds(0.5f);
             _skillContinuosTime -= 0.5f;

@@ -24,7 +24,7 @@ public class Shield : MonoBehaviour
                 cnt--;
                 collision.SendMessage("CollisionShield");
                 GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(
-                    new NetSkillData(characterIdx, SKILL_STATE.USER_DEFEND_TOUCH, cnt)).ToString());
+                    new NetSkillData(characterIdx, SKILL_STATE.USER_DEFEND_TOUCH, cnt)));
                 // shields[cnt] is the piece just lost, since pieces 0 to cnt-1 stay shown.
                 if (cnt == 0)
                 {
