@@ -111,7 +111,7 @@ public class Amulet_Manager : Skill, EffectManager
         particle.SetActive(true);
         particle.transform.localPosition = pos;
 
-        GameObject amuletObject = GetObjectk();
+        GameObject amuletObject = GetObject();
         amuletObject.SetActive(true);
         var amulet = amuletObject.GetComponent<Amulet>();
         amulet.ShowAni(_number);
@@ -140,7 +140,7 @@ public class Amulet_Manager : Skill, EffectManager
         amuletObjectList.Push(amuletObject);
     }
 
-    GameObject GetObjectk()
+    GameObject GetObject()
     {
         if (amuletObjectList.Count == 0)
         {

@@ -108,13 +108,13 @@ public class Ice_Block_Manager : Skill,EffectManager
         int on = 100;
         if (commandData == 0)
         {
-            StartCoroutine(CraeteIceBlock(commandData, skillContinuosTime ));
+            StartCoroutine(CreateIceBlock(commandData, skillContinuosTime ));
         }
         else
         {
             while(true)
             {
-                StartCoroutine(CraeteIceBlock(commandData % on, skillContinuosTime));
+                StartCoroutine(CreateIceBlock(commandData % on, skillContinuosTime));
                 commandData = commandData / on;
                 if (--skillCnt <= 0)
                     break;
@@ -163,7 +163,7 @@ public class Ice_Block_Manager : Skill,EffectManager
     /// Cell to position: row is number % 5, column number / 5. Cell 7 sits at x = -6.3 + 1 * 4.2 =
     /// -2.1, y = -9.7 + 2 * 3.6 = -2.5.
     /// </summary>
-    IEnumerator CraeteIceBlock(int number, float skillContinuosTime)
+    IEnumerator CreateIceBlock(int number, float skillContinuosTime)
     {
         Vector3 pos = new Vector3(startPos.x, startPos.y, -0.2f);
         pos.y += number % 5 * height;
