@@ -105,7 +105,7 @@ public class Ice_Block_Manager : Skill,EffectManager
     {
         // Splits the command back into skillCnt two-digit cells: 120703 gives 3, 7 and 12, and 305
         // gives 5, 3 and 0. A command of 0 means one block in cell 0.
-        int on = 100;
+        int cellBase = 100;
         if (commandData == 0)
         {
             StartCoroutine(CreateIceBlock(commandData, skillContinuosTime ));
@@ -114,8 +114,8 @@ public class Ice_Block_Manager : Skill,EffectManager
         {
             while(true)
             {
-                StartCoroutine(CreateIceBlock(commandData % on, skillContinuosTime));
-                commandData = commandData / on;
+                StartCoroutine(CreateIceBlock(commandData % cellBase, skillContinuosTime));
+                commandData = commandData / cellBase;
                 if (--skillCnt <= 0)
                     break;
             }
