@@ -10,7 +10,7 @@ public class Rotation_Manager : Skill
     int count;
     GameObject effectObject;
 
-    int derction;
+    int direction;
     public override IEnumerator SetSkillEvent(bool isPlayerView, int index, string skillName)
     {
         // 이펙트 인스턴스화
@@ -30,21 +30,21 @@ public class Rotation_Manager : Skill
     {
         if (!isPlayerView)
         {
-            if (derction == -1)
+            if (direction == -1)
             {
-                derction = 1;
+                direction = 1;
             }
             else
             {
-                derction = Random.Range(0, 2);
-                if (derction == 0)
+                direction = Random.Range(0, 2);
+                if (direction == 0)
                 {
-                    derction = -1;
+                    direction = -1;
                 }
             }
 
             // 스킬 버튼을 눌렀을 때
-            GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, derction))); // 특정 커맨드를 보내준다.                                                         
+            GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, direction))); // 특정 커맨드를 보내준다.                                                         
         }
     }
 
@@ -59,12 +59,12 @@ public class Rotation_Manager : Skill
     /// <summary>
     /// The tilt starts 1.15 s after the first sound, lasts _time, then goes back to 0.
     /// </summary>
-    IEnumerator ShowRotation(float _time, int d)
+    IEnumerator ShowRotation(float _time, int _direction)
     {
         SoundManager.Instance.EffectSound(Resources.Load<AudioClip>("Audio/Effect/Rotation1"));
         yield return new WaitForSeconds(1.15f);
         SoundManager.Instance.EffectSound(Resources.Load<AudioClip>("Audio/Effect/Rotation2"));
-        transform.eulerAngles = new Vector3(0, 0, 8 * d);
+        transform.eulerAngles = new Vector3(0, 0, 8 * _direction);
         yield return new WaitForSeconds(_time);
         transform.eulerAngles = new Vector3(0, 0, 0);
     }
