@@ -64,9 +64,9 @@ public class Shield : MonoBehaviour
     /// <summary>
     /// Charges are added and capped at 5: 3 left plus 4 gives 5. The first cnt pieces are shown.
     /// </summary>
-    public void Reset(bool isPlqyerView, int skillCnt)
+    public void Reset(bool isPlayerView, int skillCnt)
     {
-        boxCollider2D.enabled = isPlqyerView;
+        boxCollider2D.enabled = isPlayerView;
         cnt += skillCnt;
         if (cnt > maxCnt)
         {
