@@ -25,10 +25,10 @@ public class Wall_Manager : Skill
 
         // 벽 생성 및 리스트에 저장
         StringBuilder wallPath = new StringBuilder("Skill/Effect/Wall0").Append(wallCnt);
-        GameObject wallObejct = Instantiate(Resources.Load<GameObject>(wallPath.ToString()));
-        wallObejct.transform.SetParent(note_manager.transform.parent);
-        wallObejct.SetActive(false);
-        Wall wall = wallObejct.GetComponent<Wall>();
+        GameObject wallObject = Instantiate(Resources.Load<GameObject>(wallPath.ToString()));
+        wallObject.transform.SetParent(note_manager.transform.parent);
+        wallObject.SetActive(false);
+        Wall wall = wallObject.GetComponent<Wall>();
         wall.Setting(index, wallCnt);
         // Walls are keyed by count, so a second character with the same SkillCnt makes Add throw
         // on the duplicate key.
