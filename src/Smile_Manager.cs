@@ -10,7 +10,7 @@ public class Smile_Manager : Skill
     // 노트 이미지 변경 코루틴
     IEnumerator changeSprite;
     // 변경한 노트 체크
-    List<Note_Event> changImageNoteList = new List<Note_Event>();
+    List<Note_Event> changeImageNoteList = new List<Note_Event>();
     // 체크할 생성된 노트 체크
     int changeNoteCnt;
 
@@ -75,10 +75,10 @@ public class Smile_Manager : Skill
             {
                 // A note is recolored at most once per run, so a note that stays on screen across
                 // frames is counted only once.
-                if (!changImageNoteList.Contains(note_manager.activeNoteEventList[i]))
+                if (!changeImageNoteList.Contains(note_manager.activeNoteEventList[i]))
                 {
                     note_manager.activeNoteEventList[i].NoteChangeImage(Color.white);
-                    changImageNoteList.Add(note_manager.activeNoteEventList[i]);
+                    changeImageNoteList.Add(note_manager.activeNoteEventList[i]);
 
                     changeNoteCnt--;
 
@@ -91,7 +91,7 @@ public class Smile_Manager : Skill
 
         // Cleared only after the count reaches zero; a restarted coroutine keeps the list, so
         // notes already changed are not counted again.
-        changImageNoteList.Clear();
+        changeImageNoteList.Clear();
     }
 
     // 방향 전환
