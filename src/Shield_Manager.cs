@@ -51,14 +51,14 @@ public class Shield_Manager : Skill
     /// The shield is made once and reused. Only the player side keeps its collider so only that
     /// side takes hits.
     /// </summary>
-    void CreateShield(bool isPlayerview, int skillCnt)
+    void CreateShield(bool isPlayerView, int skillCnt)
     { 
         if (shieldObject == null)
         {
             shieldObject = Instantiate(Resources.Load<GameObject>("Skill/Effect/Shield"));
             shieldObject.transform.SetParent(note_manager.transform.parent);
             shieldObject.transform.localPosition = new Vector3(0, -10.5f, -0.5f);
-            if (!isPlayerview)
+            if (!isPlayerView)
             {
                 shieldObject.GetComponent<BoxCollider2D>().enabled = false;
             }
