@@ -74,7 +74,7 @@ public class Amulet_Manager : Skill, EffectManager
                     break;
                 }
             }
-            GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, num)).ToString());
+            GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, num)));
         }
     }
 
@@ -111,7 +111,7 @@ public class Amulet_Manager : Skill, EffectManager
         particle.SetActive(true);
         particle.transform.localPosition = pos;
 
-        GameObject amuletObject = GetObjectk();
+        GameObject amuletObject = GetObject();
         amuletObject.SetActive(true);
         var amulet = amuletObject.GetComponent<Amulet>();
         amulet.ShowAni(_number);
@@ -140,7 +140,7 @@ public class Amulet_Manager : Skill, EffectManager
         amuletObjectList.Push(amuletObject);
     }
 
-    GameObject GetObjectk()
+    GameObject GetObject()
     {
         if (amuletObjectList.Count == 0)
         {

@@ -97,7 +97,7 @@ public class Ice_Block_Manager : Skill,EffectManager
                 Debug.Log(commandNumber);
             }
             // 스킬 버튼을 눌렀을 때
-            GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, commandNumber)).ToString()); // 특정 커맨드를 보내준다.                                                         
+            GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(new NetSkillData(idx, SKILL_STATE.SKILL_BUTTON_TOUCH, commandNumber))); // 특정 커맨드를 보내준다.                                                         
         }
     }
 
@@ -105,17 +105,17 @@ public class Ice_Block_Manager : Skill,EffectManager
     {
         // Splits the command back into skillCnt two-digit cells: 120703 gives 3, 7 and 12, and 305
         // gives 5, 3 and 0. A command of 0 means one block in cell 0.
-        int on = 100;
+        int cellBase = 100;
         if (commandData == 0)
         {
-            StartCoroutine(CraeteIceBlock(commandData, skillContinuosTime ));
+            StartCoroutine(CreateIceBlock(commandData, skillContinuosTime ));
         }
         else
         {
             while(true)
             {
-                StartCoroutine(CraeteIceBlock(commandData % on, skillContinuosTime));
-                commandData = commandData / on;
+                StartCoroutine(CreateIceBlock(commandData % cellBase, skillContinuosTime));
+                commandData = commandData / cellBase;
                 if (--skillCnt <= 0)
                     break;
             }
@@ -163,7 +163,7 @@ public class Ice_Block_Manager : Skill,EffectManager
     /// Cell to position: row is number % 5, column number / 5. Cell 7 sits at x = -6.3 + 1 * 4.2 =
     /// -2.1, y = -9.7 + 2 * 3.6 = -2.5.
     /// </summary>
-    IEnumerator CraeteIceBlock(int number, float skillContinuosTime)
+    IEnumerator CreateIceBlock(int number, float skillContinuosTime)
     {
         Vector3 pos = new Vector3(startPos.x, startPos.y, -0.2f);
         pos.y += number % 5 * height;

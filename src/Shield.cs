@@ -24,7 +24,7 @@ public class Shield : MonoBehaviour
                 cnt--;
                 collision.SendMessage("CollisionShield");
                 GameData.battleNetworkManager.Send((int)PROTOCOL.PROTOCOL_SKILL, JsonUtility.ToJson(
-                    new NetSkillData(characterIdx, SKILL_STATE.USER_DEFEND_TOUCH, cnt)).ToString());
+                    new NetSkillData(characterIdx, SKILL_STATE.USER_DEFEND_TOUCH, cnt)));
                 // shields[cnt] is the piece just lost, since pieces 0 to cnt-1 stay shown.
                 if (cnt == 0)
                 {
@@ -64,9 +64,9 @@ public class Shield : MonoBehaviour
     /// <summary>
     /// Charges are added and capped at 5: 3 left plus 4 gives 5. The first cnt pieces are shown.
     /// </summary>
-    public void Reset(bool isPlqyerView, int skillCnt)
+    public void Reset(bool isPlayerView, int skillCnt)
     {
-        boxCollider2D.enabled = isPlqyerView;
+        boxCollider2D.enabled = isPlayerView;
         cnt += skillCnt;
         if (cnt > maxCnt)
         {
