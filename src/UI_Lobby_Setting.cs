@@ -42,11 +42,11 @@ public class UI_Lobby_Setting : MonoBehaviour
         couponButton.gameObject.SetActive(true);
 
         // -1 means no difficulty has been saved yet, and the game then falls back to Easy.
-        int temp = PlayerPrefs.GetInt("difficulty", -1);
+        int savedDifficulty = PlayerPrefs.GetInt("difficulty", -1);
         
-        if(temp > -1)
+        if(savedDifficulty > -1)
         {
-            RalvilorData.difficulty = (AIDifficulty)System.Enum.ToObject(typeof(AIDifficulty), temp);
+            RalvilorData.difficulty = (AIDifficulty)savedDifficulty;
         }
         else
         {
