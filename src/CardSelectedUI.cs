@@ -11,7 +11,7 @@ public class CardSelectedUI : MonoBehaviour
     private void Start()
     {
         attendBtn.onClick.AddListener(Attend);
-        infoButton.onClick.AddListener(InfoButtonOnclickEvnet);
+        infoButton.onClick.AddListener(InfoButtonOnClickEvent);
     }
 
     /// <summary>
@@ -22,7 +22,7 @@ public class CardSelectedUI : MonoBehaviour
         CharacterSelectManager.Instance.SelectedMode();
     }
 
-    void InfoButtonOnclickEvnet()
+    void InfoButtonOnClickEvent()
     {
         SoundManager.Instance.ButtonTouchSound();
         CharacterSelectManager.Instance.CharacterInfoActive();

@@ -54,7 +54,7 @@ public class FriendListDataChanger : MonoBehaviour
         gameObjectButton.onClick.AddListener(SetAddOnPanelView);
 
         // 친구 삭제 버튼 이벤트
-        deleteFriendButton.onClick.AddListener(DeleteFriendButtonEvnet);
+        deleteFriendButton.onClick.AddListener(DeleteFriendButtonEvent);
 
         // 친선전 버튼 이벤트
         friendShipBattleButton.onClick.AddListener(FriendlyMatchEvent);
@@ -201,9 +201,9 @@ public class FriendListDataChanger : MonoBehaviour
     /// <summary>
     /// 게임 오브젝트를 배치할 위치 부모 트랜스폼을 설정합니다.
     /// </summary>
-    public void SetParentTransform(Transform parentTransfrom)
+    public void SetParentTransform(Transform parentTransform)
     {
-        transform.SetParent(parentTransfrom);
+        transform.SetParent(parentTransform);
     }
 
     /// <summary>
@@ -268,7 +268,7 @@ public class FriendListDataChanger : MonoBehaviour
     /// <summary>
     /// 친구 삭제 버튼이벤트
     /// </summary>
-    void DeleteFriendButtonEvnet()
+    void DeleteFriendButtonEvent()
     {
         // 버튼 사운드 재생
         SoundManager.Instance.ButtonTouchSound();
