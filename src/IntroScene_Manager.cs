@@ -790,7 +790,7 @@ public class IntroScene_Manager : MonoBehaviour
 				ShopData.timeSaleDataList.Add(timeSale);
 			}
 			// Sorting runs after all sales are added, so callers see one ordered list.
-			ShopData.SorttingTimeSaleData();
+			ShopData.SortTimeSaleData();
 
 			int shopItemCount = result.shopitemlist.Count;
 			SerializeShopItemListData serializeShopItemListData = null;
@@ -809,7 +809,7 @@ public class IntroScene_Manager : MonoBehaviour
 				
 				ShopData.shopItemDataList.Add(shopItem);
 			}
-			ShopData.SorttingShopItmeData();
+			ShopData.SortShopItemData();
 
 			int myCardItemCount = result.mycardItemList.Count;
 			SerializeMyCardItemListData serializeMyCardItemListData = null;

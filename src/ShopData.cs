@@ -16,7 +16,7 @@ public static class ShopData {
     /// Sorts in place by comparing date as a string, so the dates need a fixed-width format for
     /// order to be right, e.g. "2" sorts after "10".
     /// </summary>
-    public static void SorttingTimeSaleData()
+    public static void SortTimeSaleData()
     {
         timeSaleDataList.Sort(SortTimeSaleListFunc);
     }
@@ -26,7 +26,7 @@ public static class ShopData {
         return timeSale1.date.CompareTo(timeSale2.date);
     }
 
-    public static void SorttingShopItmeData()
+    public static void SortShopItemData()
     {
         shopItemDataList.Sort(SortShopItemListFunc);
     }

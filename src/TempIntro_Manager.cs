@@ -456,7 +456,7 @@ public class TempIntro_Manager : MonoBehaviour
             ShopData.timeSaleDataList.Add(timeSale);
         }
         // Sorted only after all time sales are added.
-        ShopData.SorttingTimeSaleData();
+        ShopData.SortTimeSaleData();
 
         cnt = serializeUserData.shopitemlist.Count;
         SerializeShopItemListData shopItemListData = null;
@@ -474,7 +474,7 @@ public class TempIntro_Manager : MonoBehaviour
 
             ShopData.shopItemDataList.Add(shopItme);
         }
-        ShopData.SorttingShopItmeData();
+        ShopData.SortShopItemData();
 
         cnt = serializeUserData.mycardItemList.Count;
         SerializeMyCardItemListData myCardItemListData = null;
