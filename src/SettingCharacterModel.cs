@@ -50,7 +50,7 @@ public class SettingCharacterModel : MonoBehaviour
 
         // Looked up before the hide loop; the hide loop only toggles active state and does not
         // change names, so the result still holds.
-        bool isFindok = FindCharacterObject(position, characterName);
+        bool isFound = FindCharacterObject(position, characterName);
 
         if (position == 1)
         {
@@ -60,7 +60,7 @@ public class SettingCharacterModel : MonoBehaviour
                 characterViewObjectList1[i].SetActive(false);
             }
 
-            if (isFindok) // 이전에 만든 모델링 오브젝트가 존재함
+            if (isFound) // 이전에 만든 모델링 오브젝트가 존재함
             {
                 string name = "CharacterView_" + characterName;
                 for (int i = 0; i < characterViewObjectList1.Count; i++)
@@ -75,9 +75,9 @@ public class SettingCharacterModel : MonoBehaviour
             else // 모델링  오브젝트 생성
             {
                 // An unknown name gives an empty path here, so the load and spawn only work for
-                // names listed in GetCharacterPerfebsPath.
-                string prefebsPath = GetCharacterPerfebsPath(characterName);
-                GameObject characterView = (GameObject)Instantiate(Resources.Load<GameObject>(prefebsPath));
+                // names listed in GetCharacterPrefabPath.
+                string prefabPath = GetCharacterPrefabPath(characterName);
+                GameObject characterView = Instantiate(Resources.Load<GameObject>(prefabPath));
                 characterView.transform.SetParent(characterViewPos1);
                 characterView.transform.localPosition = new Vector3(0, 0, 0);
                 characterView.transform.rotation = Quaternion.identity;
@@ -94,7 +94,7 @@ public class SettingCharacterModel : MonoBehaviour
                 characterViewObjectList2[i].SetActive(false);
             }
 
-            if (isFindok) // 이전에 만든 모델링 오브젝트가 존재함
+            if (isFound) // 이전에 만든 모델링 오브젝트가 존재함
             {
                 string name = "CharacterView_" + characterName;
                 for (int i = 0; i < characterViewObjectList2.Count; i++)
@@ -108,8 +108,8 @@ public class SettingCharacterModel : MonoBehaviour
             }
             else // 모델링  오브젝트 생성
             {
-                string prefebsPath = GetCharacterPerfebsPath(characterName);
-                GameObject characterView = (GameObject)Instantiate(Resources.Load<GameObject>(prefebsPath));
+                string prefabPath = GetCharacterPrefabPath(characterName);
+                GameObject characterView = Instantiate(Resources.Load<GameObject>(prefabPath));
                 characterView.transform.SetParent(characterViewPos2);
                 characterView.transform.localPosition = new Vector3(0, 0, 0);
                 characterView.transform.rotation = Quaternion.identity;
@@ -124,7 +124,7 @@ public class SettingCharacterModel : MonoBehaviour
                 characterViewObjectList3[i].SetActive(false);
             }
 
-            if (isFindok) // 이전에 만든 모델링 오브젝트가 존재함
+            if (isFound) // 이전에 만든 모델링 오브젝트가 존재함
             {
                 string name = "CharacterView_" + characterName;
                 for (int i = 0; i < characterViewObjectList3.Count; i++)
@@ -138,8 +138,8 @@ public class SettingCharacterModel : MonoBehaviour
             }
             else // 모델링  오브젝트 생성
             {
-                string prefebsPath = GetCharacterPerfebsPath(characterName);
-                GameObject characterView = (GameObject)Instantiate(Resources.Load<GameObject>(prefebsPath));
+                string prefabPath = GetCharacterPrefabPath(characterName);
+                GameObject characterView = Instantiate(Resources.Load<GameObject>(prefabPath));
                 characterView.transform.SetParent(characterViewPos3);
                 characterView.transform.localPosition = new Vector3(0, 0, 0);
                 characterView.transform.rotation = Quaternion.identity;
@@ -199,7 +199,7 @@ public class SettingCharacterModel : MonoBehaviour
     /// <summary>
     /// 캐릭터명으로 캐릭터 프리팹 경로 가져오기
     /// </summary>
-    public string GetCharacterPerfebsPath(string characterName)
+    public string GetCharacterPrefabPath(string characterName)
     {
         // Names are matched case-sensitively. Any name not listed returns an empty string.
         string str = string.Empty;
