@@ -23,7 +23,7 @@ public class UI_Lobby_Story : MonoBehaviour
     PopupMenu popupMenu;
     RewardPopup rewardPopup;
 
-    int mapRequetCount;
+    int mapRequestCount;
     int needMapCount;
 
     private void Awake()
@@ -61,8 +61,7 @@ public class UI_Lobby_Story : MonoBehaviour
         wwwForm.AddField("user_id", AES.AESEncrypt256(UserData.userInfo.UserID));
         wwwForm.AddField("item_type", AES.AESEncrypt256("map"));
 
-        IEnumerator coroutine = WebManager.Instance.RequestWebServer(url, wwwForm, rewardPopup.SetRewardPopup);
-        StartCoroutine(coroutine);
+        StartCoroutine(WebManager.Instance.RequestWebServer(url, wwwForm, rewardPopup.SetRewardPopup));
     }
 
     private void NewStory(int level)
@@ -182,7 +181,7 @@ public class UI_Lobby_Story : MonoBehaviour
 
         // Choosing yes sends the map request; choosing no closes the popup without changing any
         // battle setup.
-        popupMenu.SetTwoButton(input.ToString(), yes, () => GetMapCount(amount),
+        popupMenu.SetTwoButton(input.ToString(), yes, () => UseMapStory(amount),
                        no, null);
 
         popupMenu.SetSubMessage(mapIcon, amount.ToString());
@@ -224,7 +223,7 @@ public class UI_Lobby_Story : MonoBehaviour
 	/// 로비에 맵을 요청한다
 	/// </summary>
 	/// <param name="mapCount">요청 맵 개수</param>
-	private void GetMapCount(int mapCount)
+	private void UseMapStory(int mapCount)
 	{
 		popupMenu.PopupObject.SetActive(true);
 		popupMenu.SetMessage(Local_UGUI_Text.language_ui_text["server_waiting"]);
