@@ -103,7 +103,7 @@ public class ReviewPopup : MonoBehaviour
             feedbackMsg.AddField("cmd", AES.AESEncrypt256("req_review_to_developer"));
             feedbackMsg.AddField("user_id", AES.AESEncrypt256(UserData.userInfo.UserID));
             // The text is sent as typed, so an empty field still posts an empty message.
-            feedbackMsg.AddField("message", AES.AESEncrypt256(feedbackInputField.text.ToString()));
+            feedbackMsg.AddField("message", AES.AESEncrypt256(feedbackInputField.text));
             StartCoroutine(WebManager.Instance.RequestWebServer("/review/log", feedbackMsg));
         });
 

@@ -57,9 +57,9 @@ public class ShopCard : MonoBehaviour {
     private int requestCount = 0;
 
     //공통 UI 셋
-    public void UISet(TimeSaleItem item, CardBuyPopup popupMenu, string date)
+    public void UISet(TimeSaleItem item, CardBuyPopup buyPopup, string date)
     {
-        this.buyPopup = popupMenu;
+        this.buyPopup = buyPopup;
         this.date = date;
         this.item = item;
 
