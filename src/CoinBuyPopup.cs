@@ -47,7 +47,7 @@ public class CoinBuyPopup : MonoBehaviour {
 	/// The number of coins animated, set by GetCoinImage; it must never exceed maxCoinCount or
 	/// MoveCoins indexes past the pool.
 	/// </summary>
-	private int hoverCount = 1;
+	private int flyingCoinCount = 1;
 	private const int maxCoinCount = 50;
 	private List<GameObject> coins = new List<GameObject>();
 
@@ -103,18 +103,18 @@ public class CoinBuyPopup : MonoBehaviour {
 		string imgName;
 		if (itemCount >= 5000) {
 			imgName = "coin6";
-			hoverCount = 40;
+			flyingCoinCount = 40;
 		} else if (itemCount >= 3000) {
 			imgName = "coin4";
-			hoverCount = 20;
+			flyingCoinCount = 20;
 		} else if (itemCount >= 1000) {
 			imgName = "coin3";
-			hoverCount = 10;
+			flyingCoinCount = 10;
 		} else {
 			imgName = "coin1";
-			hoverCount = 5;
+			flyingCoinCount = 5;
 		}
-		StringBuilder sb = (new StringBuilder("Shop/").Append(imgName));
+		StringBuilder sb = new StringBuilder("Shop/").Append(imgName);
 
 		return Resources.Load<Sprite>(sb.ToString());
 	}
@@ -186,8 +186,8 @@ public class CoinBuyPopup : MonoBehaviour {
 	}
 
 	private IEnumerator MoveCoins() {
-		Vector2[] fromVec = new Vector2[hoverCount];
-		Vector2[] randVec = new Vector2[hoverCount];
+		Vector2[] fromVec = new Vector2[flyingCoinCount];
+		Vector2[] randVec = new Vector2[flyingCoinCount];
 
 		// The step is fixed from the frame time when the coroutine starts, so each leg takes about
 		// 1/3.5 s only while the frame rate stays the same.
@@ -197,7 +197,7 @@ public class CoinBuyPopup : MonoBehaviour {
 
 		SoundManager.Instance.EffectSound(coinSound1);
 
-		for (int i = 0; i < hoverCount; i++) {
+		for (int i = 0; i < flyingCoinCount; i++) {
 			coins[i].SetActive(true);
 			fromVec[i] = coins[i].transform.localPosition;
 			// Each coin first scatters to a random point up to 350 units from the origin, shifted
@@ -207,7 +207,7 @@ public class CoinBuyPopup : MonoBehaviour {
 
 		while (t < 1) {
 			t += speed;
-			for (int i = 0; i < hoverCount; i++) {
+			for (int i = 0; i < flyingCoinCount; i++) {
 				coins[i].transform.localPosition = Vector2.Lerp(fromVec[i], randVec[i], t);
 			}
 			yield return null;
@@ -218,20 +218,20 @@ public class CoinBuyPopup : MonoBehaviour {
 
 		// The second leg begins wherever the first leg ended, which can be slightly past the
 		// scatter point because t overshoots 1.
-		for (int i = 0; i < hoverCount; i++) {
+		for (int i = 0; i < flyingCoinCount; i++) {
 			fromVec[i] = coins[i].transform.localPosition;
 		}
 
 		while (t < 1) {
 			t += speed;
-			for (int i = 0; i < hoverCount; i++) {
+			for (int i = 0; i < flyingCoinCount; i++) {
 				coins[i].transform.localPosition = Vector2.Lerp(fromVec[i], targetVec, t);
 			}
 			yield return null;
 		}
 
 		// Coins are hidden and sent back to the origin so the pool is ready for the next purchase.
-		for (int i = 0; i < hoverCount; i++) {
+		for (int i = 0; i < flyingCoinCount; i++) {
 			coins[i].SetActive(false);
 			coins[i].transform.localPosition = Vector2.zero;
 		}
