@@ -455,7 +455,7 @@ public class TempIntro_Manager : MonoBehaviour
             ShopData.timeSaleDataList.Add(timeSale);
         }
         // Sorted only after all time sales are added.
-        ShopData.SorttingTimeSaleData();
+        ShopData.SortTimeSaleData();
 
         cnt = serializeUserData.shopitemlist.Count;
         SerializeShopItemListData shopItemListData = null;
@@ -473,7 +473,7 @@ public class TempIntro_Manager : MonoBehaviour
 
             ShopData.shopItemDataList.Add(shopItem);
         }
-        ShopData.SorttingShopItmeData();
+        ShopData.SortShopItemData();
 
         cnt = serializeUserData.mycardItemList.Count;
         SerializeMyCardItemListData myCardItemListData = null;
