@@ -37,17 +37,17 @@ public class CardDragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, I
 
         if (eventObj == null)
         {
-            CharacterSelectManager.Instance.EndDragCrad(null);
+            CharacterSelectManager.Instance.EndDragCard(null);
             return;
         }
 
         if (eventObj.gameObject.tag == "Card" || eventObj.gameObject.tag == "Slot")
         {
-            CharacterSelectManager.Instance.EndDragCrad(eventObj.transform);
+            CharacterSelectManager.Instance.EndDragCard(eventObj.transform);
         }
         else
         {
-            CharacterSelectManager.Instance.EndDragCrad(null);
+            CharacterSelectManager.Instance.EndDragCard(null);
         }
     }
 }

@@ -167,7 +167,7 @@ public class CharacterSelectManager : MonoBehaviour
     /// Target is a deck slot or deck card (tags "Slot"/"Card") or null; the dragged card always
     /// goes back to its place in the list, and a drop on a slot puts its character in that slot.
     /// </summary>
-    public void EndDragCrad(Transform target)
+    public void EndDragCard(Transform target)
     {
         if (!isDragging)
             return;
