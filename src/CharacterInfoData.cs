@@ -9,7 +9,7 @@ public static class CharacterInfoData
 {
     public static List<Character> characterInfoDataList = new List<Character>();
     public static Dictionary<string, Sprite> characterCardSpriteDictionary = new Dictionary<string, Sprite>();
-    public static Dictionary<string, Sprite> skillSpriteDectionary = new Dictionary<string, Sprite>();
+    public static Dictionary<string, Sprite> skillSpriteDictionary = new Dictionary<string, Sprite>();
     public static Dictionary<string, GameObject> characterModelDictionary = new Dictionary<string, GameObject>();
     public static SerializableDictionary<string, SkillText> characterSkillDataDictionary = new SerializableDictionary<string, SkillText>();
 

@@ -408,7 +408,7 @@ public class IntroScene_Manager : MonoBehaviour
 			modifiedName = modifiedName.Replace("(Clone)", string.Empty);
 			sprite.name = modifiedName;
 
-			CharacterInfoData.skillSpriteDectionary.Add(modifiedName, sprite);
+			CharacterInfoData.skillSpriteDictionary.Add(modifiedName, sprite);
 		}
 	}
 
