@@ -25,7 +25,7 @@ public class Note_One : Note, Note_Event
 
             if (isPlayerView)
             {
-                GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)).ToString());
+                GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)));
                 NoteClear();
             }
         }
@@ -44,7 +44,7 @@ public class Note_One : Note, Note_Event
         {
             if (isPlayerView)
             {
-                GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.ENDLINE, NOTE_TOUCH_STATE.END)).ToString());
+                GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.ENDLINE, NOTE_TOUCH_STATE.END)));
                 NoteReSet();
             }
         }
@@ -163,7 +163,7 @@ public class Note_One : Note, Note_Event
             note_state = NOTE_STATE.CLEAR;
             if (isPlayerView)
             {
-                GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)).ToString());
+                GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)));
                 NoteClear();
             }
         }

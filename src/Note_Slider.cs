@@ -35,7 +35,7 @@ public class Note_Slider : Note, Note_Event
         // ENDLINE, and the opponent's view then resets the note from that message.
         if (isPlayerView)
         {
-            GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.ENDLINE, NOTE_TOUCH_STATE.END)).ToString());
+            GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.ENDLINE, NOTE_TOUCH_STATE.END)));
             NoteReSet();
         }
     }
@@ -63,7 +63,7 @@ public class Note_Slider : Note, Note_Event
 
                     if (isPlayerView)
                     {
-                        GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)).ToString());
+                        GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)));
                         NoteClear();
                     }
                 }
@@ -76,7 +76,7 @@ public class Note_Slider : Note, Note_Event
 
                     if (isPlayerView)
                     {
-                        GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)).ToString());
+                        GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)));
                         NoteClear();
                     }
                 }
@@ -191,7 +191,7 @@ public class Note_Slider : Note, Note_Event
             note_state = NOTE_STATE.CLEAR;
             if (isPlayerView)
             {
-                GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)).ToString());
+                GameData.battleNetworkManager.Send((int)NOTE_BATTLE_STATE.NOTECLEAR, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)));
                 NoteClear();
             }
         }

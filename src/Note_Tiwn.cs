@@ -45,7 +45,7 @@ public class Note_Tiwn : Note, Note_Event
                 // mirrored copy never echoes it back.
                 if (isPlayerView)
                 {
-                    GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)).ToString());
+                    GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)));
                     NoteClear();
                 }
             }
@@ -77,7 +77,7 @@ public class Note_Tiwn : Note, Note_Event
             endLineCnt = 0;
             if (isPlayerView)
             {
-                GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.ENDLINE, NOTE_TOUCH_STATE.END)).ToString());
+                GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.ENDLINE, NOTE_TOUCH_STATE.END)));
 
                 NoteReSet();
             }
@@ -266,7 +266,7 @@ public class Note_Tiwn : Note, Note_Event
             note_state = NOTE_STATE.CLEAR;
             if (isPlayerView)
             {
-                GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)).ToString());
+                GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)));
             }
         }
     }
