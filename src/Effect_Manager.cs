@@ -33,7 +33,7 @@ public class Effect_Manager : MonoBehaviour, EffectManager
         }
     }
 
-    public GameObject GetEffectObjet(string effectName)
+    public GameObject GetEffectObject(string effectName)
     {
         GameObject effectObj;
         if(effectStackDictionary[effectName].Count == 0)

@@ -512,7 +512,7 @@ public class Note_Manager : MonoBehaviour
             {
                 for (int i = 0; i < _effectPos.Length; i++)
                 {
-                    GameObject effect = effect_Manager.GetEffectObjet("TouchEffect");
+                    GameObject effect = effect_Manager.GetEffectObject("TouchEffect");
                     effect.transform.position = _effectPos[i];
                     effect.transform.SetParent(lineHeapTransform);
                 }
@@ -555,7 +555,7 @@ public class Note_Manager : MonoBehaviour
 
             // 찢어지는 이펙트 위치,
             // 라인에 상관없이 오브젝트 생성 위치 정해진 대로 위치시킴, 
-            GameObject missEffect = effect_Manager.GetEffectObjet("MissEffect");
+            GameObject missEffect = effect_Manager.GetEffectObject("MissEffect");
             // The miss effect always appears at y = -13 and only keeps the note's x.
             _pos.y = -13;
             missEffect.transform.position = (_pos);
