@@ -119,7 +119,7 @@ public class Note_Manager : MonoBehaviour
     // 노트 세팅
     public void LoadMap(string stage_level, string map_id)
     {
-        // Must run before ReadnoteMapTextAsset, which calls the UI manager when this is the
+        // Must run before ReadNoteMapTextAsset, which calls the UI manager when this is the
         // player's view.
         GameObject gameObject = GameObject.Find("Main Camera");
         gameScenes_UI_Manager = gameObject.GetComponent<GameScenes_UI_Manager>();
@@ -145,8 +145,8 @@ public class Note_Manager : MonoBehaviour
             noteMapTextAsset = NoteDownLoad.mapText;
         }
 
-        ReadnoteMapTextAsset();
-        CrateNote();
+        ReadNoteMapTextAsset();
+        CreateNote();
 
         // Saves the first batch size before FixedUpdate starts adding to createNoteRow.
         addNoteRow = createNoteRow;
@@ -199,7 +199,7 @@ public class Note_Manager : MonoBehaviour
     }
 
     // 싱글플레이 모드의 경우 미리 선언해 놓은 만큼 숨어 있다가 활성화 됨
-    private void CrateNote()
+    private void CreateNote()
     {
         for (int i = 0; i < noteObjects.Length; i++)
         {
@@ -250,7 +250,7 @@ public class Note_Manager : MonoBehaviour
     /// <summary>
     /// Line 0 holds the row count, line 1 the note count, and each following line one note.
     /// </summary>
-    private void ReadnoteMapTextAsset()
+    private void ReadNoteMapTextAsset()
     {
         // csv, txt 읽기
         string[] _temp = noteMapTextAsset.ToString().Split('\n');
