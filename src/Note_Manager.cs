@@ -253,23 +253,23 @@ public class Note_Manager : MonoBehaviour
     private void ReadNoteMapTextAsset()
     {
         // csv, txt 읽기
-        string[] _temp = noteMapTextAsset.ToString().Split('\n');
+        string[] mapLines = noteMapTextAsset.Split('\n');
         // 2line NoteCnt 넣기
-        totalNoteCnt = System.Convert.ToInt32(_temp[1]);
-        remainNoteCnt = System.Convert.ToInt32(_temp[1]);
+        totalNoteCnt = System.Convert.ToInt32(mapLines[1]);
+        remainNoteCnt = System.Convert.ToInt32(mapLines[1]);
         // 1line row 개수, 화면에 리듬게임으로 흘러 가는 행의 수
         // count down 5,4,3,2,1 빼고, 노트 끝 지점 카운트, 각 4 row 총 20 row 
         if (isPlayerView)
         {
-            allRowCnt = System.Convert.ToInt32(_temp[0]) + 20;
+            allRowCnt = System.Convert.ToInt32(mapLines[0]) + 20;
             gameScenes_UI_Manager.SetNoteCnt(remainNoteCnt);
         }
 
         // row 수만큼 비교해서 파일 넣기, 리버스일 때 경로 뒤집기는 돌릴 때 해 줄 것
         // 1줄뛰고 잘라서 마지막이 0으로 끝나기 때문에 -2
-        for (int i = _temp.Length - 2; i >= 2; i--)
+        for (int i = mapLines.Length - 2; i >= 2; i--)
         {
-            NoteReplacementInfo info = new NoteReplacementInfo(_temp[i].Split(','));
+            NoteReplacementInfo info = new NoteReplacementInfo(mapLines[i].Split(','));
             noteReplacementInfoList.Add(info);
         }
     }
@@ -298,8 +298,7 @@ public class Note_Manager : MonoBehaviour
                 }
 
                 GameObject gameObject = GetNoteObject(noteReplacementInfoList[i].noteName);
-                int lineNumber = 0;
-                lineNumber = noteReplacementInfoList[i].lineNumber;
+                int lineNumber = noteReplacementInfoList[i].lineNumber;
                 if (isMirror)
                 {
                     // Mirror maps lane n to 3 - n, so 0 becomes 3 and 1 becomes 2.
