@@ -203,7 +203,7 @@ public class Note_Manager : MonoBehaviour
     {
         for (int i = 0; i < noteObjects.Length; i++)
         {
-            Queue<GameObject> tempQueue = new Queue<GameObject>();
+            Queue<GameObject> noteQueue = new Queue<GameObject>();
             // 창에 보여지는 최대 수량 17개, 마지막 오브젝트 컨트롤 할거 생각하면 15개면 최대로 표시 종류 마다 15개
             for (int j = 0; j < 15; j++)
             {
@@ -211,12 +211,12 @@ public class Note_Manager : MonoBehaviour
                 gameObject.name = noteObjects[i].name;
                 gameObject.GetComponent<Note_Event>().NoteSet(ClearNote, EndLineNote, isPlayerView);
 
-                tempQueue.Enqueue(gameObject);
+                noteQueue.Enqueue(gameObject);
                 gameObject.SetActive(false);
             }
             // Keyed by prefab name. Clones are given the same name so EndLineNote can find their
             // queue again.
-            notePooling.Add(noteObjects[i].name, tempQueue);
+            notePooling.Add(noteObjects[i].name, noteQueue);
         }
     }
 
@@ -567,7 +567,7 @@ public class Note_Manager : MonoBehaviour
 
     public Skill GetSkill(string skillName)
     {
-        StringBuilder tempSkillName = new StringBuilder(skillName).Append("_Manager");
+        StringBuilder skillTypeName = new StringBuilder(skillName).Append("_Manager");
         Skill skill;
 
         // Caches one component per skill name. The type is looked up as the name followed by
@@ -578,7 +578,7 @@ public class Note_Manager : MonoBehaviour
         }
         else
         {
-            System.Type type = System.Type.GetType(tempSkillName.ToString());
+            System.Type type = System.Type.GetType(skillTypeName.ToString());
             skill = gameObject.AddComponent(type) as Skill;
             if (skill != null) skill.note_manager = this;
             skillEvents.Add(skillName, skill);
@@ -586,7 +586,7 @@ public class Note_Manager : MonoBehaviour
 
         if (skill == null)
         {
-            Debug.Log("can't add skill name : " + tempSkillName.ToString());
+            Debug.Log("can't add skill name : " + skillTypeName.ToString());
         }
 
         return skill;
