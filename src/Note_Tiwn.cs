@@ -130,16 +130,16 @@ public class Note_Tiwn : Note, Note_Event
         distance = (rightNoteSpriteTransform.position - leftNoteSpriteTransform.position) / 10.0f;
     }
     /// <summary>
-    /// isTwo tells the delegate whether the note was cleared before the reset. The clear look is
+    /// isClear tells the delegate whether the note was cleared before the reset. The clear look is
     /// undone only for cleared notes.
     /// </summary>
     public void NoteReSet()
     {
-        bool isTwo = false;
+        bool isClear = false;
         if (note_state == NOTE_STATE.CLEAR)
         {
             note_state = NOTE_STATE.NORMAL;
-            isTwo = true;
+            isClear = true;
             leftNoteSprite.color = normalColor;
             rightNoteSprite.color = normalColor;
             Gradient gradient = new Gradient();
@@ -150,7 +150,7 @@ public class Note_Tiwn : Note, Note_Event
             linkLineRenderer.colorGradient = gradient;
         }
 
-        noteEndLineDelegate(gameObject, isTwo, rightNoteSpriteTransform.position, lineAndRow);
+        noteEndLineDelegate(gameObject, isClear, rightNoteSpriteTransform.position, lineAndRow);
     }
 
     /// <summary>

@@ -65,13 +65,13 @@ public class Note_Twin : Note, Note_Event
         if (_idx == 0)
         {
             if (leftTouch != null) { StopCoroutine(leftTouch); }
-            leftTouch = WatieTouch(_idx);
+            leftTouch = WaitTouch(_idx);
             StartCoroutine(leftTouch);
         }
         else if (_idx == 1)
         {
             if (rightTouch != null) { StopCoroutine(rightTouch); }
-            rightTouch = WatieTouch(_idx);
+            rightTouch = WaitTouch(_idx);
             StartCoroutine(rightTouch);
         }
     }
@@ -80,7 +80,7 @@ public class Note_Twin : Note, Note_Event
     /// Keeps the end marked as held for 0.2 s after release. A touch on the other end inside that
     /// window still clears the note.
     /// </summary>
-    IEnumerator WatieTouch(int _idx)
+    IEnumerator WaitTouch(int _idx)
     {
         yield return new WaitForSeconds(0.2f);
         isTouchs[_idx] = false;
@@ -155,13 +155,13 @@ public class Note_Twin : Note, Note_Event
     /// </summary>
     public void NoteReSet()
     {
-        bool isTwo = false;
+        bool isClear = false;
         isTouchs[0] = false;
         isTouchs[1] = false;
         if (note_state == NOTE_STATE.CLEAR)
         {
             note_state = NOTE_STATE.NORMAL;
-            isTwo = true;
+            isClear = true;
             leftNoteSprite.color = normalColor;
             rightNoteSprite.color = normalColor;
             Gradient gradient = new Gradient();
@@ -176,7 +176,7 @@ public class Note_Twin : Note, Note_Event
             rightCenterSprite.color = outLineColor;
         }
 
-        noteEndLineDelegate(gameObject, isTwo, rightNoteSpriteTransform.position, lineAndRow);
+        noteEndLineDelegate(gameObject, isClear, rightNoteSpriteTransform.position, lineAndRow);
     }
 
     public void NoteChangeImage(Color _color)
