@@ -227,7 +227,7 @@ public class Note_Twin : Note, Note_Event
         AnimationCurve curve = new AnimationCurve();
         for (int i = 0; i < 11; i++)
         {
-            curve.AddKey(0.1f * i, Mathf.Pow(((float)i * 0.1f) - 0.5f, 2.0f) * 3.0f + 0.5f);
+            curve.AddKey(0.1f * i, Mathf.Pow((i * 0.1f) - 0.5f, 2.0f) * 3.0f + 0.5f);
         }
         linkLineRenderer.widthCurve = curve;
     }
@@ -237,7 +237,7 @@ public class Note_Twin : Note, Note_Event
         Vector3 start = leftNoteSpriteTransform.position;
         for (int i = 0; i < linkPos.Length; i++)
         {
-            linkPos[i] = (float)i * distance + start;
+            linkPos[i] = i * distance + start;
         }
 
         linkLineRenderer.SetPositions(linkPos);
