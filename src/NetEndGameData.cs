@@ -25,12 +25,12 @@ public class NetEndGameData
     public NetEndGameData(string _data)
     {
         // Needs keys "noteCnt" and "hpCheck" with at least two items; otherwise the lookups throw.
-        JsonData JsonData = JsonMapper.ToObject(_data);
+        JsonData jsonData = JsonMapper.ToObject(_data);
 
-        noteCnt = Convert.ToInt32(JsonData["noteCnt"].ToString());
+        noteCnt = Convert.ToInt32(jsonData["noteCnt"].ToString());
         hpCheck = new float[2];
-        hpCheck[0] = Convert.ToSingle(JsonData["hpCheck"][0].ToString());
-        hpCheck[1] = Convert.ToSingle(JsonData["hpCheck"][1].ToString());
+        hpCheck[0] = Convert.ToSingle(jsonData["hpCheck"][0].ToString());
+        hpCheck[1] = Convert.ToSingle(jsonData["hpCheck"][1].ToString());
     }
 
     public NetEndGameData(int _noteCnt, float[] _hpCheck)
