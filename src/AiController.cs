@@ -227,11 +227,11 @@ public class AiController : MonoBehaviour
     {
         // Misses still allowed: total minus the touches the success rate needs, minus misses
         // already made. 100 notes at 0.95 with 2 missed gives 100 - 95 - 2 = 3.
-        int neededTouchNote = noteManager.TotalNoteCnt
+        int allowedMissNote = noteManager.TotalNoteCnt
                           - (int)(noteManager.TotalNoteCnt * totalTouchPercent)
                           - noteManager.MissedNoteCnt;
 
-        if (neededTouchNote <= 0)
+        if (allowedMissNote <= 0)
         {
             // With no misses left, nothing is missed and touches speed up by 20% each time,
             // growing shorter with every call.
@@ -244,13 +244,13 @@ public class AiController : MonoBehaviour
 
             // Spreads the remaining misses over notes not yet removed, e.g. 3 over 60 gives 5
             // percent.
-            float needTouchPercent = ((float)neededTouchNote / (float)calculationNoteCnt) * 100f;
+            float allowedMissPercent = ((float)allowedMissNote / calculationNoteCnt) * 100f;
 
             // Example: base 5, 4 notes in view, 2 kinds, scale 1.2 gives 5 + (int)((4 + 10) * 1.2)
             // = 21.
             int calculateMiss = baseMissPercent + (int)((cognizeNotes.Count + GetNoteKindsNumber() * KINDS_MISS_INCREASE) * increaseMissPercent);
 
-            int results = calculateMiss + (int)needTouchPercent;
+            int results = calculateMiss + (int)allowedMissPercent;
 
             // Random.Range with ints excludes 100, so a total of 100 or more always misses.
             return (UnityEngine.Random.Range(0, 100) < results);
