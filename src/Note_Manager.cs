@@ -119,7 +119,7 @@ public class Note_Manager : MonoBehaviour
     // 노트 세팅
     public void LoadMap(string stage_level, string map_id)
     {
-        // Must run before ReadnoteMapTextAsset, which calls the UI manager when this is the
+        // Must run before ReadNoteMapTextAsset, which calls the UI manager when this is the
         // player's view.
         GameObject gameObject = GameObject.Find("Main Camera");
         gameScenes_UI_Manager = gameObject.GetComponent<GameScenes_UI_Manager>();
@@ -145,8 +145,8 @@ public class Note_Manager : MonoBehaviour
             noteMapTextAsset = NoteDownLoad.mapText;
         }
 
-        ReadnoteMapTextAsset();
-        CrateNote();
+        ReadNoteMapTextAsset();
+        CreateNote();
 
         // Saves the first batch size before FixedUpdate starts adding to createNoteRow.
         addNoteRow = createNoteRow;
@@ -199,11 +199,11 @@ public class Note_Manager : MonoBehaviour
     }
 
     // 싱글플레이 모드의 경우 미리 선언해 놓은 만큼 숨어 있다가 활성화 됨
-    private void CrateNote()
+    private void CreateNote()
     {
         for (int i = 0; i < noteObjects.Length; i++)
         {
-            Queue<GameObject> tempQueue = new Queue<GameObject>();
+            Queue<GameObject> noteQueue = new Queue<GameObject>();
             // 창에 보여지는 최대 수량 17개, 마지막 오브젝트 컨트롤 할거 생각하면 15개면 최대로 표시 종류 마다 15개
             for (int j = 0; j < 15; j++)
             {
@@ -211,12 +211,12 @@ public class Note_Manager : MonoBehaviour
                 gameObject.name = noteObjects[i].name;
                 gameObject.GetComponent<Note_Event>().NoteSet(ClearNote, EndLineNote, isPlayerView);
 
-                tempQueue.Enqueue(gameObject);
+                noteQueue.Enqueue(gameObject);
                 gameObject.SetActive(false);
             }
             // Keyed by prefab name. Clones are given the same name so EndLineNote can find their
             // queue again.
-            notePooling.Add(noteObjects[i].name, tempQueue);
+            notePooling.Add(noteObjects[i].name, noteQueue);
         }
     }
 
@@ -250,26 +250,26 @@ public class Note_Manager : MonoBehaviour
     /// <summary>
     /// Line 0 holds the row count, line 1 the note count, and each following line one note.
     /// </summary>
-    private void ReadnoteMapTextAsset()
+    private void ReadNoteMapTextAsset()
     {
         // csv, txt 읽기
-        string[] _temp = noteMapTextAsset.ToString().Split('\n');
+        string[] mapLines = noteMapTextAsset.Split('\n');
         // 2line NoteCnt 넣기
-        totalNoteCnt = System.Convert.ToInt32(_temp[1]);
-        remainNoteCnt = System.Convert.ToInt32(_temp[1]);
+        totalNoteCnt = System.Convert.ToInt32(mapLines[1]);
+        remainNoteCnt = System.Convert.ToInt32(mapLines[1]);
         // 1line row 개수, 화면에 리듬게임으로 흘러 가는 행의 수
         // count down 5,4,3,2,1 빼고, 노트 끝 지점 카운트, 각 4 row 총 20 row 
         if (isPlayerView)
         {
-            allRowCnt = System.Convert.ToInt32(_temp[0]) + 20;
+            allRowCnt = System.Convert.ToInt32(mapLines[0]) + 20;
             gameScenes_UI_Manager.SetNoteCnt(remainNoteCnt);
         }
 
         // row 수만큼 비교해서 파일 넣기, 리버스일 때 경로 뒤집기는 돌릴 때 해 줄 것
         // 1줄뛰고 잘라서 마지막이 0으로 끝나기 때문에 -2
-        for (int i = _temp.Length - 2; i >= 2; i--)
+        for (int i = mapLines.Length - 2; i >= 2; i--)
         {
-            NoteReplacementInfo info = new NoteReplacementInfo(_temp[i].Split(','));
+            NoteReplacementInfo info = new NoteReplacementInfo(mapLines[i].Split(','));
             noteReplacementInfoList.Add(info);
         }
     }
@@ -298,8 +298,7 @@ public class Note_Manager : MonoBehaviour
                 }
 
                 GameObject gameObject = GetNoteObject(noteReplacementInfoList[i].noteName);
-                int lineNumber = 0;
-                lineNumber = noteReplacementInfoList[i].lineNumber;
+                int lineNumber = noteReplacementInfoList[i].lineNumber;
                 if (isMirror)
                 {
                     // Mirror maps lane n to 3 - n, so 0 becomes 3 and 1 becomes 2.
@@ -512,7 +511,7 @@ public class Note_Manager : MonoBehaviour
             {
                 for (int i = 0; i < _effectPos.Length; i++)
                 {
-                    GameObject effect = effect_Manager.GetEffectObjet("TouchEffect");
+                    GameObject effect = effect_Manager.GetEffectObject("TouchEffect");
                     effect.transform.position = _effectPos[i];
                     effect.transform.SetParent(lineHeapTransform);
                 }
@@ -555,7 +554,7 @@ public class Note_Manager : MonoBehaviour
 
             // 찢어지는 이펙트 위치,
             // 라인에 상관없이 오브젝트 생성 위치 정해진 대로 위치시킴, 
-            GameObject missEffect = effect_Manager.GetEffectObjet("MissEffect");
+            GameObject missEffect = effect_Manager.GetEffectObject("MissEffect");
             // The miss effect always appears at y = -13 and only keeps the note's x.
             _pos.y = -13;
             missEffect.transform.position = (_pos);
@@ -568,7 +567,7 @@ public class Note_Manager : MonoBehaviour
 
     public Skill GetSkill(string skillName)
     {
-        StringBuilder tempSkillName = new StringBuilder(skillName).Append("_Manager");
+        StringBuilder skillTypeName = new StringBuilder(skillName).Append("_Manager");
         Skill skill;
 
         // Caches one component per skill name. The type is looked up as the name followed by
@@ -579,7 +578,7 @@ public class Note_Manager : MonoBehaviour
         }
         else
         {
-            System.Type type = System.Type.GetType(tempSkillName.ToString());
+            System.Type type = System.Type.GetType(skillTypeName.ToString());
             skill = gameObject.AddComponent(type) as Skill;
             if (skill != null) skill.note_manager = this;
             skillEvents.Add(skillName, skill);
@@ -587,7 +586,7 @@ public class Note_Manager : MonoBehaviour
 
         if (skill == null)
         {
-            Debug.Log("can't add skill name : " + tempSkillName.ToString());
+            Debug.Log("can't add skill name : " + skillTypeName.ToString());
         }
 
         return skill;

@@ -45,7 +45,7 @@ public class Note_Tiwn : Note, Note_Event
                 // mirrored copy never echoes it back.
                 if (isPlayerView)
                 {
-                    GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)).ToString());
+                    GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)));
                     NoteClear();
                 }
             }
@@ -77,7 +77,7 @@ public class Note_Tiwn : Note, Note_Event
             endLineCnt = 0;
             if (isPlayerView)
             {
-                GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.ENDLINE, NOTE_TOUCH_STATE.END)).ToString());
+                GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.ENDLINE, NOTE_TOUCH_STATE.END)));
 
                 NoteReSet();
             }
@@ -130,16 +130,16 @@ public class Note_Tiwn : Note, Note_Event
         distance = (rightNoteSpriteTransform.position - leftNoteSpriteTransform.position) / 10.0f;
     }
     /// <summary>
-    /// isTwo tells the delegate whether the note was cleared before the reset. The clear look is
+    /// isClear tells the delegate whether the note was cleared before the reset. The clear look is
     /// undone only for cleared notes.
     /// </summary>
     public void NoteReSet()
     {
-        bool isTwo = false;
+        bool isClear = false;
         if (note_state == NOTE_STATE.CLEAR)
         {
             note_state = NOTE_STATE.NORMAL;
-            isTwo = true;
+            isClear = true;
             leftNoteSprite.color = normalColor;
             rightNoteSprite.color = normalColor;
             Gradient gradient = new Gradient();
@@ -150,7 +150,7 @@ public class Note_Tiwn : Note, Note_Event
             linkLineRenderer.colorGradient = gradient;
         }
 
-        noteEndLineDelegate(gameObject, isTwo, rightNoteSpriteTransform.position, lineAndRow);
+        noteEndLineDelegate(gameObject, isClear, rightNoteSpriteTransform.position, lineAndRow);
     }
 
     /// <summary>
@@ -211,7 +211,7 @@ public class Note_Tiwn : Note, Note_Event
         AnimationCurve curve = new AnimationCurve();
         for (int i = 0; i < 11; i++)
         {
-            curve.AddKey(0.1f * i, Mathf.Pow(((float)i * 0.1f) - 0.5f, 2.0f) * 3.0f + 0.5f);
+            curve.AddKey(0.1f * i, Mathf.Pow((i * 0.1f) - 0.5f, 2.0f) * 3.0f + 0.5f);
         }
         linkLineRenderer.widthCurve = curve;
     }
@@ -222,7 +222,7 @@ public class Note_Tiwn : Note, Note_Event
         Vector3 start = leftNoteSpriteTransform.position;
         for (int i = 0; i < linkPos.Length; i++)
         {
-            linkPos[i] = (float)i * distance + start;
+            linkPos[i] = i * distance + start;
         }
 
         linkLineRenderer.SetPositions(linkPos);
@@ -266,7 +266,7 @@ public class Note_Tiwn : Note, Note_Event
             note_state = NOTE_STATE.CLEAR;
             if (isPlayerView)
             {
-                GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)).ToString());
+                GameData.battleNetworkManager.Send((int)P2P_PACKET_TYPE.NOTE, JsonUtility.ToJson(new NetNoteData(lineAndRow, NOTE_STATE.CLEAR, NOTE_TOUCH_STATE.END)));
             }
         }
     }
