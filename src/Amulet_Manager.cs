@@ -55,7 +55,7 @@ public class Amulet_Manager : Skill, EffectManager
         yield return null;
     }
 
-    public override void StartSkillEvent(int idx, float skillContinuosTime)
+    public override void StartSkillEvent(int idx, float skillContinuousTime)
     {
         // With all 20 slots taken or picked there is no free slot to pick, so the call does nothing.
         if (Array.IndexOf(amuletCheck, false) < 0) { return; }
@@ -78,7 +78,7 @@ public class Amulet_Manager : Skill, EffectManager
         }
     }
 
-    public override void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
+    public override void ShowSkillEvent(int skillCnt, float skillContinuousTime, int commandData)
     {
         StartCoroutine(CreateAmulet(commandData));
         Direction(isPlayerView);

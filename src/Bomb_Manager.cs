@@ -25,7 +25,7 @@ public class Bomb_Manager : Skill
         }
     }
 
-    public override void StartSkillEvent(int idx, float skillContinuosTime)
+    public override void StartSkillEvent(int idx, float skillContinuousTime)
     {
         index = idx;
 
@@ -35,7 +35,7 @@ public class Bomb_Manager : Skill
         }
     }
 
-    public override void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
+    public override void ShowSkillEvent(int skillCnt, float skillContinuousTime, int commandData)
     {
         if (isPlayerView)
         {

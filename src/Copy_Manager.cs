@@ -24,7 +24,7 @@ public class Copy_Manager : Skill
     /// The player side only sends the button touch; the visual plays when ShowSkillEvent runs. The
     /// other side plays it straight away.
     /// </summary>
-    public override void StartSkillEvent(int idx, float skillContinuosTime)
+    public override void StartSkillEvent(int idx, float skillContinuousTime)
     {
         if (isPlayerView)
         {
@@ -35,7 +35,7 @@ public class Copy_Manager : Skill
         else Direction(isPlayerView); // 이 경우는 AI일 때만
     }
 
-    public override void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
+    public override void ShowSkillEvent(int skillCnt, float skillContinuousTime, int commandData)
     {
         Direction(isPlayerView);
     }

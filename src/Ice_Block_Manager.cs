@@ -52,7 +52,7 @@ public class Ice_Block_Manager : Skill,EffectManager
             yield return null;
         }
     }
-    public override void StartSkillEvent(int idx, float skillContinuosTime)
+    public override void StartSkillEvent(int idx, float skillContinuousTime)
     {
         // Each cell number is 0 to 19 and goes in its own two decimal digits: for cells 3, 7 and
         // 12 the command is 3 + 700 + 120000 = 120703. With skillCnt above 20 free cells would run
@@ -101,20 +101,20 @@ public class Ice_Block_Manager : Skill,EffectManager
         }
     }
 
-    public override void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
+    public override void ShowSkillEvent(int skillCnt, float skillContinuousTime, int commandData)
     {
         // Splits the command back into skillCnt two-digit cells: 120703 gives 3, 7 and 12, and 305
         // gives 5, 3 and 0. A command of 0 means one block in cell 0.
         int cellBase = 100;
         if (commandData == 0)
         {
-            StartCoroutine(CreateIceBlock(commandData, skillContinuosTime ));
+            StartCoroutine(CreateIceBlock(commandData, skillContinuousTime ));
         }
         else
         {
             while(true)
             {
-                StartCoroutine(CreateIceBlock(commandData % cellBase, skillContinuosTime));
+                StartCoroutine(CreateIceBlock(commandData % cellBase, skillContinuousTime));
                 commandData = commandData / cellBase;
                 if (--skillCnt <= 0)
                     break;
@@ -163,7 +163,7 @@ public class Ice_Block_Manager : Skill,EffectManager
     /// Cell to position: row is number % 5, column number / 5. Cell 7 sits at x = -6.3 + 1 * 4.2 =
     /// -2.1, y = -9.7 + 2 * 3.6 = -2.5.
     /// </summary>
-    IEnumerator CreateIceBlock(int number, float skillContinuosTime)
+    IEnumerator CreateIceBlock(int number, float skillContinuousTime)
     {
         Vector3 pos = new Vector3(startPos.x, startPos.y, -0.2f);
         pos.y += number % 5 * height;
@@ -182,7 +182,7 @@ public class Ice_Block_Manager : Skill,EffectManager
 
         Ice_Block ice_Block = iceBlockObject.GetComponent<Ice_Block>();
         ice_Block.SetPosInfo(number);
-        StartCoroutine(ice_Block.activeTimer = ice_Block.ActiveTime(skillContinuosTime));
+        StartCoroutine(ice_Block.activeTimer = ice_Block.ActiveTime(skillContinuousTime));
         // Add throws if the cell already has a live block.
         activeBlockList.Add(number, ice_Block);
         iceBlockIndex.Add(number);

@@ -34,7 +34,7 @@ public class Lightning_line_Manager : Skill
         yield return null;
     }
 
-    public override void StartSkillEvent(int idx, float skillContinuosTime)
+    public override void StartSkillEvent(int idx, float skillContinuousTime)
     {
         if (isPlayerView)
         {
@@ -47,13 +47,13 @@ public class Lightning_line_Manager : Skill
     /// A running bolt is stopped first so a new cast restarts the timing instead of hiding the new
     /// bolt early.
     /// </summary>
-    public override void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
+    public override void ShowSkillEvent(int skillCnt, float skillContinuousTime, int commandData)
     {
         if (showLightning != null)
         {
             StopCoroutine(showLightning);
         }
-        showLightning = ShowLightning(skillContinuosTime);
+        showLightning = ShowLightning(skillContinuousTime);
         StartCoroutine(showLightning);
 
 

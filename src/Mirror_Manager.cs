@@ -24,7 +24,7 @@ public class Mirror_Manager : Skill
     /// <summary>
     /// Only the non-player side sends the button touch, with a command of 0.
     /// </summary>
-    public override void StartSkillEvent(int idx, float skillContinuosTime)
+    public override void StartSkillEvent(int idx, float skillContinuousTime)
     {
         if (!isPlayerView)
         {
@@ -34,7 +34,7 @@ public class Mirror_Manager : Skill
     }
 
     // => 이 부분은 대부분의 스킬에 쓰임 건드리지 말자~
-    public override void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
+    public override void ShowSkillEvent(int skillCnt, float skillContinuousTime, int commandData)
     {
         note_manager.ChangeNote();
         Direction(isPlayerView); // 연출. 

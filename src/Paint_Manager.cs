@@ -33,7 +33,7 @@ public class Paint_Manager : Skill, EffectManager
         yield return null;
     }
 
-    public override void StartSkillEvent(int idx, float skillContinuosTime)
+    public override void StartSkillEvent(int idx, float skillContinuousTime)
     {
         if (!isPlayerView)
         {
@@ -43,11 +43,11 @@ public class Paint_Manager : Skill, EffectManager
     }
 
     // => 이 부분은 대부분의 스킬에 쓰임 건드리지 말자~
-    public override void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
+    public override void ShowSkillEvent(int skillCnt, float skillContinuousTime, int commandData)
     {
         // Only the caster's view picks the cells; both views splash them from the echo.
         if (!isPlayerView)
-            StartCoroutine(SetParticle(index, skillContinuosTime));
+            StartCoroutine(SetParticle(index, skillContinuousTime));
         Direction(isPlayerView); // 연출. 
     }
 
@@ -55,10 +55,10 @@ public class Paint_Manager : Skill, EffectManager
     /// Sends one random free cell every 0.5 s for the skill time: 3 s gives 6 splashes. The cell
     /// search waits for a free cell, so all 20 must not stay taken.
     /// </summary>
-    IEnumerator SetParticle(int _characterIdx, float _skillContinuosTime)
+    IEnumerator SetParticle(int _characterIdx, float _skillContinuousTime)
     {
         int number = 0;
-        while (_skillContinuosTime > 0)
+        while (_skillContinuousTime > 0)
         {
             while (true)
             {
@@ -74,7 +74,7 @@ public class Paint_Manager : Skill, EffectManager
                 new NetSkillData(_characterIdx, SKILL_STATE.SOMEON_ATTACK_EVENT, number)));
             
             yield return new WaitForSeconds(0.5f);
-            _skillContinuosTime -= 0.5f;
+            _skillContinuousTime -= 0.5f;
             
         } 
         

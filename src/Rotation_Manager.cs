@@ -26,7 +26,7 @@ public class Rotation_Manager : Skill
     /// <summary>
     /// The direction is 1 or -1. After a -1 the next cast is always 1; otherwise it is random.
     /// </summary>
-    public override void StartSkillEvent(int idx, float skillContinuosTime)
+    public override void StartSkillEvent(int idx, float skillContinuousTime)
     {
         if (!isPlayerView)
         {
@@ -49,10 +49,10 @@ public class Rotation_Manager : Skill
     }
 
     // => 이 부분은 대부분의 스킬에 쓰임 건드리지 말자~
-    public override void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
+    public override void ShowSkillEvent(int skillCnt, float skillContinuousTime, int commandData)
     {
         
-        StartCoroutine(ShowRotation(skillContinuosTime, commandData));
+        StartCoroutine(ShowRotation(skillContinuousTime, commandData));
         StartCoroutine(ShowCharacterAnimation(isPlayerView));
     }
 

@@ -31,7 +31,7 @@ public class Shield_Manager : Skill
         }
     }
 
-    public override void StartSkillEvent(int idx, float skillContinuosTime)
+    public override void StartSkillEvent(int idx, float skillContinuousTime)
     {
         if (isPlayerView)
         {
@@ -41,7 +41,7 @@ public class Shield_Manager : Skill
     }
 
     // => 이 부분은 대부분의 스킬에 쓰임 건드리지 말자~
-    public override void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
+    public override void ShowSkillEvent(int skillCnt, float skillContinuousTime, int commandData)
     {
         CreateShield(isPlayerView, skillCnt);
         Direction(isPlayerView); // 연출. 

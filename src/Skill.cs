@@ -24,10 +24,10 @@ public class Skill : MonoBehaviour
     }
 
     // 실제 스킬 시작 및 이펙트 실행
-    public virtual void StartSkillEvent(int idx, float skillContinuosTime)
+    public virtual void StartSkillEvent(int idx, float skillContinuousTime)
     { }
     // 스킬 이펙트 보여줌, 가속 경우 하나가 더 실행 이므로..
-    public virtual void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
+    public virtual void ShowSkillEvent(int skillCnt, float skillContinuousTime, int commandData)
     { }
     // 필요시에만 이펙트 추가로 진행
     public virtual void ProgressEvent(int commandData)
@@ -43,23 +43,22 @@ public class Skill : MonoBehaviour
 
 
     /// <summary>
-    /// Pairs an object name with a count; nothing shown reads it, so the field spellings are kept
-    /// as they stand.
+    /// Pairs an object name with a count; nothing shown reads it.
     /// </summary>
     public class SkillObject
     {
         // 오브젝트 이름
-        public string obejctName;
+        public string objectName;
         // 오브젝트 갯수
-        public int obejctCnt;
+        public int objectCnt;
 
         public SkillObject()
         { }
 
         public SkillObject(string objectName, int objectCnt)
         {
-            this.obejctName = objectName;
-            this.obejctCnt = objectCnt;
+            this.objectName = objectName;
+            this.objectCnt = objectCnt;
         }
     }
 }

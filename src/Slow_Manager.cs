@@ -14,7 +14,7 @@ public class Slow_Manager : Skill
     }
 
     // 스킬 시작
-    public override void StartSkillEvent(int idx, float skillContinuosTime)
+    public override void StartSkillEvent(int idx, float skillContinuousTime)
     {
         // 코루틴 있으면
         if (showSlow != null)
@@ -25,7 +25,7 @@ public class Slow_Manager : Skill
 
         // Restarting replaces any slow still running, so a second cast extends the slow to a full
         // new duration instead of stacking.
-        showSlow = Slow(skillContinuosTime);
+        showSlow = Slow(skillContinuousTime);
         StartCoroutine(showSlow);
     }
 

@@ -34,7 +34,7 @@ public class Smile_Manager : Skill
     }
 
     // 스킬 시작
-    public override void StartSkillEvent(int idx, float skillContinuosTime)
+    public override void StartSkillEvent(int idx, float skillContinuousTime)
     {
         // 서버에 노트 체크 보냄
         if (!isPlayerView)
@@ -45,7 +45,7 @@ public class Smile_Manager : Skill
 
 
     // 스킬 연출
-    public override void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
+    public override void ShowSkillEvent(int skillCnt, float skillContinuousTime, int commandData)
     {
         // 코루틴 있으면
         if (changeSprite != null)

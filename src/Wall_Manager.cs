@@ -51,7 +51,7 @@ public class Wall_Manager : Skill
     }
 
     // 스킬 시작
-    public override void StartSkillEvent(int idx, float skillContinuosTime)
+    public override void StartSkillEvent(int idx, float skillContinuousTime)
     {
         // 노트 체크 서버 보냄
         if (!isPlayerView)
@@ -62,12 +62,12 @@ public class Wall_Manager : Skill
     }
 
     // 스킬 연출 시작(서버 체크 다음)
-    public override void ShowSkillEvent(int skillCnt, float skillContinuosTime, int commandData)
+    public override void ShowSkillEvent(int skillCnt, float skillContinuousTime, int commandData)
     {
         Debug.Log(isPlayerView + "  Wall Get SkillCnt : " + skillCnt);
 
         // 벽 연출 실행
-        StartCoroutine(ShowWall(skillContinuosTime, skillCnt));
+        StartCoroutine(ShowWall(skillContinuousTime, skillCnt));
 
         // 방향에 따른 타격 effect
         Direction(isPlayerView);
