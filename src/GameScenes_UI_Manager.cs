@@ -406,7 +406,6 @@ public class GameScenes_UI_Manager : MonoBehaviour
             emoticon.gameObject.SetActive(true);
             emoticon.Setting();
             resultBackground.SetActive(true);
-			JsonData data2 = JsonMapper.ToObject (netData["message"].ToString ());
 			NetEndData endData = JsonUtility.FromJson<NetEndData>(netData["message"].ToString());
 			// The opponent record is kept only after a LOSE in modes other than S and F. Every
 			// other result and mode clears it.
@@ -741,7 +740,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
 
         // Protocol 5 carries remaining notes and current HP. The HP slider value is truncated to
         // an int.
-        GameData.battleNetworkManager.Send(5, JsonUtility.ToJson(new NetHpData(_noteCnt, System.Convert.ToInt32(userInfo_UI_Player.slider_hp.value))).ToString());
+        GameData.battleNetworkManager.Send(5, JsonUtility.ToJson(new NetHpData(_noteCnt, System.Convert.ToInt32(userInfo_UI_Player.slider_hp.value))));
     }
 
     /// <summary>
@@ -753,9 +752,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
 	{
 		// Fill shows the share of rows still left. Example: 30 of 120 rows gives 1 - 0.25 = 0.75.
 		// When _allRowCnt is 0 the float division gives NaN or infinity rather than an exception.
-		float _fillAmout = 1.0f - (_nowRowCnt * 1.0f / _allRowCnt);
-
-		image_rowCntCircle.fillAmount = _fillAmout;
+		image_rowCntCircle.fillAmount = 1.0f - (_nowRowCnt * 1.0f / _allRowCnt);
 	}
     #endregion
 
@@ -857,7 +854,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
             //0점으로 인한 실패시에도 데이터를 보냄
             if (userInfo_UI_Player.slider_hp.value >= 0)
             {
-                GameData.battleNetworkManager.Send(5, JsonUtility.ToJson(new NetHpData(remainNoteCnt, System.Convert.ToInt32(userInfo_UI_Player.slider_hp.value))).ToString());
+                GameData.battleNetworkManager.Send(5, JsonUtility.ToJson(new NetHpData(remainNoteCnt, System.Convert.ToInt32(userInfo_UI_Player.slider_hp.value))));
             }
         }
     }
@@ -990,7 +987,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
 
                 // buttonIdx is copied per iteration so each listener keeps its own slot rather
                 // than the loop variable's final value.
-                buttonObjects[i].gameObject.GetComponent<Button>().onClick.AddListener(delegate
+                buttonObjects[i].GetComponent<Button>().onClick.AddListener(delegate
                 {
                     TouchNoteSkillButton(buttonIdx);
                     SoundManager.Instance.ButtonTouchSound();
