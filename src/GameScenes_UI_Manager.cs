@@ -421,7 +421,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
 				//이겼는데 상대 체력이 0인 경우 상대 게임이 종료된 것을 체크못한 경우
 				if(userInfo_UI_Player.slider_hp.value > 0 && userInfo_UI_Enemy.slider_hp.value == 0)
 				{
-					StartCoroutine(WaiteWinner(endData,Local_UGUI_Text.language_ui_text["opponent_beaten"]));
+					StartCoroutine(WaitWinner(endData,Local_UGUI_Text.language_ui_text["opponent_beaten"]));
 				}
 				else
 				{
@@ -451,11 +451,11 @@ public class GameScenes_UI_Manager : MonoBehaviour
 				break;
 			//강퇴로 승리함
 			case NetEndData.GAME_RESULT.EXIT_WIN:
-				StartCoroutine(WaiteWinner(endData,Local_UGUI_Text.language_ui_text["opponent_go_out"]));
+				StartCoroutine(WaitWinner(endData,Local_UGUI_Text.language_ui_text["opponent_go_out"]));
 				break;
 			//연결이 끊겨서 승리함
 			case NetEndData.GAME_RESULT.NETWORK_WIN:
-				StartCoroutine(WaiteWinner(endData,Local_UGUI_Text.language_ui_text["opponent_disconnection"]));
+				StartCoroutine(WaitWinner(endData,Local_UGUI_Text.language_ui_text["opponent_disconnection"]));
 				break;
 			case NetEndData.GAME_RESULT.LOSE:
 				centerBlock.SetActive (true);
@@ -513,7 +513,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
     }
 
 	///승리 사유 표시, 3초 대기후 승리팝업창 호출
-	IEnumerator WaiteWinner(NetEndData result, string waiteText)
+	IEnumerator WaitWinner(NetEndData result, string waitText)
 	{
         // The countdown is stopped so that a result arriving mid-countdown cannot start play
         // afterwards. gameStart is set only by a START message, so there is none to stop before one.
@@ -521,7 +521,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
 
         count.SetActive(true);
 		countBackground.SetActive(true);
-        countText.text = waiteText;
+        countText.text = waitText;
 		// A smaller font than the countdown's 300 lets the reason text fit. The popup follows 3
 		// seconds later.
 		countText.fontSize = 120;
@@ -647,20 +647,20 @@ public class GameScenes_UI_Manager : MonoBehaviour
                 //캐릭터  
                 characterIDStr.Append(GameData.characterInfoData_Player[i].CharacterID);
                 //()캐릭터 
-                Transform cahracter = Instantiate(Resources.Load<Transform>(characterIDStr.ToString()));
-                cahracter.gameObject.SetActive(true);
+                Transform character = Instantiate(Resources.Load<Transform>(characterIDStr.ToString()));
+                character.gameObject.SetActive(true);
 
                 //캐릭터 부모를 셋팅후
-                cahracter.SetParent(playerCharacterSet);
+                character.SetParent(playerCharacterSet);
                 //()로컬 포지션
                 Vector3 newLocalPosition = localPosition;
                 // Each slot sits one unit further right. Slot 0 is at -3.7, so slot 2 is at -1.7.
                 newLocalPosition.x += i;
-                cahracter.name = "player" + i;
-                cahracter.localPosition = newLocalPosition;
-                cahracter.localEulerAngles = new Vector3(0, 90, 0);
+                character.name = "player" + i;
+                character.localPosition = newLocalPosition;
+                character.localEulerAngles = new Vector3(0, 90, 0);
 
-                characterAnimator_Player[i] = cahracter.GetComponent<Animator>();
+                characterAnimator_Player[i] = character.GetComponent<Animator>();
                 characterAnimator_Player[i].CrossFade("idle", 0f);
 
                //(재사용을 위해) 사용된 characterIDStr 초기화
@@ -685,21 +685,21 @@ public class GameScenes_UI_Manager : MonoBehaviour
                 //캐릭터 
                 characterIDStr.Append(GameData.characterInfoData_Enemy[i].CharacterID);
                 //캐릭터 
-                Transform cahracter = Instantiate(Resources.Load<Transform>(characterIDStr.ToString()));
-                cahracter.gameObject.SetActive(true);                
+                Transform character = Instantiate(Resources.Load<Transform>(characterIDStr.ToString()));
+                character.gameObject.SetActive(true);                
                 //캐릭터 부모를 셋팅후
-                cahracter.SetParent(enemyCharacterSet);
+                character.SetParent(enemyCharacterSet);
                 //로컬 포지션
                 Vector3 newLocalPosition = localPosition;
                 // Mirrors the player row. Example: 3.7, 2.7, 1.7 for i = 0, 1, 2, against the
                 // player's -3.7, -2.7, -1.7.
                 newLocalPosition.x = Mathf.Abs(newLocalPosition.x - i);
-                cahracter.name = "enemy" + i;
-                cahracter.localPosition = newLocalPosition;
-                cahracter.localEulerAngles = new Vector3(0, 270, 0);                
-                cahracter.localScale = new Vector3(-1, 1, 1);
+                character.name = "enemy" + i;
+                character.localPosition = newLocalPosition;
+                character.localEulerAngles = new Vector3(0, 270, 0);                
+                character.localScale = new Vector3(-1, 1, 1);
 
-                characterAnimator_Enemy[i] = cahracter.GetComponent<Animator>();
+                characterAnimator_Enemy[i] = character.GetComponent<Animator>();
                 characterAnimator_Enemy[i].CrossFade("idle", 0f);
 
                 //(재사용을 위해) 사용된 characterIDStr 초기화
@@ -719,7 +719,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
         // 네트워크 : 이것만 적용될 경우 만약 노트가 다 끝나도 체력을 채우지 못한 상태로 게임이 종료되면 에러가 발생 할 수 있음
         if (_noteCnt == 0)
         {
-            StartCoroutine(WaiteEnd(_noteCnt));
+            StartCoroutine(WaitEnd(_noteCnt));
         }
         else if (_noteCnt < 0)
         {
@@ -734,7 +734,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
     /// </summary>
     /// <param name="_noteCnt"></param>
     /// <returns></returns>
-    IEnumerator WaiteEnd(int _noteCnt)
+    IEnumerator WaitEnd(int _noteCnt)
     {
         yield return new WaitForSeconds(1.5f);
 
@@ -1093,13 +1093,13 @@ public class GameScenes_UI_Manager : MonoBehaviour
         if (isPlayer)
         {
             // The voice clip uses the part of the character ID before the first underscore.
-            string[] chracterSplit = GameData.characterInfoData_Player[idx].CharacterID.Split('_');
-            sb.Append(chracterSplit[0]);
+            string[] characterSplit = GameData.characterInfoData_Player[idx].CharacterID.Split('_');
+            sb.Append(characterSplit[0]);
         }
         else
         {
-            string[] chracterSplit = GameData.characterInfoData_Enemy[idx].CharacterID.Split('_');
-            sb.Append(chracterSplit[0]);
+            string[] characterSplit = GameData.characterInfoData_Enemy[idx].CharacterID.Split('_');
+            sb.Append(characterSplit[0]);
         }
 
         sb.Append("_attack");
@@ -1115,18 +1115,18 @@ public class GameScenes_UI_Manager : MonoBehaviour
         }
 
     }
-    void DeffendVoiceAndAction(int idx, bool isPlayer)
+    void DefendVoiceAndAction(int idx, bool isPlayer)
     {
         StringBuilder sb = new StringBuilder("Audio/CharacterVoiceSound/");
         if (isPlayer)
         {
-            string[] chracterSplit = GameData.characterInfoData_Player[idx].CharacterID.Split('_');
-            sb.Append(chracterSplit[0]);
+            string[] characterSplit = GameData.characterInfoData_Player[idx].CharacterID.Split('_');
+            sb.Append(characterSplit[0]);
         }
         else
         {
-            string[] chracterSplit = GameData.characterInfoData_Enemy[idx].CharacterID.Split('_');
-            sb.Append(chracterSplit[0]);
+            string[] characterSplit = GameData.characterInfoData_Enemy[idx].CharacterID.Split('_');
+            sb.Append(characterSplit[0]);
         }
         sb.Append("_defend");
         SoundManager.Instance.EffectSound(Resources.Load<AudioClip>(sb.ToString()));
@@ -1161,20 +1161,20 @@ public class GameScenes_UI_Manager : MonoBehaviour
                 break;
             //touch Note Key Event
             case SKILL_STATE.SOMEON_ATTACK_EVENT:
-                SomeonAttackEvent(skillData.index, data_user_id,skillData.commandData);
+                SomeoneAttackEvent(skillData.index, data_user_id,skillData.commandData);
                 break;
             //Event after skill properties
             case SKILL_STATE.SOMEON_ATTACK_TOUCH:
-                SomeonAttackTouch(skillData.index, data_user_id, skillData.commandData);
+                SomeoneAttackTouch(skillData.index, data_user_id, skillData.commandData);
                 break;
             //deffend skill Progrss.
             case SKILL_STATE.USER_DEFEND_TOUCH:
-                SomeonDefendEvent(skillData.index, data_user_id, skillData.commandData);
+                SomeoneDefendEvent(skillData.index, data_user_id, skillData.commandData);
                 break;
 
         }
     }
-    IEnumerator ShowSkill(int index, string data_user_id,int commonData)
+    IEnumerator ShowSkill(int index, string data_user_id,int commandData)
 	{
         if (data_user_id.Equals(GameData.UserInfo_Player.UserID))
         {
@@ -1191,11 +1191,11 @@ public class GameScenes_UI_Manager : MonoBehaviour
                         yield return new WaitForSeconds(1f);
                         break;
                     case SKILL_TYPE.DEFEND:
-                        DeffendVoiceAndAction(index,true);
+                        DefendVoiceAndAction(index,true);
                         break;
                 }
                 playerSkill[index].ShowSkillEvent(GameData.characterInfoData_Player[index].SkillCnt
-                    , GameData.characterInfoData_Player[index].SkillContinuosTime,commonData);
+                    , GameData.characterInfoData_Player[index].SkillContinuosTime,commandData);
             }
         }
         else
@@ -1209,49 +1209,49 @@ public class GameScenes_UI_Manager : MonoBehaviour
                         yield return new WaitForSeconds(1f);
                         break;
                     case SKILL_TYPE.DEFEND:
-                        DeffendVoiceAndAction(index,false);
+                        DefendVoiceAndAction(index,false);
                         break;
                 }
                 enemySkill[index].ShowSkillEvent(GameData.characterInfoData_Enemy[index].SkillCnt
-                    , GameData.characterInfoData_Enemy[index].SkillContinuosTime, commonData);
+                    , GameData.characterInfoData_Enemy[index].SkillContinuosTime, commandData);
             }
         }
     }
     
-    void SomeonAttackTouch(int index,string data_user_id,int commonData)
+    void SomeoneAttackTouch(int index,string data_user_id,int commandData)
 	{
         // A touch reported by the local player affects the enemy's attack skill aimed at this
         // side, so the lookup is swapped.
         if (data_user_id.Equals(GameData.UserInfo_Player.UserID))
         {
-            enemySkill[index].ProgressEvent(commonData);
+            enemySkill[index].ProgressEvent(commandData);
         }
         else
         {
-            playerSkill[index].ProgressEvent(commonData);
+            playerSkill[index].ProgressEvent(commandData);
         }
     }
-    void SomeonAttackEvent(int index, string data_user_id, int commonData)
+    void SomeoneAttackEvent(int index, string data_user_id, int commandData)
     {
         if (data_user_id.Equals(GameData.UserInfo_Player.UserID))
         {
-            playerSkill[index].ProgressEvent(commonData);
+            playerSkill[index].ProgressEvent(commandData);
         }
         else
         {
-            enemySkill[index].ProgressEvent(commonData);
+            enemySkill[index].ProgressEvent(commandData);
         }
     }
 
-	void SomeonDefendEvent(int index, string data_user_id, int commonData)
+	void SomeoneDefendEvent(int index, string data_user_id, int commandData)
 	{
         if (data_user_id.Equals(GameData.UserInfo_Player.UserID))
         {
-            playerSkill[index].ProgressEvent(commonData);
+            playerSkill[index].ProgressEvent(commandData);
         }
         else
         {
-            enemySkill[index].ProgressEvent(commonData);
+            enemySkill[index].ProgressEvent(commandData);
         }
     }
 
