@@ -263,9 +263,9 @@ public class GameScenes_UI_Manager : MonoBehaviour
         }
 
         //2_1
-        StringBuilder sb = new StringBuilder("stage").Append(level.ToString());
-        StringBuilder bb = new StringBuilder("BackGround/Game/").Append(sb.ToString());
-        backImage.sprite = Resources.Load<Sprite>(bb.ToString());
+        StringBuilder stageName = new StringBuilder("stage").Append(level.ToString());
+        StringBuilder backgroundPath = new StringBuilder("BackGround/Game/").Append(stageName.ToString());
+        backImage.sprite = Resources.Load<Sprite>(backgroundPath.ToString());
     }
 
     /// <summary>
