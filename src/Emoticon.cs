@@ -39,7 +39,7 @@ public class Emoticon : MonoBehaviour
                     StopCoroutine(playerEmoticonChange);
                 }
 
-                playerEmoticonChange = playerEmoticonImageChanage(index);
+                playerEmoticonChange = playerEmoticonImageChange(index);
                 StartCoroutine(playerEmoticonChange);
             });
         }
@@ -61,12 +61,12 @@ public class Emoticon : MonoBehaviour
             StopCoroutine(enemyEmoticonChange);
         }
 
-        enemyEmoticonChange = enemyEmoticonImageChanage(index);
+        enemyEmoticonChange = enemyEmoticonImageChange(index);
         StartCoroutine(enemyEmoticonChange);
     }
 
     // 본인 이모티콘 변경
-    IEnumerator playerEmoticonImageChanage(int index)
+    IEnumerator playerEmoticonImageChange(int index)
     {
         // 초기 설정
         playerEmoticon.gameObject.SetActive(true);
@@ -92,7 +92,7 @@ public class Emoticon : MonoBehaviour
     }
 
     // 상대방 이모티콘 변경
-    IEnumerator enemyEmoticonImageChanage(int index)
+    IEnumerator enemyEmoticonImageChange(int index)
     {
         // 초기 설정
         enemyEmoticon.gameObject.SetActive(true);
