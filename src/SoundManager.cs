@@ -74,9 +74,9 @@ public class SoundManager : MonoBehaviour
 		effectSound.PlayOneShot(_effectSound);
 	}
 
-	public void Background(AudioClip _beckgroundSound)
+	public void Background(AudioClip _backgroundSound)
     {
-		backGroundSound.clip = _beckgroundSound;
+		backGroundSound.clip = _backgroundSound;
 		backGroundSound.Play();
 	}
 	public void BackGroundAudioStop()
