@@ -156,8 +156,7 @@ public class MatchingManager : MonoBehaviour
     //패킷 조합 후 전송
     void MatchingSend(MatchingProtocol _protocol)
     {
-        string userData = UnityEngine.JsonUtility.ToJson(new NetUserData(_protocol));
-        matchingNetworkManager.Send(userData.ToString());
+        matchingNetworkManager.Send(UnityEngine.JsonUtility.ToJson(new NetUserData(_protocol)));
         // Sending DATA is the request to be matched, so state moves to MATCHING here.
         if (_protocol == MatchingProtocol.DATA)
         {
