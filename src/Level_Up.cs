@@ -30,13 +30,13 @@ public class Level_Up : MonoBehaviour
         level_story.text = builder.ToString();
         level_card.text = builder.ToString();
 
-        System.Text.StringBuilder treasureResource = new System.Text.StringBuilder("Language/");
+        System.Text.StringBuilder textSpriteResource = new System.Text.StringBuilder("Language/");
 
         // Only a level-up lists cards: each character whose CharacterLevel equals the new level
         // gets a card clone.
         if (isLelveUp)
         {
-            imageText.sprite = Resources.Load<Sprite>(treasureResource.Append(PlayerPrefs.GetString("language")).Append("/tx_levelup").ToString());
+            imageText.sprite = Resources.Load<Sprite>(textSpriteResource.Append(PlayerPrefs.GetString("language")).Append("/tx_levelup").ToString());
             for (int i = 0; i < CharacterInfoData.characterInfoDataList.Count; i++)
             {
                 if (CharacterInfoData.characterInfoDataList[i].CharacterLevel == UserData.userInfo.UserLevel)
@@ -56,7 +56,7 @@ public class Level_Up : MonoBehaviour
         }
         else
         {
-            imageText.sprite = Resources.Load<Sprite>(treasureResource.Append(PlayerPrefs.GetString("language")).Append("/tx_leveldown").ToString());
+            imageText.sprite = Resources.Load<Sprite>(textSpriteResource.Append(PlayerPrefs.GetString("language")).Append("/tx_leveldown").ToString());
         }
     }
 }
