@@ -1270,7 +1270,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
             playerGameState = GAME_STATE.END;
             //상대가 win으로 인한 meesage 전송
             GameData.battleNetworkManager.Send(8,string.Empty);
-            GameData.battleNetworkManager.SnedAndStopTimeOut();
+            GameData.battleNetworkManager.SendAndStopTimeOut();
         }
 
         // The analytics session ends on every pause and restarts on resume, whatever the match

@@ -162,7 +162,7 @@ public class NetworkManager : MonoBehaviour
     /// Send writes each line straight to the socket, so what was sent is already out; only the
     /// watchdog is left to stop.
     /// </summary>
-    public void SnedAndStopTimeOut()
+    public void SendAndStopTimeOut()
     {
         StopTimeOut();
     }
