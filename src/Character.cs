@@ -10,7 +10,7 @@ public class Character
     public int CharacterLevel { get; }
     public string SkillName { get; }
     public int SkillCnt { get; }
-    public float SkillContinuosTime { get; }
+    public float SkillContinuousTime { get; }
     public float SkillCooldownTime { get; }
     public SKILL_TYPE SkillType { get; }
 
@@ -21,7 +21,7 @@ public class Character
         CharacterLevel = characterLevel;
         SkillName = skillName;
         SkillCnt = skillCnt;
-        SkillContinuosTime = skillContinuousTime;
+        SkillContinuousTime = skillContinuousTime;
         SkillCooldownTime = skillCooldownTime;
         SkillType = skillType;
     }

@@ -1079,7 +1079,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
         skill_button[idx].skillCnt.text = charaterCnt[idx].CardCount.ToString();
 
 
-        playerSkill[idx].StartSkillEvent(idx, GameData.characterInfoData_Player[idx].SkillContinuosTime);
+        playerSkill[idx].StartSkillEvent(idx, GameData.characterInfoData_Player[idx].SkillContinuousTime);
     }
 
     /// <summary>
@@ -1195,7 +1195,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
                         break;
                 }
                 playerSkill[index].ShowSkillEvent(GameData.characterInfoData_Player[index].SkillCnt
-                    , GameData.characterInfoData_Player[index].SkillContinuosTime,commandData);
+                    , GameData.characterInfoData_Player[index].SkillContinuousTime,commandData);
             }
         }
         else
@@ -1213,7 +1213,7 @@ public class GameScenes_UI_Manager : MonoBehaviour
                         break;
                 }
                 enemySkill[index].ShowSkillEvent(GameData.characterInfoData_Enemy[index].SkillCnt
-                    , GameData.characterInfoData_Enemy[index].SkillContinuosTime, commandData);
+                    , GameData.characterInfoData_Enemy[index].SkillContinuousTime, commandData);
             }
         }
     }
