@@ -121,8 +121,8 @@ public class Note_Manager : MonoBehaviour
     {
         // Must run before ReadNoteMapTextAsset, which calls the UI manager when this is the
         // player's view.
-        GameObject gameObject = GameObject.Find("Main Camera");
-        gameScenes_UI_Manager = gameObject.GetComponent<GameScenes_UI_Manager>();
+        GameObject mainCamera = GameObject.Find("Main Camera");
+        gameScenes_UI_Manager = mainCamera.GetComponent<GameScenes_UI_Manager>();
 
         TouchEventSetting();
         // Assumes lineHeapTransform has no more than four children, because lineTransforms has
@@ -207,12 +207,12 @@ public class Note_Manager : MonoBehaviour
             // 창에 보여지는 최대 수량 17개, 마지막 오브젝트 컨트롤 할거 생각하면 15개면 최대로 표시 종류 마다 15개
             for (int j = 0; j < 15; j++)
             {
-                GameObject gameObject = Instantiate(noteObjects[i]);
-                gameObject.name = noteObjects[i].name;
-                gameObject.GetComponent<Note_Event>().NoteSet(ClearNote, EndLineNote, isPlayerView);
+                GameObject noteObject = Instantiate(noteObjects[i]);
+                noteObject.name = noteObjects[i].name;
+                noteObject.GetComponent<Note_Event>().NoteSet(ClearNote, EndLineNote, isPlayerView);
 
-                noteQueue.Enqueue(gameObject);
-                gameObject.SetActive(false);
+                noteQueue.Enqueue(noteObject);
+                noteObject.SetActive(false);
             }
             // Keyed by prefab name. Clones are given the same name so EndLineNote can find their
             // queue again.
@@ -223,7 +223,7 @@ public class Note_Manager : MonoBehaviour
     // 노트 오브젝트 풀링
     public GameObject GetNoteObject(string _name)
     {
-        GameObject gameObject = null;
+        GameObject noteObject = null;
 
         // An empty queue gives a new instance rather than growing the pool. That instance goes
         // into the queue when it is returned in EndLineNote.
@@ -233,18 +233,18 @@ public class Note_Manager : MonoBehaviour
             {
                 if (noteObjects[i].name.Equals(_name))
                 {
-                    gameObject = Instantiate(noteObjects[i]);
-                    gameObject.name = _name;
-                    gameObject.GetComponent<Note_Event>().NoteSet(ClearNote, EndLineNote, isPlayerView);
+                    noteObject = Instantiate(noteObjects[i]);
+                    noteObject.name = _name;
+                    noteObject.GetComponent<Note_Event>().NoteSet(ClearNote, EndLineNote, isPlayerView);
                 }
             }
         }
         else
         {
-            gameObject = notePooling[_name].Dequeue();
+            noteObject = notePooling[_name].Dequeue();
         }
 
-        return gameObject;
+        return noteObject;
     }
 
     /// <summary>
@@ -297,31 +297,31 @@ public class Note_Manager : MonoBehaviour
                     }
                 }
 
-                GameObject gameObject = GetNoteObject(noteReplacementInfoList[i].noteName);
+                GameObject noteObject = GetNoteObject(noteReplacementInfoList[i].noteName);
                 int lineNumber = noteReplacementInfoList[i].lineNumber;
                 if (isMirror)
                 {
                     // Mirror maps lane n to 3 - n, so 0 becomes 3 and 1 becomes 2.
-                    gameObject.transform.SetParent(lineTransforms[(lineNumber - 3) * -1]);
+                    noteObject.transform.SetParent(lineTransforms[(lineNumber - 3) * -1]);
                 }
                 else
                 {
-                    gameObject.transform.SetParent(lineTransforms[lineNumber]);
+                    noteObject.transform.SetParent(lineTransforms[lineNumber]);
                 }
-                gameObject.transform.localPosition = new Vector2(0, noteReplacementInfoList[i].rowNumber * noteSpace);
-                gameObject.SetActive(true);
-                createdNotes.Add(gameObject);
+                noteObject.transform.localPosition = new Vector2(0, noteReplacementInfoList[i].rowNumber * noteSpace);
+                noteObject.SetActive(true);
+                createdNotes.Add(noteObject);
 
-                Note_Event note_Event = gameObject.GetComponent<Note_Event>();
+                Note_Event note_Event = noteObject.GetComponent<Note_Event>();
                 activeNoteEventList.Add(note_Event);
                 if(isMirror)
                 {
                     // 클릭 포인트 대각선 위치값 음수 양수 변경, 현재라인 - 대각선 라인 값 플러스 마이너스 위치 값 변경
-                    note_Event.NotePlacement(new Vector2(lineNumber, noteReplacementInfoList[i].rowNumber), new Vector2(lineTransforms[((noteReplacementInfoList[i].otherLineNumber - 3)) * -1].position.x - gameObject.transform.position.x, noteReplacementInfoList[i].otherRowNumber * noteSpace));
+                    note_Event.NotePlacement(new Vector2(lineNumber, noteReplacementInfoList[i].rowNumber), new Vector2(lineTransforms[((noteReplacementInfoList[i].otherLineNumber - 3)) * -1].position.x - noteObject.transform.position.x, noteReplacementInfoList[i].otherRowNumber * noteSpace));
                 }
                 else
                 {
-                    note_Event.NotePlacement(new Vector2(lineNumber, noteReplacementInfoList[i].rowNumber), new Vector2(lineTransforms[noteReplacementInfoList[i].otherLineNumber].position.x - gameObject.transform.position.x, noteReplacementInfoList[i].otherRowNumber * noteSpace));
+                    note_Event.NotePlacement(new Vector2(lineNumber, noteReplacementInfoList[i].rowNumber), new Vector2(lineTransforms[noteReplacementInfoList[i].otherLineNumber].position.x - noteObject.transform.position.x, noteReplacementInfoList[i].otherRowNumber * noteSpace));
                 }
 
                 // RemoveAt on the index being read is safe only because the loop counts down.
@@ -637,31 +637,31 @@ public class Note_Manager : MonoBehaviour
 
         for (int i = activeNoteEventList.Count - 1; i >= 0; i--)
         {
-            Transform transform = activeNoteEventList[i].GetTransform();
+            Transform noteTransform = activeNoteEventList[i].GetTransform();
             Vector2[] pos = activeNoteEventList[i].GetNotePositionInfo();
 
             // 미러 적용시 좌우 노트는 새로 생성해야 함
-            if (transform.name.Equals("Note_Right") || transform.name.Equals("Note_Left"))
+            if (noteTransform.name.Equals("Note_Right") || noteTransform.name.Equals("Note_Left"))
             {
                 // Marked CLEAR so that NoteReSet sends it back to the pool as cleared and it is
                 // not counted as missed.
-                transform.GetComponent<Note>().note_state = NOTE_STATE.CLEAR;
+                noteTransform.GetComponent<Note>().note_state = NOTE_STATE.CLEAR;
                 activeNoteEventList[i].NoteReSet();
-                Vector2 transformPos = transform.position;
-                transform.gameObject.SetActive(false);
+                Vector2 transformPos = noteTransform.position;
+                noteTransform.gameObject.SetActive(false);
 
-                if (transform.name.Equals("Note_Right"))
+                if (noteTransform.name.Equals("Note_Right"))
                 {
-                    transform = GetNoteObject("Note_Left").transform;
+                    noteTransform = GetNoteObject("Note_Left").transform;
                 }
-                else if(transform.name.Equals("Note_Left"))
+                else if(noteTransform.name.Equals("Note_Left"))
                 {
-                    transform = GetNoteObject("Note_Right").transform;
+                    noteTransform = GetNoteObject("Note_Right").transform;
                 }
 
-                transform.gameObject.SetActive(true);
-                transform.position = transformPos;
-                activeNoteEventList[i] = transform.GetComponent<Note_Event>();
+                noteTransform.gameObject.SetActive(true);
+                noteTransform.position = transformPos;
+                activeNoteEventList[i] = noteTransform.GetComponent<Note_Event>();
             }
 
             // 노트 경로 반대로
@@ -670,15 +670,15 @@ public class Note_Manager : MonoBehaviour
             {
                 // pos[0].x is the unmirrored lane kept by NotePlacement, so the mirror is applied
                 // again here from that value.
-                transform.SetParent(lineTransforms[System.Convert.ToInt32((pos[0].x - 3) * -1)]);
+                noteTransform.SetParent(lineTransforms[System.Convert.ToInt32((pos[0].x - 3) * -1)]);
             }   
             else
             {
-                transform.SetParent(lineTransforms[System.Convert.ToInt32(pos[0].x)]);
+                noteTransform.SetParent(lineTransforms[System.Convert.ToInt32(pos[0].x)]);
             }
-            Vector2 changedTransformPos = transform.localPosition;
+            Vector2 changedTransformPos = noteTransform.localPosition;
             changedTransformPos.x = 0;
-            transform.localPosition = changedTransformPos;
+            noteTransform.localPosition = changedTransformPos;
 
             if (pos.Length == 2)
             {
