@@ -106,7 +106,7 @@ public class CardBuyPopup : MonoBehaviour {
 
 			// A null result means the player owns no copy yet; buyResult then adds a new entry
 			// instead of updating one.
-			buyCharacter = UserData.userDataList.Find((UserCharacter userChar) => { return userChar.CharacterName.Equals(item.cardName); });
+			buyCharacter = UserData.userCharacterList.Find((UserCharacter userChar) => { return userChar.CharacterName.Equals(item.cardName); });
 			if (buyCharacter == null) {
 				cardCountText.text = "0";
 			} else {
@@ -168,14 +168,14 @@ public class CardBuyPopup : MonoBehaviour {
 			// again so that later purchases in this session take the update branch.
 			if (buyCharacter == null) {
 				cardCountText.text = TimeSaleResultData.getCardCount.ToString();
-				UserData.userDataList.Add(new UserCharacter(item.cardName, TimeSaleResultData.getCardCount));
-				buyCharacter = UserData.userDataList.Find((UserCharacter userChar) => { return userChar.CharacterName.Equals(item.cardName); });
+				UserData.userCharacterList.Add(new UserCharacter(item.cardName, TimeSaleResultData.getCardCount));
+				buyCharacter = UserData.userCharacterList.Find((UserCharacter userChar) => { return userChar.CharacterName.Equals(item.cardName); });
 			} else {
 				cardCountText.text = TimeSaleResultData.currentCardCount.ToString();
 
-				for (int i = 0; i < UserData.userDataList.Count; i++) {
-					if (UserData.userDataList[i].CharacterName.Equals(TimeSaleResultData.cardName)) {
-						UserData.userDataList[i].CardCount = TimeSaleResultData.currentCardCount;
+				for (int i = 0; i < UserData.userCharacterList.Count; i++) {
+					if (UserData.userCharacterList[i].CharacterName.Equals(TimeSaleResultData.cardName)) {
+						UserData.userCharacterList[i].CardCount = TimeSaleResultData.currentCardCount;
 					}
 				}
 			}

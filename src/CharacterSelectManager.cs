@@ -187,7 +187,7 @@ public class CharacterSelectManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Copies bought from the time sale; the buy popup keeps UserData.userDataList itself.
+    /// Copies bought from the time sale; the buy popup keeps UserData.userCharacterList itself.
     /// </summary>
     public void AddCard(string cardName, int addedCount)
     {
@@ -207,7 +207,7 @@ public class CharacterSelectManager : MonoBehaviour
         UserCharacter owned = FindUserCharacter(cardName);
         if (owned == null)
         {
-            UserData.userDataList.Add(new UserCharacter(cardName, currentCount));
+            UserData.userCharacterList.Add(new UserCharacter(cardName, currentCount));
         }
         else
         {
@@ -321,7 +321,7 @@ public class CharacterSelectManager : MonoBehaviour
 
     private UserCharacter FindUserCharacter(string cardName)
     {
-        return UserData.userDataList.Find((UserCharacter userChar) => { return userChar.CharacterName.Equals(cardName); });
+        return UserData.userCharacterList.Find((UserCharacter userChar) => { return userChar.CharacterName.Equals(cardName); });
     }
 
     private Character FindCharacter(string cardName)

@@ -948,13 +948,13 @@ public class GameScenes_UI_Manager : MonoBehaviour
         {
             // The list is scanned for each slot. An empty slot is set to null on every pass of the
             // inner loop.
-            for (int j = 0; j < UserData.userDataList.Count; j++)
+            for (int j = 0; j < UserData.userCharacterList.Count; j++)
             {
                 if (GameData.characterInfoData_Player[i] != null)
                 {
-                    if (UserData.userDataList[j].CharacterName.Equals(GameData.characterInfoData_Player[i].CharacterID))
+                    if (UserData.userCharacterList[j].CharacterName.Equals(GameData.characterInfoData_Player[i].CharacterID))
                     {
-                        charaterCnt[i] = UserData.userDataList[j];
+                        charaterCnt[i] = UserData.userCharacterList[j];
                     }
                 }
                 else

@@ -706,7 +706,7 @@ public class IntroScene_Manager : MonoBehaviour
 			for(i = 0; i < cardCount; i++)
 			{
 				serializeUserCardData = result.cardlist[i];
-				UserData.userDataList.Add(new UserCharacter(serializeUserCardData.card_name,
+				UserData.userCharacterList.Add(new UserCharacter(serializeUserCardData.card_name,
 															serializeUserCardData.card_count));
 			}
 

@@ -138,7 +138,7 @@ public class Result_Popup : MonoBehaviour
             StringBuilder cardCntBuilder = new StringBuilder("x").Append(endData.get_card_cnt);
             cardCntText.text = cardCntBuilder.ToString();
 
-            UserCharacter userCharacter = UserData.userDataList.Find((UserCharacter card) =>
+            UserCharacter userCharacter = UserData.userCharacterList.Find((UserCharacter card) =>
             {
                 return card.CharacterName.Equals(endData.get_card_name);
             });
@@ -153,7 +153,7 @@ public class Result_Popup : MonoBehaviour
             }
             else
             {
-                UserData.userDataList.Add(new UserCharacter(endData.get_card_name, endData.get_card_cnt));
+                UserData.userCharacterList.Add(new UserCharacter(endData.get_card_name, endData.get_card_cnt));
             }
         }
 

@@ -372,7 +372,7 @@ public class TempIntro_Manager : MonoBehaviour
             cardData = serializeUserData.cardlist[i];
             // The data is appended, not replaced, so receiving this response twice doubles the
             // lists.
-            UserData.userDataList.Add(new UserCharacter(cardData.card_name, cardData.card_count));
+            UserData.userCharacterList.Add(new UserCharacter(cardData.card_name, cardData.card_count));
         }
 
         cnt = serializeUserData.chestlist.Count;

@@ -9,7 +9,7 @@ public static class UserData
     public static int storyIndex = 0;
     public static StoryType storyType; 
     public static UserInfo userInfo = new UserInfo();
-    public static List<UserCharacter> userDataList = new List<UserCharacter>();
+    public static List<UserCharacter> userCharacterList = new List<UserCharacter>();
     /// <summary>
     /// Fixed at three entries.
     /// </summary>

@@ -120,7 +120,7 @@ public class BattleTests
         User user = host.Server.Store.GetUser("u-1001");
         Assert.Equal(("+20", "+50", "x1", "+1", true), (result.magnetPointText.text, result.coinText.text, result.cardCntText.text, result.mapPieceCntText.text, result.perfectObject.activeSelf));
         Assert.Equal((110, user.Coins, 11, 11), (UserData.userInfo.MagnetPoint, UserData.userInfo.CoinCount, UserData.userInfo.MapCount, user.Maps));
-        Assert.All(user.Cards, c => Assert.Equal(c.Value, UserData.userDataList.Single(u => u.CharacterName == c.Key).CardCount));
+        Assert.All(user.Cards, c => Assert.Equal(c.Value, UserData.userCharacterList.Single(u => u.CharacterName == c.Key).CardCount));
         Assert.Contains(UserData.userGetChestBoxList, c => c.invenIdx == 2 && c.chestId == user.Chests[1]);
         Assert.True(host.RunUntil(() => host.Find("nextButton") != null, 2f));
         host.Click("nextButton");
@@ -259,7 +259,7 @@ public class BattleTests
                     Assert.True(RevengeBar(ui).chestList[(revenge + 3) / 3 - 1].GetCurrentAnimatorStateInfo(0).IsName("Chest"));
                 host.Find(popups[t, r]).SetActive(false);
             }
-        Assert.Equal((0, 20, 1000), (UserData.userInfo.MagnetPoint, UserData.userInfo.MapCount, UserData.userDataList.Single(c => c.CharacterName == "EnGoon").CardCount));
+        Assert.Equal((0, 20, 1000), (UserData.userInfo.MagnetPoint, UserData.userInfo.MapCount, UserData.userCharacterList.Single(c => c.CharacterName == "EnGoon").CardCount));
         Assert.Equal((revenge + 3) + "/12", RevengeBar(ui).revengeCntText.text);
         Assert.Equal(revenge + 6, UserData.userInfo.RevengePoint);
         // The bar's large slots are 2, 5, 8 and 11: the slots past the new count are blanked to their size, and a

@@ -168,7 +168,7 @@ public class LobbyStorySettingTests
         host.Type("couponInput", "CARD2");
         host.Click("okButton");
         Assert.True(host.RunUntil(() => Text(host, "RewardCard0/cardCountText") == "x2", 5f), "unknown card not shown");
-        Assert.Contains(UserData.userDataList, c => c.CharacterName == "Nobody" && c.CardCount == 2);
+        Assert.Contains(UserData.userCharacterList, c => c.CharacterName == "Nobody" && c.CardCount == 2);
     }
 
     // The lobby asks after the third match; yes leads to the store page, and the popup shown again starts over.

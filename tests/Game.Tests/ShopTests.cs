@@ -59,7 +59,7 @@ public class ShopTests
             Assert.True(host.RunUntil(() => Interactable(host, "buyButtonOne") && Interactable(host, "buyButtonTen"), 5f));
             Assert.Equal(count, Text(PopupManager.cardBuyPopup, "cardCountText"));
             Assert.Equal("x" + count, Text(deckCard, "cardCountText"));
-            Assert.Equal(int.Parse(count), UserData.userDataList.Single(c => c.CharacterName == "Slime").CardCount);
+            Assert.Equal(int.Parse(count), UserData.userCharacterList.Single(c => c.CharacterName == "Slime").CardCount);
             Assert.Equal(coins + "/50", Counters(host));
             Assert.Equal((int.Parse(coins), int.Parse(count)), (user.Coins, user.Cards["Slime"]));
             Assert.True(host.Find<Animator>("CardBuyPopup/hoverObjs0").GetCurrentAnimatorStateInfo(0).IsName("BuyCard"));

@@ -170,7 +170,7 @@ public class StartUpTests : IDisposable
         Assert.Equal(new[] { "/account/getData", "/data/mapData" }, host.Server.WebRequests.Select(r => r.Path));
         Assert.Equal(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "NoteMap", "1", "2.txt")), NoteDownLoad.mapText);
         Assert.Equal(host.Server.Store.GetUser("u-1001").Coins, UserData.userInfo.CoinCount);
-        Assert.Equal(host.Server.Store.GetUser("u-1001").Cards.Keys.OrderBy(k => k), UserData.userDataList.Select(c => c.CharacterName).OrderBy(k => k));
+        Assert.Equal(host.Server.Store.GetUser("u-1001").Cards.Keys.OrderBy(k => k), UserData.userCharacterList.Select(c => c.CharacterName).OrderBy(k => k));
     }
 
     static readonly string[] FieldNames = { "idInput", "nameInput", "battleIpInput", "battlePortInput", "matchingIpInput",
