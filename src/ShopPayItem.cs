@@ -75,11 +75,11 @@ public class ShopPayItem : MonoBehaviour {
         string yesText = Local_UGUI_Text.language_ui_text["yes"];
         string noText = Local_UGUI_Text.language_ui_text["no"];
 
-        StringBuilder audioBuilder = new StringBuilder(itemName).Append("\n").Append(text);
+        StringBuilder messageBuilder = new StringBuilder(itemName).Append("\n").Append(text);
 
         popupMenu.PopupObject.SetActive(true);
         // BuyItem runs only when yes is chosen; no passes null as its action.
-        popupMenu.SetTwoButton(audioBuilder.ToString(), yesText, BuyItem, noText, null);
+        popupMenu.SetTwoButton(messageBuilder.ToString(), yesText, BuyItem, noText, null);
     }
     
     private void BuyItem()
