@@ -205,7 +205,7 @@ namespace UnityEngine
                 End(co);
         }
 
-        // After Update: null, WaitForSeconds and polled waits.
+        // After Update: null, WaitForSeconds and polled waits (a polled wait from the next frame on, as a null one).
         internal static void RunFrame()
         {
             foreach (Coroutine co in all.ToArray())
@@ -221,6 +221,8 @@ namespace UnityEngine
                         if (EngineLoop.exactTime >= co.until - 1e-7) Advance(co);
                         break;
                     case Coroutine.Wait.Poll:
+                        if (EngineLoop.frameCount < co.frame)
+                            break;
                         bool waiting;
                         try
                         {
